@@ -1,0 +1,93 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using SystemToolsMac.Interfaces;
+using SystemToolsMac.Wrappers;
+using Foundation;
+using System;
+using Utilizr.Logging;
+
+namespace SystemToolsMac.Uninstall.AssociatedFiles
+{
+    /// <summary>
+    /// Looks for files in Library/LaunchAgents of the user and local domains whose names contain
+    /// ".&lt;app name&gt;.", in the reverse-domain style of launchd plist names.
+    /// </summary>
+    public class LaunchAgentsScanner : AbstractAssociatedFileScanner
+    {
+        List<string> _searchPaths;
+        
+        public LaunchAgentsScanner(IUninstallItem item)
+            :base(item)
+        {
+        }
+
+        public override AssociatedType AssociatedType
+        {
+            get
+            {
+                return AssociatedType.LaunchAgents;
+            }
+        }
+
+        public override IList<string> SearchPaths
+        {
+            get
+            {
+                if (_searchPaths == null)
+                {
+                    List<string> standardSearchPaths = new List<string>();
+                    standardSearchPaths.AddRange(NSSearchPath.GetDirectories(NSSearchPathDirectory.LibraryDirectory, NSSearchPathDomain.User, true));
+                    standardSearchPaths.AddRange(NSSearchPath.GetDirectories(NSSearchPathDirectory.LibraryDirectory, NSSearchPathDomain.Local, true));
+
+                    _searchPaths = new List<string>();
+                    foreach (var path in standardSearchPaths.Distinct())
+                    {
+                        _searchPaths.Add(Path.Combine(path, "LaunchAgents"));
+                    }
+                }
+                return _searchPaths;
+            }
+        }
+
+        public override void FindAssociatesForPath(string folderPath)
+        {
+            try
+            {
+                //<LEVEL 1> App full name files in ~/Library/LaunchAgents/
+                IEnumerable<IFileInfo> childFiles = ChildFiles(folderPath);
+
+                List<string> matchedFilePaths;
+                if (AppNamePartOfFullAppFileName(childFiles, _uninstallItem.DisplayName, out matchedFilePaths))
+                {
+                    foreach (var filePath in matchedFilePaths)
+                    {
+                        AddFile(new FileInfoWrapper(filePath));
+                    }
+                }
+                //</LEVEL 1>
+            }
+            catch (Exception ex)
+            {
+                Log.Exception(ex);
+            }
+        }
+
+        internal bool AppNamePartOfFullAppFileName(IEnumerable<IFileInfo> files, string appName, out List<string> paths)
+        {
+            paths = new List<string>();
+            // With "Foo", "com.x.Foo.plist" matches while "FooAgent.plist" does not. ToUpper uses
+            // the current culture on both sides.
+            string dotAppName = string.Format(".{0}.", appName);
+            foreach (var file in files)
+            {
+                OnAssociatedItemScanned();
+                if (file.Name.ToUpper().Contains(dotAppName.ToUpper()))
+                {
+                    paths.Add(file.FullName);
+                }
+            }
+            return paths.Count > 0;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using Foundation;
+
+namespace GUI.Mac
+{
+	partial class AppDelegate
+	{
+		void ReleaseDesignerOutlets ()
+		{
+		}
+	}
+}

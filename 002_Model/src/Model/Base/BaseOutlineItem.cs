@@ -1,0 +1,82 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+
+namespace Model.Base
+{
+	/// <summary>
+	/// Group item whose GroupChecked follows its SubItems and, when set directly, pushes its value
+	/// down to them.
+	/// </summary>
+	public class BaseOutlineItem<T> : BaseGroupItem where T: Engine.Mac.BaseListItem
+	{
+		/// <summary>
+		/// Set while GroupChecked is derived from sub-items, so that change is not pushed back
+		/// down.
+		/// </summary>
+		bool SuppressPropChangePropogation;
+		/// <summary>
+		/// Set while the group pushes its value down, so each sub-item change does not recompute
+		/// GroupChecked halfway through.
+		/// </summary>
+		bool SuppressSubItemPropChangePropogation;
+
+		public ObservableCollection<T> SubItems {
+			get;
+		}
+
+
+		public BaseOutlineItem ()
+		{
+			SubItems = new ObservableCollection<T>();
+			SubItems.CollectionChanged += (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => {
+				if (e.NewItems != null) {
+					foreach (Engine.Mac.BaseListItem item in e.NewItems) {
+						item.PropertyChanged += N_PropertyChanged;
+					}
+				}
+				if (e.OldItems != null) {
+					foreach (Engine.Mac.BaseListItem item in e.OldItems) {
+						item.PropertyChanged -= N_PropertyChanged;
+					}
+				}
+				// Raised on every add or remove so the outline helper reloads the rows.
+				OnPropertyChanged ("SubItems");
+			};
+			PropertyChanged += delegate(object sender, PropertyChangedEventArgs e) {
+				if (e.PropertyName == "GroupChecked") {
+					// A null (mixed) value is never pushed down; only true or false sets every
+					// sub-item.
+					if (GroupChecked != null && !SuppressPropChangePropogation) {
+						SuppressSubItemPropChangePropogation = true;
+						foreach (T item in SubItems) {
+							item.Checked = GroupChecked.Value;
+						}
+						SuppressSubItemPropChangePropogation = false;
+					}
+				}
+			};
+		}
+
+		void N_PropertyChanged (object sender, PropertyChangedEventArgs e)
+		{
+			if (SuppressSubItemPropChangePropogation) {
+				return;
+			}
+			// An empty SubItems makes All true, so an empty group becomes checked.
+			if (SubItems.All (a => a.Checked)) {
+				SuppressPropChangePropogation = true;
+				GroupChecked = true;
+				SuppressPropChangePropogation = false;
+			} else if (SubItems.All (a => !a.Checked)) {
+				SuppressPropChangePropogation = true;
+				GroupChecked = false;
+				SuppressPropChangePropogation = false;
+			} else {
+				SuppressPropChangePropogation = true;
+				GroupChecked = null;
+				SuppressPropChangePropogation = false;
+			}
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using GUI.Mac.View;
+using AppKit;
+using Engine.Mac.SystemScan;
+using Foundation;
+
+namespace Util
+{
+	/// <summary>
+	/// Binds a table view to a set of column definitions.
+	/// </summary>
+	public interface IListHelper
+	{
+		void Bind(NSTableView table, bool drawHeaderTopLine, params ColumnDef[] columns);
+	}
+}

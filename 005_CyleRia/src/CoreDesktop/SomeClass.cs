@@ -1,0 +1,12 @@
+namespace CoreDesktop
+{
+    /// <summary>
+    /// Has no members besides an empty constructor.
+    /// </summary>
+    class SomeClass
+    {
+        public SomeClass()
+        {
+        }
+    }
+}

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.InteropServices;
 using Foundation;
 
 using Simple;
@@ -194,6 +195,192 @@ namespace ixvaZo
 				} else {
 					return Messaging.Double_objc_msgSendSuper (this.SuperHandle, selHelperToolVersionHandle);
 				}
+			}
+		}
+
+		// A block crosses to the native side as a GCHandle of its managed delegate. The native side
+		// owns the handle: it frees it once the block will not be called again.
+		static IntPtr Block (Delegate block)
+		{
+			return GCHandle.ToIntPtr (GCHandle.Alloc (block));
+		}
+
+		static IntPtr ErrorBlock (Action<NSError> callback)
+		{
+			return Block (new Action<IntPtr> (error => callback (ObjCRuntime.Runtime.GetNSObject<NSError> (error))));
+		}
+
+		// -(void)addInterruptedCallback:(void (^)(void))callback;
+		[Export ("addInterruptedCallback:")]
+		public virtual void AddInterruptedCallback (Action callback)
+		{
+			var block = Block (callback);
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr (this.Handle, selAddInterruptedCallback_Handle, block);
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selAddInterruptedCallback_Handle, block);
+			}
+		}
+
+		// -(void)avSetScanProgressCallback:(ScanProgressCallback)callback;
+		[Export ("avSetScanProgressCallback:")]
+		public virtual void AVSetScanCallback (ScanProgressCallbackDelegate callback)
+		{
+			var block = Block (new Action<IntPtr, IntPtr> ((progress, context) => callback (ObjCRuntime.Runtime.GetNSObject<AVScanProgressArgs> (progress), context)));
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr (this.Handle, selAvSetScanProgressCallback_Handle, block);
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selAvSetScanProgressCallback_Handle, block);
+			}
+		}
+
+		// -(void)avInitWithSDKPath:(NSString *)path withCallback:(void (^)(NSError *))callback;
+		[Export ("avInitWithSDKPath:withCallback:")]
+		public virtual void AVInit (string path, Action<NSError> callback)
+		{
+			var nspath = NSString.CreateNative (path);
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr (this.Handle, selAvInitWithSDKPath_WithCallback_Handle, nspath, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selAvInitWithSDKPath_WithCallback_Handle, nspath, ErrorBlock (callback));
+			}
+			NSString.ReleaseNative (nspath);
+		}
+
+		// -(void)avStartScanDirectoriesWithPaths:(NSArray *)paths withUserContext:(void *)context withCallback:(void (^)(NSError *))callback;
+		[Export ("avStartScanDirectoriesWithPaths:withUserContext:withCallback:")]
+		public virtual void AVScanDirectories (NSArray paths, IntPtr context, Action<NSError> callback)
+		{
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr_IntPtr (this.Handle, selAvStartScanDirectoriesWithPaths_WithUserContext_WithCallback_Handle, paths.Handle, context, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr_IntPtr (this.SuperHandle, selAvStartScanDirectoriesWithPaths_WithUserContext_WithCallback_Handle, paths.Handle, context, ErrorBlock (callback));
+			}
+		}
+
+		// -(void)avAbortScanWithCallback:(void (^)(NSError *))callback;
+		[Export ("avAbortScanWithCallback:")]
+		public virtual void AVAbortAllScans (Action<NSError> callback)
+		{
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr (this.Handle, selAvAbortScanWithCallback_Handle, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selAvAbortScanWithCallback_Handle, ErrorBlock (callback));
+			}
+		}
+
+		// -(void)avAttemptFileRepairWithPath:(NSString *)path withCallback:(void (^)(NSError *))callback;
+		[Export ("avAttemptFileRepairWithPath:withCallback:")]
+		public virtual void AVRepairFile (string path, Action<NSError> callback)
+		{
+			var nspath = NSString.CreateNative (path);
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr (this.Handle, selAvAttemptFileRepairWithPath_WithCallback_Handle, nspath, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selAvAttemptFileRepairWithPath_WithCallback_Handle, nspath, ErrorBlock (callback));
+			}
+			NSString.ReleaseNative (nspath);
+		}
+
+		// -(void)fsRemoveItemAtPath:(NSString *)path withCallback:(void (^)(NSError *))callback;
+		[Export ("fsRemoveItemAtPath:withCallback:")]
+		public virtual void FSRemoveItemAtPath (string path, Action<NSError> callback)
+		{
+			var nspath = NSString.CreateNative (path);
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr (this.Handle, selFsRemoveItemAtPath_WithCallback_Handle, nspath, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selFsRemoveItemAtPath_WithCallback_Handle, nspath, ErrorBlock (callback));
+			}
+			NSString.ReleaseNative (nspath);
+		}
+
+		// -(void)quarantineInitWithQuarantineDir:(NSString *)dir withCallback:(void (^)(NSError *))callback;
+		[Export ("quarantineInitWithQuarantineDir:withCallback:")]
+		public virtual void QuarantineInit (string dir, Action<NSError> callback)
+		{
+			var nsdir = NSString.CreateNative (dir);
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr (this.Handle, selQuarantineInitWithQuarantineDir_WithCallback_Handle, nsdir, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selQuarantineInitWithQuarantineDir_WithCallback_Handle, nsdir, ErrorBlock (callback));
+			}
+			NSString.ReleaseNative (nsdir);
+		}
+
+		// -(void)quarantineGetItemsWithCallback:(void (^)(NSArray<QuarantineItem *> *, NSError *))callback;
+		[Export ("quarantineGetItemsWithCallback:")]
+		public virtual void QuarantineGetItems (Action<QuarantineItem[], NSError> callback)
+		{
+			var block = Block (new Action<IntPtr, IntPtr> ((items, error) => callback (NSArray.ArrayFromHandle<QuarantineItem> (items), ObjCRuntime.Runtime.GetNSObject<NSError> (error))));
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr (this.Handle, selQuarantineGetItemsWithCallback_Handle, block);
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selQuarantineGetItemsWithCallback_Handle, block);
+			}
+		}
+
+		// -(void)quarantineMoveFileWithPath:(NSString *)path withMalwareName:(NSString *)name withMalwareType:(NSString *)type withAdditionalInfo:(NSString *)info withCallback:(void (^)(QuarantineItem *, NSError *))callback;
+		[Export ("quarantineMoveFileWithPath:withMalwareName:withMalwareType:withAdditionalInfo:withCallback:")]
+		public virtual void QuarantineMoveFile (string path, string malwareName, string malwareType, string additionalInfo, Action<QuarantineItem, NSError> callback)
+		{
+			var nspath = NSString.CreateNative (path);
+			var nsname = NSString.CreateNative (malwareName);
+			var nstype = NSString.CreateNative (malwareType);
+			var nsinfo = NSString.CreateNative (additionalInfo);
+			var block = Block (new Action<IntPtr, IntPtr> ((item, error) => callback (ObjCRuntime.Runtime.GetNSObject<QuarantineItem> (item), ObjCRuntime.Runtime.GetNSObject<NSError> (error))));
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr_IntPtr_IntPtr_IntPtr (this.Handle, selQuarantineMoveFileWithPath_WithMalwareName_WithMalwareType_WithAdditionalInfo_WithCallback_Handle, nspath, nsname, nstype, nsinfo, block);
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr_IntPtr_IntPtr_IntPtr (this.SuperHandle, selQuarantineMoveFileWithPath_WithMalwareName_WithMalwareType_WithAdditionalInfo_WithCallback_Handle, nspath, nsname, nstype, nsinfo, block);
+			}
+			NSString.ReleaseNative (nspath);
+			NSString.ReleaseNative (nsname);
+			NSString.ReleaseNative (nstype);
+			NSString.ReleaseNative (nsinfo);
+		}
+
+		// -(void)quarantineDeleteWithItem:(QuarantineItem *)item withCallback:(void (^)(NSError *))callback;
+		[Export ("quarantineDeleteWithItem:withCallback:")]
+		public virtual void QuarantineDeleteItem (QuarantineItem item, Action<NSError> callback)
+		{
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr (this.Handle, selQuarantineDeleteWithItem_WithCallback_Handle, item.Handle, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selQuarantineDeleteWithItem_WithCallback_Handle, item.Handle, ErrorBlock (callback));
+			}
+		}
+
+		// -(void)quarantineRestoreWithItem:(QuarantineItem *)item withCallback:(void (^)(NSError *))callback;
+		[Export ("quarantineRestoreWithItem:withCallback:")]
+		public virtual void QuarantineRetoreItem (QuarantineItem item, Action<NSError> callback)
+		{
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr_IntPtr (this.Handle, selQuarantineRestoreWithItem_WithCallback_Handle, item.Handle, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr_IntPtr (this.SuperHandle, selQuarantineRestoreWithItem_WithCallback_Handle, item.Handle, ErrorBlock (callback));
+			}
+		}
+
+		// -(void)enableFirewallWithCallback:(void (^)(NSError *))callback;
+		[Export ("enableFirewallWithCallback:")]
+		public virtual void EnableFirewallWithCallback (Action<NSError> callback)
+		{
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr (this.Handle, selEnableFirewallWithCallback_Handle, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selEnableFirewallWithCallback_Handle, ErrorBlock (callback));
+			}
+		}
+
+		// -(void)disableFirewallWithCallback:(void (^)(NSError *))callback;
+		[Export ("disableFirewallWithCallback:")]
+		public virtual void DisableFirewallWithCallback (Action<NSError> callback)
+		{
+			if (IsDirectBinding) {
+				Messaging.void_objc_msgSend_IntPtr (this.Handle, selDisableFirewallWithCallback_Handle, ErrorBlock (callback));
+			} else {
+				Messaging.void_objc_msgSendSuper_IntPtr (this.SuperHandle, selDisableFirewallWithCallback_Handle, ErrorBlock (callback));
 			}
 		}
 	}

@@ -24,25 +24,25 @@ namespace SharedDesktop
 
         public void StartAction(UsageAction action)
         {
-            if (action == UsageAction.None)
+            if (action == UsageAction.NONE)
             {
                 return;
             }
             
-            Send(action, UsageStatus.Start);
+            Send(action, UsageStatus.start);
         }
         public void StopAction(UsageAction action)
         {
-            if (action == UsageAction.None)
+            if (action == UsageAction.NONE)
             {
                 return;
             }
             
-            Send(action, UsageStatus.Stop);
+            Send(action, UsageStatus.stop);
 
             // A finished free scan turns its analytics off and saves that setting, so later
             // free-scan start and stop actions are no longer sent.
-            if(action== UsageAction.FreeScan)
+            if(action== UsageAction.totalscan)
             {
                 Loadable<Settings>.Instance.EnableFreeScanAnalytics = false;
                 Loadable<Settings>.SaveInstance();

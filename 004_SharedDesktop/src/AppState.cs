@@ -1,10 +1,10 @@
 using Ibt.Ortc.Api.Extensibility;
-using Map.CitiesModel;
 using SharedDesktop.Brand;
 using SharedDesktop.Notifications;
 using SharedDesktop.Realtime;
 using SharedDesktop.SoftwareUpdate;
 using SharedDesktop.Website;
+using CyleRia;
 using CyleRia.Api;
 using CyleRia.Api.Requests;
 using CyleRia.User;
@@ -22,34 +22,6 @@ using BaseResponse = CyleRia.Api.BaseResponse;
 
 namespace SharedDesktop
 {
-    public class LogoutEventArgs : EventArgs
-    {
-        public bool IsTrial { get; private set; }
-        public bool UserInitiated { get; private set; }
-        public string ErrorMessage { get; private set; }
-        private LogoutEventArgs() { }
-        /// <summary>
-        /// Captures the trial state at the moment of logout, before listeners react to the event.
-        /// </summary>
-        public static LogoutEventArgs APIError(string message)
-        {
-            return new LogoutEventArgs()
-            {
-                ErrorMessage = message,
-                IsTrial = Loadable<Account>.Instance.IsTrial,
-                UserInitiated = false
-            };
-        }
-        public static LogoutEventArgs UserAction()
-        {
-            return new LogoutEventArgs()
-            {
-                ErrorMessage = null,
-                IsTrial = Loadable<Account>.Instance.IsTrial,
-                UserInitiated = true
-            };
-        }
-    }
     public class AppState
     {
         public event EventHandler AccountDataUpdated;

@@ -1,6 +1,5 @@
 using System;
 using Utilizr.Logging;
-using Utilizr.Threading;
 using System.Timers;
 using Utilizr;
 

@@ -449,4 +449,122 @@ namespace SystemToolsNative {
             }
         }
     }
+
+    /// <summary>
+    /// Groups the files under the given folders by content. The native side calls the callback once
+    /// per group on the calling thread, so an exception thrown by the callback ends the scan.
+    /// </summary>
+    [Register("duplicateFile", true)]
+    public class duplicateFile : NSObject {
+
+        private static readonly System.IntPtr selGetDuplicateFiles_WithCallback_Handle = Selector.GetHandle("getDuplicateFiles:withCallback:");
+
+        static readonly System.IntPtr class_ptr = Class.GetHandle("duplicateFile");
+
+        public override System.IntPtr ClassHandle { get { return class_ptr; } }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        [Export("init")]
+        public duplicateFile() : 
+                base(NSObjectFlag.Empty) {
+            if ((this.IsDirectBinding = (this.GetType().Assembly == Messaging.this_assembly))) {
+                this.InitializeHandle(Messaging.IntPtr_objc_msgSend(this.Handle, Selector.GetHandle("init")), "init");
+            }
+            else {
+                this.InitializeHandle(Messaging.IntPtr_objc_msgSendSuper(this.SuperHandle, Selector.GetHandle("init")), "init");
+            }
+        }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        protected internal duplicateFile(IntPtr handle) : 
+                base(handle) {
+            this.IsDirectBinding = this.GetType().Assembly == Messaging.this_assembly;
+        }
+
+        /// <summary>
+        /// The block crosses as a GCHandle of the managed delegate; the native side frees it when
+        /// the scan ends.
+        /// </summary>
+        [Export("getDuplicateFiles:withCallback:")]
+        public virtual void GetDuplicateFiles(string[] paths, Action<duplicateFileItem> callback) {
+            if ((paths == null)) {
+                throw new System.ArgumentNullException("paths");
+            }
+            NSArray pathsArray = NSArray.FromStrings(paths);
+            IntPtr block = System.Runtime.InteropServices.GCHandle.ToIntPtr(System.Runtime.InteropServices.GCHandle.Alloc(new Action<IntPtr>(item => callback(Runtime.GetNSObject<duplicateFileItem>(item)))));
+            if ((this.IsDirectBinding)) {
+                Messaging.void_objc_msgSend_IntPtr_IntPtr(this.Handle, selGetDuplicateFiles_WithCallback_Handle, pathsArray.Handle, block);
+            }
+            else {
+                Messaging.void_objc_msgSendSuper_IntPtr_IntPtr(this.SuperHandle, selGetDuplicateFiles_WithCallback_Handle, pathsArray.Handle, block);
+            }
+        }
+    }
+
+    /// <summary>
+    /// One group of files with the same content, as duplicateFile reports it: the first file
+    /// (Name, Path, Size) and the paths of its copies (Dupfile).
+    /// </summary>
+    [Register("duplicateFileItem", true)]
+    public class duplicateFileItem : NSObject {
+
+        static readonly System.IntPtr class_ptr = Class.GetHandle("duplicateFileItem");
+
+        public override System.IntPtr ClassHandle { get { return class_ptr; } }
+
+        [EditorBrowsable(EditorBrowsableState.Advanced)]
+        protected internal duplicateFileItem(IntPtr handle) : 
+                base(handle) {
+            this.IsDirectBinding = this.GetType().Assembly == Messaging.this_assembly;
+        }
+
+        private IntPtr Send(string selector) {
+            if ((this.IsDirectBinding)) {
+                return Messaging.IntPtr_objc_msgSend(this.Handle, Selector.GetHandle(selector));
+            }
+            return Messaging.IntPtr_objc_msgSendSuper(this.SuperHandle, Selector.GetHandle(selector));
+        }
+
+        private long SendInt64(string selector) {
+            if ((this.IsDirectBinding)) {
+                return Messaging.Int64_objc_msgSend(this.Handle, Selector.GetHandle(selector));
+            }
+            return Messaging.Int64_objc_msgSendSuper(this.SuperHandle, Selector.GetHandle(selector));
+        }
+
+        public virtual string Name {
+            [Export("Name")]
+            get { return NSString.FromHandle(this.Send("Name")); }
+        }
+
+        public virtual string Path {
+            [Export("Path")]
+            get { return NSString.FromHandle(this.Send("Path")); }
+        }
+
+        public virtual long Size {
+            [Export("Size")]
+            get { return this.SendInt64("Size"); }
+        }
+
+        public virtual long TotalDupSize {
+            [Export("TotalDupSize")]
+            get { return this.SendInt64("TotalDupSize"); }
+        }
+
+        public virtual int NumDuplicates {
+            [Export("NumDuplicates")]
+            get { return (int)this.SendInt64("NumDuplicates"); }
+        }
+
+        public virtual NSObject[] Dupfile {
+            [Export("Dupfile")]
+            get { return NSArray.ArrayFromHandle<NSObject>(this.Send("Dupfile")); }
+        }
+
+        public virtual NSImage ItemIcon {
+            [Export("ItemIcon")]
+            get { return Runtime.GetNSObject<NSImage>(this.Send("ItemIcon")); }
+        }
+    }
 }

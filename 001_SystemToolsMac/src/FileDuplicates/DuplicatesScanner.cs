@@ -116,6 +116,11 @@ namespace FileDuplicates {
             }
         }
 
+        public override void StopScanning() {
+            base.StopScanning();
+            _manager.StopWork = true;
+        }
+
         public void StartCleanAsync(IList<IFileDuplicateItem> items) {
             // Cleaning is asynchronous; progress and the end are reported through ItemDeleted,
             // CleanStarted and CleanCompleted.

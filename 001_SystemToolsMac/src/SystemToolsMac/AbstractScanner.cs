@@ -72,6 +72,7 @@ namespace SystemToolsMac {
                     return false;
 
                 Aborted = false;
+                _error = false;
                 // The old source is disposed and replaced, so each scan gets a fresh token that
                 // has not been cancelled.
                 if (_cancelTokenSource != null)
@@ -90,8 +91,7 @@ namespace SystemToolsMac {
                 }
                 catch (Exception e)
                 {
-                    // The error flag is set only when the scan fails to start. _error is never
-                    // reset, so one failure marks every later scan as errored.
+                    // The error flag is set when the scan fails to start; the next start clears it.
                     _error = true;
                     Log.Exception(e);
                 }

@@ -212,7 +212,7 @@ namespace Model
 				Title = GetText.L._("Instant Activation"),
 				BackgroundColor = Color.FromNSColor(Util.ColorHelper.BLUE_COLOR),
 				ShowDisclosure = true,
-				Clicked = () => SSApp.AppState.WebsiteLinks.LoginToWebsite(SharedDesktop.Website.SS_URL.buy_licence)
+				Clicked = () => SSApp.AppState.WebsiteLinks.LoginToWebsite(SharedDesktop.Website.SS_URL.UPGRADE)
 			};
 		}
 

@@ -9,6 +9,7 @@ using ViewController;
 using SystemToolsMac;
 using System.Threading;
 using Util;
+using Model.Boost;
 
 namespace Model
 {

@@ -5,7 +5,6 @@ using Model.Boost;
 using ViewController;
 using View;
 using Engine.Mac;
-using SharedMac;
 using Util;
 using AppKit;
 using Utilizr.Conversion;
@@ -370,13 +369,13 @@ namespace Model
             // Groups other than the three listed get a popup with null body text.
             switch (grp.Group)
             {
-                case JunkShredderGroup.application_cache:
+                case JunkShredderGroup.CachedFile:
                     text = GetText.L._("Files that are stored in a cache. These files can usually be replaced by the application that uses them when required.");
                     break;
-                case JunkShredderGroup.log:
+                case JunkShredderGroup.LogFile:
                     text = GetText.L._("Files that applications use to store log messages for diagnostic purposes. They are not usually required.");
                     break;
-                case JunkShredderGroup.trash:
+                case JunkShredderGroup.TrashFile:
                     text = GetText.L._("Previously deleted files that are now located in System Trash.");
                     break;
             }

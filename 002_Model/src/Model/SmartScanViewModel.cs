@@ -205,7 +205,7 @@ namespace Model
                     L._("High Risk") :
                     L._("System Secure");
                 ProgressTitle = new Util.AttributedString(new Util.AttributedSpan(resultsStatusString, Util.AttributedSpan.SpanStyle.Bold, size: 14));
-                _smartScanResults = new SmartScanResultsViewModel(Title, Subtitle, results, ProgressSegments, ProgressTitle);
+                _smartScanResults = new GUI.Mac.SmartScanResultsViewModel(Title, Subtitle, results, ProgressSegments, ProgressTitle);
                 _smartScanVms.ForEach(p => p.DisableCircularNavigation = false);
                 
                 Menu.Instance.Select(MenuType.Dashboard, true);

@@ -23,6 +23,12 @@ namespace Model
                 // at startup once changes are saved.
                 return Item.IsActiveDesiredState;
             }
+            set
+            {
+                // Ticking changes the desired state, which makes a change pending until saved.
+                Item.IsActiveDesiredState = value;
+                OnPropertyChanged ("Checked", "Title");
+            }
 		}
 
         public string Title

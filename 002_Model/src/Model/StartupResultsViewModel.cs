@@ -229,20 +229,24 @@ namespace Model
             foreach (var item in items)
             {
                 await Task.Factory.StartNew (() => {
-                    // Disabling moves the agent file into the backup folder under its file name
-                    // only. Enabling moves the file of that name back. File.Move throws if the
-                    // destination already exists.
-                    if (item.Item.Status == SystemToolsMac.StartupItems.StartupItem.DesiredStatus.Disable)                    
+                    // Disabling moves the agent file into the backup folder in the user's home
+                    // under its file name only. Enabling moves the file of that name back.
+                    // File.Move throws if the destination already exists.
+                    var backupFolder = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.UserProfile), "Documents", "LaunchAgentsBak");
+                    Directory.CreateDirectory (backupFolder);
+                    if (!item.Item.IsActiveDesiredState)                    
                     {
-                        var destinationPath = "/Users/sampleuser/Documents/LaunchAgentsBak/" + Path.GetFileName(item.Item.URL.AbsoluteString);
+                        var destinationPath = Path.Combine (backupFolder, Path.GetFileName(item.Item.AppPath));
 
-                        File.Move(item.Item.URL.AbsoluteString.Replace("file://", ""), destinationPath);
+                        File.Move(item.Item.AppPath, destinationPath);
                     }
                     else
                     {
-                        var sourcePath = "/Users/sampleuser/Documents/LaunchAgentsBak/" + Path.GetFileName(item.Item.URL.AbsoluteString);
-                        File.Move(sourcePath, item.Item.URL.RelativePath);
+                        var sourcePath = Path.Combine (backupFolder, Path.GetFileName(item.Item.AppPath));
+                        File.Move(sourcePath, item.Item.AppPath);
                     }
+                    // The saved state is now the real one, so the change is no longer pending.
+                    item.Item.IsActiveRealState = item.Item.IsActiveDesiredState;
                 });
 
             }

@@ -4,7 +4,6 @@ using System.Threading;
 using Utilizr.Logging;
 using SystemToolsMac.Uninstall;
 using System.IO;
-using SystemToolsMac.Startup;
 using Model;
 using Model.Boost;
 using System.Collections.Generic;

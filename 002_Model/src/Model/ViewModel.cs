@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 using Foundation;
 using Utilizr;
 using Utilizr.Async;
@@ -61,7 +62,7 @@ namespace Model
 		/// <summary>
 		/// Raises synchronously on the caller's thread; property setters use this overload.
 		/// </summary>
-		public virtual void OnPropertyChanged(string propertyName)
+		public virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
 		{
 			var handlers = PropertyChanged;
 			if (handlers != null)

@@ -1,6 +1,5 @@
-using GUI.Mac.View;
+using View;
 using AppKit;
-using Engine.Mac.SystemScan;
 using Foundation;
 
 namespace Util

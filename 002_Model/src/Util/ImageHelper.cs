@@ -6,7 +6,6 @@ namespace Util
     using CoreGraphics;
     using Foundation;
 
-    using Util.Extensions;
     using System.Linq;
 
     /// <summary>

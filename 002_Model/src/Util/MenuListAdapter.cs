@@ -99,7 +99,7 @@ namespace Util
 				cell.CellClicked += (object sender, Model.MenuItem e) => {
 					// The check uses the item captured when the handler was first attached, not
 					// the cell's current item.
-					if(_vm.IsScanning && item.Type != MenuItemType.StopScan){
+					if(_vm.IsScanning && item.Type != MenuType.Dashboard){
 						return;
 					}
 					if(ItemPicked != null){
@@ -109,7 +109,7 @@ namespace Util
 			}
 			if (!cell.HasDoubleClickHandler) {
 				cell.CellDoubleClicked += (object sender, Model.MenuItem e) => {
-					if(_vm.IsScanning && item.Type != MenuItemType.StopScan){
+					if(_vm.IsScanning && item.Type != MenuType.Dashboard){
 						return;
 					}
 					if(ItemDoubleClicked != null){

@@ -7,7 +7,6 @@ using Engine.Mac;
 using Util;
 using CoreGraphics;
 using CoreFoundation;
-using Logger;
 using UI;
 
 namespace View

@@ -5,7 +5,6 @@ using Foundation;
 using CoreGraphics;
 using UI;
 using Util;
-using Utilizr.Desktop;
 using Style;
 
 namespace View

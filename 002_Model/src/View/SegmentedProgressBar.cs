@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using AppKit;
 using Foundation;
 using ObjCRuntime;
-using SharedDesktop.Entity;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Dynamic;

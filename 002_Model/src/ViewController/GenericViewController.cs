@@ -10,8 +10,6 @@ using Extensions;
 using CoreAnimation;
 using Engine.Mac;
 using UI;
-using View.Theme;
-using Utilizr.Mac;
 using View;
 
 namespace ViewController {
@@ -118,9 +116,9 @@ namespace ViewController {
 				// Lays out first so the paywall has a real frame height to offset by.
 				View.LayoutSubtreeIfNeeded();
 
-				// Takes the paywall's first bottom constraint as the one to animate. The slide-up
-				// depends on this constraint existing.
-				var c = paywall.View.Constraints.Where(arg => arg.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
+				// Animates the constraint that pins the paywall's bottom to the view's, which the
+				// view holds.
+				var c = View.Constraints.Where(arg => arg.SecondItem == paywall.View && arg.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
 
 				// Moves the paywall down by its own height so it starts fully below the view. For
 				// example, a 300-point paywall gets a constant of -300.

@@ -2,7 +2,6 @@ using System;
 using Foundation;
 using AppKit;
 using Utilizr;
-using Utilizr.Mac;
 using Util;
 using CoreGraphics;
 using View;

@@ -9,7 +9,6 @@ using GetText;
 using Util;
 using AppKit;
 using System.Linq;
-using Info.Context;
 using Model.Boost;
 
 #endregion

@@ -7,10 +7,8 @@ using Extensions;
 using Foundation;
 using Util;
 using View;
-using View.Theme;
 using Model.Boost;
 using Utilizr;
-using Utilizr.Mac;
 using UI;
 using CyleRia.User;
 namespace ViewController {
@@ -109,9 +107,9 @@ namespace ViewController {
 
 			View.LayoutSubtreeIfNeeded();
 
-			// Animates the paywall's first bottom constraint. It must exist, or the offset below
-			// fails.
-			var c = paywall.View.Constraints.Where(arg => arg.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
+			// Animates the constraint that pins the paywall's bottom to the view's, which the view
+			// holds.
+			var c = View.Constraints.Where(arg => arg.SecondItem == paywall.View && arg.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
 
 			// Puts the paywall one full height below the view. For example, a 250-point paywall
 			// gets a constant of -250.

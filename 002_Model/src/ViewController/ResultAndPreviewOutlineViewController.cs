@@ -5,9 +5,6 @@ using CoreGraphics;
 using Extensions;
 using Foundation;
 using Model.Boost;
-using PreferencesMac;
-using SharedDesktop.Browsers;
-using SharedMac;
 using UI;
 using Util;
 using View;
@@ -143,10 +140,10 @@ namespace ViewController
                 // The layout pass gives the paywall its real height before the offset is computed
                 // from Frame.Height.
                 View.LayoutSubtreeIfNeeded();
-                var c = paywall.View.Constraints.Where(x => x.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
-                // This takes the first bottom constraint in the paywall's own Constraints
-                // collection, and a null result here throws. The negative height puts the panel
-                // just below the visible area, for example -240 for a 240-point panel.
+                var c = View.Constraints.Where(x => x.SecondItem == paywall.View && x.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
+                // This takes the constraint pinning the paywall's bottom to the view's. The
+                // negative height puts the panel just below the visible area, for example -240 for
+                // a 240-point panel.
                 c.Constant = -paywall.View.Frame.Height;
 
                 // Commits the offscreen position so that the animation starts from there and does

@@ -83,8 +83,8 @@ namespace ViewController
                 // moved offscreen.
                 this.View.LayoutSubtreeIfNeeded();
 
-                //carefull... fragile
-                var yConstraint = paywall.View.Constraints.Where(arg => arg.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
+                // The constraint pinning the paywall's bottom to the view's, held by the view.
+                var yConstraint = this.View.Constraints.Where(arg => arg.SecondItem == paywall.View && arg.FirstAttribute == NSLayoutAttribute.Bottom).FirstOrDefault();
                 // Pushes the panel down by its own height so it starts fully below the visible
                 // area.
                 yConstraint.Constant = -paywall.View.Frame.Height;

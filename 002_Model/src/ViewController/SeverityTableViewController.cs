@@ -2,6 +2,7 @@ using System;
 
 using AppKit;
 using Foundation;
+using Util;
 
 namespace ViewController
 {

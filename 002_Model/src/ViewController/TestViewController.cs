@@ -111,7 +111,7 @@ namespace ViewController
 
             ListHelper.Bind (TableView, true, new[] {
                 new Util.ColumnDef (string.Empty, "CheckCell", width: 40),
-                new Util.ColumnDef (L._ ("Application"), "SimpleIconCell", width: 100,fillWidth:true),
+                new Util.ColumnDef (L._ ("Application"), "SimpleIconCell", width: 100,fill:true),
                 new Util.ColumnDef (L._ ("Size"), "SimpleCell", width: 120),
             });
             ListHelper.Data.Add (new Model.TestListItem {

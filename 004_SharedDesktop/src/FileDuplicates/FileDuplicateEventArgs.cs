@@ -16,18 +16,4 @@ namespace SharedDesktop.FileDuplicates
         public long TotalBytes { get; protected set; }
         public IFileDuplicateItem Item { get; protected set; }
     }
-
-    public class FileDuplicateItemScannedEventArgs : FileDuplicateEventArgs
-    {
-        /// <summary>
-        /// The counts are running totals at the moment this item was scanned, not the size of the
-        /// item alone.
-        /// </summary>
-        public FileDuplicateItemScannedEventArgs(long scannedCount, long scannedByteCount, IFileDuplicateItem scannedItem)
-        {
-            Total = scannedCount;
-            TotalBytes = scannedByteCount;
-            Item = scannedItem;
-        }
-    }
 }

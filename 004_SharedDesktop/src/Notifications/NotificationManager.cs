@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using SharedDesktop.Notifications.EventArgs;
 using GetText;
 using Utilizr;
 using SharedDesktop.Brand;
 using SharedDesktop.Model;
+using Utilizr.Logging;
 using static GetText.L;
 
 namespace SharedDesktop.Notifications
@@ -14,6 +16,9 @@ namespace SharedDesktop.Notifications
         private bool _lastControllerNotificationWasError;
 
         private bool _errorDuringCurrentConnection;
+
+        // Simple notifications shown and not yet clicked, by ID.
+        private static readonly ConcurrentDictionary<int, SimpleToastNotificationEventArgs> _shown = new ConcurrentDictionary<int, SimpleToastNotificationEventArgs>();
 
         public NotificationManager(AppState appState)
         {
@@ -131,6 +136,20 @@ namespace SharedDesktop.Notifications
 				timeoutMs));
 		}
 
+        public void ClickNotificationLink(int id)
+        {
+            SimpleToastNotificationEventArgs args;
+            if (_shown.TryRemove(id, out args) && args.ClickAction != null)
+                args.ClickAction();
+        }
+
+        public static void ReplyNotification(string reply, int id)
+        {
+            SimpleToastNotificationEventArgs args;
+            if (_shown.TryRemove(id, out args))
+                Log.Info("NOTIFICATION", "Reply to \"{0}\": {1}", args.Title, reply);
+        }
+
         public void NotificationWasClosed(AbstractToastNotificationEventArgs argsThatOpenedTray)
         {
             OnTrayNotificationClosed(argsThatOpenedTray);
@@ -164,6 +183,10 @@ namespace SharedDesktop.Notifications
                 if (fwArgs.Direction == FirewallToastNotificationEventArgs.TrafficDirection.Outbound && !Loadable<Settings>.Instance.ShowFirewallOutboundMessages)
 					return false;
             }
+
+            var simple = args as SimpleToastNotificationEventArgs;
+            if (simple != null)
+                _shown[simple.ID] = simple;
 
             //forward this event on to whatever window is listening
             if (ShowTrayNotification != null)

@@ -179,7 +179,7 @@ namespace SharedDesktop.Website
                 // URLs longer than 256 characters, and all URLs on Mac, go straight to
                 // Process.Start instead of being passed to explorer.exe.
                 if (Platform.IsMac || url.Length > 256)
-                    Process.Start(url);
+                    Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
                 else
                     Process.Start(new ProcessStartInfo("explorer.exe", string.Format("\"{0}\"", url)));
             }

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using Foundation;
 using ixvaZo;
-using SSApp;
+using static Engine.Mac.SSApp;
 using Utilizr;
 using Utilizr.Async;
 using Utilizr.Logging;
@@ -68,7 +68,7 @@ namespace Engine.Mac
 			// so the callback given to native code is not collected while the engine can still
 			// call it.
 			_progressCallback = ScanProgressCallback;
-			_callbackHandle = GCHandle.Alloc(_progressCallback, GCHandleType.Pinned);
+			_callbackHandle = GCHandle.Alloc(_progressCallback, GCHandleType.Normal);
 
 			_logCat = "antivirus";
 			_sdkPath = Path.Combine(AppInfo.LibsDirectory, "avira");
@@ -143,10 +143,14 @@ namespace Engine.Mac
 			{
 				case ScanType.QUICK:
 					OnQuickScanProgressChanged(progress);
+					if (progress.Complete)
+						OnQuickScanCompleted();
 					break;
 
 				case ScanType.SYSTEM:
 					OnSystemScanProgressChanged(progress);
+					if (progress.Complete)
+						OnSystemScanCompleted();
 					break;
 			}
 

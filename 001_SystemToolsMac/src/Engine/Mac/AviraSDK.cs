@@ -1,17 +1,12 @@
 using System.IO;
-using Utilizr.Network;
 using System.Linq;
 using System;
 using Utilizr;
-using Utilizr.Network.Web;
-using Utilizr.Security.Antivirus;
-using SharedDesktop.AccountLogin;
 using Utilizr.Info;
 using Utilizr.Async;
 using System.Threading;
 using Utilizr.Logging;
 using SharedDesktop;
-using SharedDesktop.Info;
 
 namespace Engine.Mac
 {
@@ -110,7 +105,7 @@ namespace Engine.Mac
         {
             var downloader = new SharedDesktop.SDKDownloader();
 
-            downloader.DownloadFiles(progressDelegate, SDKPath, SDK_URL_MAC_ZIP);
+            downloader.DownloadFiles(progressDelegate, SDKPath, new[] { SDK_URL_MAC_ZIP });
 
             InitialiseSDK(progressDelegate);
         }

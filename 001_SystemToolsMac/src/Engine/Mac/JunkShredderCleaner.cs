@@ -85,6 +85,31 @@ namespace Engine.Mac {
 
         private int _cleaningIndex;
         private long _previouslyCleanedBytes;
+        private readonly Dictionary<string, JunkShredderItem> _itemsByPath = new Dictionary<string, JunkShredderItem>();
+
+        // Items that need privileged access are removed through the helper. Each item the two
+        // cleaners remove is reported with the running count and bytes.
+        public JunkShredderCleaner(IEnumerable<GroupedJunkShredderItem> toClean)
+            : base((f) => PrivellegedFS.RemoveItemAtPath(f.FullName), (d) => PrivellegedFS.RemoveItemAtPath(d.FullName)) {
+            _toClean = toClean;
+            foreach (var item in toClean.SelectMany((p) => p.SubItems))
+                _itemsByPath[item.FullPath] = item;
+
+            _systemJunkCleaner = new SystemJunkCleaner(CustomIFileDeleteAction, CustomIDirectoryDeleteAction);
+            _systemJunkCleaner.CleanerProgress += (s, e) => OnItemCleaned(e.Item.FullPath);
+            _trashTidyCleaner = new TrashTidyCleaner(CustomIFileDeleteAction, CustomIDirectoryDeleteAction);
+            _trashTidyCleaner.CleanerProgress += (s, e) => OnItemCleaned(e.Item.FullPath);
+        }
+
+        private void OnItemCleaned(string path) {
+            JunkShredderItem item;
+            // Children of a removed trash folder are not items of their own.
+            if (!_itemsByPath.TryGetValue(path, out item))
+                return;
+
+            _previouslyCleanedBytes += item.Bytes;
+            OnCleanerProgress(new JunkShredderItemEventArgs(item, cleaningIndex: _cleaningIndex++, cleaningTotal: _itemsByPath.Count, cleaningBytes: _previouslyCleanedBytes));
+        }
 
         internal override void Implementation() {
             // Counters are reset on every run so repeated cleans do not add to the previous

@@ -51,8 +51,8 @@ namespace Engine.Mac
             _junkScanner = new SystemJunkScanner();
             _junkScanner.Blacklist.Add(SharedDesktop.Brand.Config.Instance.BrandName);
             _junkScanner.ScannerCompleted += (s, e) => HandleScannerCompleted(_junkScanner);
-            _junkScanner.ScannerProgress += (s, e) => HandleItemFound(e.Item.FileSize, e.Item.FullPath, e.Item.IsLogFile ? JunkShredderGroup.Logs : JunkShredderGroup.Caches, isFile: true);
-            _junkScanner.ScannerScanned += (s, e) => HandleItemScanned(e.Item.FileSize, e.Item.FullPath, e.Item.IsLogFile ? JunkShredderGroup.Logs : JunkShredderGroup.Caches, isFile: true);
+            _junkScanner.ScannerProgress += (s, e) => HandleItemFound(e.Item.FileSize, e.Item.FullPath, e.Item.IsLogFile ? JunkShredderGroup.LogFile : JunkShredderGroup.CachedFile, isFile: true);
+            _junkScanner.ScannerScanned += (s, e) => HandleItemScanned(e.Item.FileSize, e.Item.FullPath, e.Item.IsLogFile ? JunkShredderGroup.LogFile : JunkShredderGroup.CachedFile, isFile: true);
 
             // Order sets start order and which scanners the cancel check can skip.
             _scanners = new AbstractScanner[] {

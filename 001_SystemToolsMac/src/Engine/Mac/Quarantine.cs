@@ -5,7 +5,6 @@ using System.Threading;
 using AppKit;
 using Foundation;
 
-using Utilizr.Reflection;
 using Utilizr.Logging;
 using Utilizr.Info;
 
@@ -173,6 +172,8 @@ namespace Engine.Mac
                                     Added?.Invoke(this, qItem);
                                 });
                             }
+                            else
+                                slim.Set();
                         }
                         else
                         {

@@ -1,7 +1,6 @@
 using System;
 using Utilizr.Logging;
 using System.IO;
-using Utilizr.Threading;
 using Utilizr.Info;
 using Utilizr.Conversion;
 using System.Threading;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using Utilizr;
 using Utilizr.Info;
-using ConvUtils = ixvaZo.Conversion.Conversions;
 using Newtonsoft.Json;
 using Utilizr.Logging;
 using System.Security.Cryptography;

@@ -86,6 +86,13 @@ namespace Model.AV {
                 };
 
                 Scanners.Instance.HelperInterrupted += helperInterrupted;
+                // A refused start or a stop raises ScanAborted and no completed progress; the scan
+                // then ends as aborted.
+                EventHandler scanAborted = (s, a) => {
+                    StopScanning();
+                    mre.Set();
+                };
+                _AV.ScanAborted += scanAborted;
 
                 // Initialisation is run synchronously by ending it straight after it begins.
                 _AV.EndInit(_AV.BeginInit());
@@ -112,13 +119,14 @@ namespace Model.AV {
                     _AV.StartSystemScan();
                 }
 
-                // Blocks until the scan completes or the helper is interrupted; neither path has a
-                // timeout.
+                // Blocks until the scan completes, is aborted or the helper is interrupted; no path
+                // has a timeout.
                 mre.Wait();
 
                 // Detached before the event is disposed, so a later interruption cannot call Set
                 // on a disposed handle.
                 Scanners.Instance.HelperInterrupted -= helperInterrupted;
+                _AV.ScanAborted -= scanAborted;
 
                 _ProgressEstimator.Finished(true);
                 if (_isQuickScan) {

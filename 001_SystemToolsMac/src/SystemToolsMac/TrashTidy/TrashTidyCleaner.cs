@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SystemTools;
 using Foundation;
 using Security;
 using System.Linq;

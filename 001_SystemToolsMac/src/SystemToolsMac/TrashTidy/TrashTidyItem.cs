@@ -1,7 +1,6 @@
 using System;
 using Foundation;
 using SystemToolsMac.Interfaces;
-using SystemTools;
 using Utilizr.Conversion;
 using AppKit;
 using System.IO;

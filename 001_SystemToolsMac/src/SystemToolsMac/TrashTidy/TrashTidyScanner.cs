@@ -2,7 +2,6 @@ using System;
 using Foundation;
 using SystemToolsMac.Interfaces;
 using System.Collections.Generic;
-using SystemTools;
 using SystemToolsMac.Util;
 using System.Linq;
 using Utilizr.Logging;

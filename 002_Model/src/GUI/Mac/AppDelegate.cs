@@ -2,7 +2,7 @@ using System;
 using Foundation;
 using AppKit;
 using Engine.Mac;
-using GUI.Mac.Util;
+using Util;
 using SharedDesktop.Notifications;
 using SharedDesktop.Notifications.EventArgs;
 using SharedDesktop;
@@ -50,12 +50,12 @@ namespace GUI.Mac
 			};
 
 			SSApp.AppState.LoggedOut += (sender, e) => {
-				mainWindowController.ResetResults();
+				mainWindowController?.ResetResults();
 				ShowLogin(Details.Instance.EmailAddress);
 
 				InvokeOnMainThread(() => 
 					{
-						if (e.Reason == LogoutReason.Invalid)
+						if (e.Reason == LogoutReason.APIError)
 						{
 							if(e.Message != null)
 							{
@@ -126,7 +126,7 @@ namespace GUI.Mac
 			InvokeOnMainThread (() =>
 			{
 				MenuManager.Disable();
-				mainWindowController.ShowLogin(email);
+				mainWindowController?.ShowLogin(email);
 			});
 		}
 
@@ -234,7 +234,7 @@ namespace GUI.Mac
 
 		public void showHelp (NSObject sender)
 		{
-			SSApp.AppState.WebsiteLinks.LoginToWebsite (SharedDesktop.Website.SS_URL.Help);
+			SSApp.AppState.WebsiteLinks.LoginToWebsite (SharedDesktop.Website.SS_URL.HELP);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using AppKit;
 using Model;
 using Model.Boost;
-using Utilizr.Report;
 using Engine.Mac;
 using System.Linq;
 using Style;

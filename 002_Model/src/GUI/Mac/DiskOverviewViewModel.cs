@@ -1,7 +1,6 @@
 using AppKit;
 using Model;
 using Model.Boost;
-using Utilizr.Report;
 using Utilizr;
 using Engine.Mac;
 using System.Linq;

@@ -2,7 +2,7 @@ using System;
 using AppKit;
 using Foundation;
 using Extensions;
-using GUI.Mac.Model;
+using Model;
 using Utilizr.Logging;
 
 namespace GUI.Mac

@@ -10,8 +10,6 @@ using Utilizr.Rest;
 using SharedDesktop.Brand;
 using GetText;
 using CyleRia;
-using CyleRia.Dto.Data;
-using CyleRia.Rest.Extensions;
 
 namespace GUI.Mac
 {

@@ -14,7 +14,7 @@ namespace GUI.Mac
 		TextBox password { get; set; }
 
 		[Outlet]
-		GUI.Mac.View.ActionButton signIn { get; set; }
+		View.ActionButton signIn { get; set; }
 
 		[Outlet]
 		LinkButton signUp { get; set; }

@@ -16,10 +16,10 @@ using System.Linq;
 using Utilizr.Info;
 using CoreGraphics;
 using SharedDesktop.Brand;
-using GUI.Mac.Extensions;
-using GUI.Mac.Util;
+using Extensions;
+using Util;
 using System.Collections.Generic;
-using GUI.Mac.ViewController;
+using ViewController;
 
 namespace GUI.Mac
 {
@@ -470,7 +470,7 @@ namespace GUI.Mac
 
 		void ForgottenPassword()
 		{
-			SSApp.AppState.WebsiteLinks.LoginToWebsite(SS_URL.ForgotPassword);
+			SSApp.AppState.WebsiteLinks.LoginToWebsite(SS_URL.FORGOT_PASSWORD);
 		}
 
 		void ShowDashboard()

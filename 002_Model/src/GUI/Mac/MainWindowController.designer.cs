@@ -11,7 +11,7 @@ namespace GUI.Mac
 		AppKit.NSView divider { get; set; }
 
 		[Outlet]
-		GUI.Mac.UI.AppLightBox lightBox { get; set; }
+		UI.AppLightBox lightBox { get; set; }
 
 		[Outlet]
 		AppKit.NSView sideView { get; set; }
@@ -23,10 +23,10 @@ namespace GUI.Mac
 		AppKit.NSView updateBox { get; set; }
 
 		[Outlet]
-		GUI.Mac.UI.TouchBlockView updateOverlay { get; set; }
+		UI.TouchBlockView updateOverlay { get; set; }
 
 		[Outlet]
-		GUI.Mac.View.ProgressBarView updateProgressBar { get; set; }
+		View.ProgressBarView updateProgressBar { get; set; }
 
 		[Outlet]
 		AppKit.NSTextField updateSubtitle { get; set; }

@@ -1,10 +1,9 @@
 using System;
-using GUI.Mac.View;
+using View;
 using AppKit;
 using Foundation;
 using Util;
 using Utilizr;
-using Utilizr.Branding;
 using SharedDesktop.Brand;
 using GetText;
 using CyleRia.User;

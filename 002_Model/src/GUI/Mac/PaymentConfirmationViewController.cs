@@ -4,7 +4,6 @@ using Foundation;
 using Util;
 using Model;
 using Utilizr;
-using Utilizr.Branding;
 using SharedDesktop.Brand;
 using GetText;
 using CyleRia.User;

@@ -11,7 +11,7 @@ namespace GUI.Mac
 		AppKit.NSTextField BulletTitle { get; set; }
 
 		[Outlet]
-		GUI.Mac.View.ActionButton StartButton { get; set; }
+		View.ActionButton StartButton { get; set; }
 
 		[Outlet]
 		AppKit.NSTextField Subtitle { get; set; }

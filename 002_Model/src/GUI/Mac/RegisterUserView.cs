@@ -2,7 +2,7 @@ using System;
 using AppKit;
 using Foundation;
 using View;
-using Engine.Mac.SSApp;
+using static Engine.Mac.SSApp;
 using CoreGraphics;
 using Model;
 using Utilizr;

@@ -3,7 +3,7 @@ using System.Linq;
 using AppKit;
 using Foundation;
 using View;
-using Engine.Mac.SSApp;
+using static Engine.Mac.SSApp;
 using CoreGraphics;
 using Model;
 using Utilizr;
@@ -241,7 +241,7 @@ namespace GUI.Mac
 					// modal alert.
 					AppState.EndCreateAccount (ar);
 					RegisterCompleted?.Invoke (this, null);
-					AppState.WebsiteLinks.LoginToWebsite (SharedDesktop.Website.SS_URL.Mac_Register);
+					AppState.WebsiteLinks.LoginToWebsite (SharedDesktop.Website.SS_URL.POST_SIGNUP);
 				} catch (Exception exc) {
 					Log.Exception ("REGISTER", exc);
 					InvokeOnMainThread (() => {

@@ -1,7 +1,6 @@
 using System;
 using AppKit;
 using Foundation;
-using Gradients;
 using Util;
 using View;
 using ViewController;

@@ -39,7 +39,7 @@ namespace GUI.Mac
                 {
                     Title = L._("Fix Issues"),
                     BackgroundColor = Color.FromNSColor(ColorHelper.GREEN_COLOR),
-                    Clicked = () => Engine.Mac.SSApp.AppState.WebsiteLinks.LoginToWebsite(SharedDesktop.Website.SS_URL.FixIssues)
+                    Clicked = () => Engine.Mac.SSApp.AppState.WebsiteLinks.LoginToWebsite(SharedDesktop.Website.SS_URL.UPGRADE)
                 });
             }
         }

@@ -2,7 +2,6 @@ using System;
 using CoreGraphics;
 using AppKit;
 using Foundation;
-using CyleRia.Enums;
 using UI;
 using ObjCRuntime;
 using Extensions;

@@ -2,7 +2,6 @@ using System;
 using AppKit;
 using Model;
 using Model.Boost;
-using Utilizr.Report;
 using System.Linq;
 using Engine.Mac;
 

@@ -3,11 +3,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using AppKit;
 using Engine.Mac;
-using Model.Boost.Collection;
 using Style;
 using Util;
 using Utilizr;
-using Utilizr.Licence;
 using Utilizr.Logging;
 using Utilizr.Util;
 

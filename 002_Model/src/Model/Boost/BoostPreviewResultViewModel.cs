@@ -4,11 +4,6 @@ using Util;
 
 namespace Model.Boost
 {
-    public interface IPreviewResultListProvider
-    {
-        PreviewInfo Preview { get; set; }
-    }
-
     /// <summary>
     /// Adds a preview pane: highlighting a row loads its preview, and the preview clears after
     /// items are fixed.

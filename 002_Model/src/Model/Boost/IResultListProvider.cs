@@ -1,13 +1,9 @@
 using System;
 using System.ComponentModel;
 using AppKit;
-using SystemToolsMac.SystemScans;
 using Util;
-using TimeCheckupMac;
-using DateTimeExtension;
 using GetText;
 using CyleRia;
-using Engine.Mac.Scanners.Common;
 using ViewController;
 
 namespace Model.Boost

@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using AppKit;
-using Engine.Mac.Apps.Cleanup;
-using Engine.Mac.Scanning;
 using CyleRia;
 using ViewController;
 using Util;
 using Engine.Mac;
 using SharedDesktop; 
-using SharedDesktop.Tasking;
 using Utilizr.Logging;
-using Utilizr.Tasks;
-using Utilizr.Globalization;
-using SystemToolsMac.ViewModel;
 
 namespace Model.Boost
 {

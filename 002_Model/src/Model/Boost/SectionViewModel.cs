@@ -9,8 +9,6 @@ using Util;
 using View;
 using Engine.Mac;
 using SharedDesktop;
-using SharedDesktop.Tasking;
-using Utilizr.Globalization;
 
 namespace Model.Boost
 {

@@ -1,4 +1,3 @@
-using Utilizr.Branding;
 using GetText;
 using AppKit;
 using Util;
@@ -119,7 +118,7 @@ namespace Model.Boost
 			if (!scanAborted) {
 				// Results are copied into a new list, so removals in the results view do not touch
 				// the scanner's own results.
-				ResultItems = ScannerConcrete.Results.ToList();
+				ResultItems = ScannerConcrete.Results.ToList<StartupItemsItem>();
 			}
 
 			base.OnScanComplete (scanAborted);		

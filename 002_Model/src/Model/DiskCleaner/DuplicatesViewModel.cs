@@ -4,15 +4,12 @@ using AppKit;
 using Engine.Mac;
 using FileDuplicates;
 using GetText;
-using SharedMac;
 using SharedDesktop.FileDuplicates;
 using Utilizr;
 using ViewController;
 using Model.Boost;
 using Util;
-using SharedDesktop.Subscriptions;
 using SystemToolsMac;
-using SharedDesktop.KillList;
 
 namespace Model.DiskCleaner
 {

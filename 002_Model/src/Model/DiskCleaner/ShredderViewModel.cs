@@ -5,7 +5,6 @@ using AppKit;
 using CoreGraphics;
 using Engine.Mac;
 using Model.Boost;
-using SharedMac;
 using SystemToolsMac;
 using Util;
 using Utilizr;

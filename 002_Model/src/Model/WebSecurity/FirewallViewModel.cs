@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using AppKit;
-using Engine.Mac.SSApp;
+using static Engine.Mac.SSApp;
 using Foundation;
 using GetText;
 using Model;

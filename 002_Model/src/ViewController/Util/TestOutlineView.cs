@@ -2,7 +2,7 @@ using System;
 using Foundation;
 using AppKit;
 
-namespace ViewController.Util
+namespace ViewController
 {
 	/// <summary>
 	/// Plain view registered for the test outline nib; both native construction paths share

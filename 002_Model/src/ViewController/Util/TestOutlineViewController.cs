@@ -4,7 +4,7 @@ using Foundation;
 using AppKit;
 using Util;
 
-namespace ViewController.Util
+namespace ViewController
 {
     [Register ("TestOutlineViewController")]
 	public class TestOutlineViewController : NSViewController, IViewControllerDisplayer

@@ -10,6 +10,8 @@ namespace SharedDesktop.Notifications.EventArgs
     [Serializable]
     public sealed class SimpleToastNotificationEventArgs : AbstractToastNotificationEventArgs
     {
+        private static int _lastId;
+
         /// <summary>
         /// timeout defaults to 10000 to match the base. Passing null explicitly replaces it with
         /// null. Both actions may be null.
@@ -22,11 +24,24 @@ namespace SharedDesktop.Notifications.EventArgs
             this.CancelAction = cancelAction;
             this.NotificationType = notificationType;
             this.TimeoutMs = timeout;
+            this.ID = System.Threading.Interlocked.Increment(ref _lastId);
         }
+
+        /// <summary>
+        /// Unique within the run; NotificationManager.ClickNotificationLink finds the notification by it.
+        /// </summary>
+        public int ID { get; private set; }
 
         public string Title { get; set; }
 
         public string Text { get; set; }
+
+        public string Description { get { return Text; } }
+
+        /// <summary>
+        /// An optional extra button; null shows none.
+        /// </summary>
+        public ActionField ActionField { get; set; }
 
         public Action ClickAction { get; set; }
 

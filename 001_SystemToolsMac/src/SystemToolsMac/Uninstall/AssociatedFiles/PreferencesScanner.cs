@@ -1,5 +1,4 @@
 using System;
-using SystemTools;
 using System.Collections.Generic;
 using SystemToolsMac.Interfaces;
 using System.Linq;

@@ -1,0 +1,7 @@
+namespace CyleRia.Api
+{
+    public class Meta
+    {
+        public int statusCode { get; set; }
+    }
+}

@@ -7,9 +7,8 @@ namespace Utilizr
 	{
 		public static int Exec(string fileName, params string[] args)
 		{
-			var info = new ProcessStartInfo(fileName) { UseShellExecute = false };
-			foreach (var arg in args)
-				info.ArgumentList.Add(arg);
+			// The arguments form one command line, so a caller quotes an argument that holds spaces.
+			var info = new ProcessStartInfo(fileName, string.Join(" ", args)) { UseShellExecute = false };
 			using (var process = Process.Start(info)) {
 				process.WaitForExit();
 				return process.ExitCode;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Engine.Mac;
 using ixvaZo;
 using SystemToolsMac;
@@ -14,18 +15,18 @@ namespace GUI.Mac.Tests
 		// Quarantine goes through SSApp.HelperClient to the helper: the file leaves its folder and
 		// comes back on restore.
 		[Fact]
-		public void QuarantineMovesFileAwayAndRestoresIt ()
+		public async Task QuarantineMovesFileAwayAndRestoresIt ()
 		{
 			var file = Path.Combine (TestHome.Dir, "engine-q-" + Guid.NewGuid ().ToString ("N") + ".txt");
 			File.WriteAllText (file, "payload");
 			var result = new ScanFileResult { FilePath = file, MalwareName = "Test.Malware", MalwareType = "malware", AdditionalInfo = "test" };
 
-			Assert.Same (result, Assert.Single (Quarantine.Instance.QuarantineItems (null, result).Result));
+			Assert.Same (result, Assert.Single (await Quarantine.Instance.QuarantineItems (null, result)));
 			Assert.False (File.Exists (file));
 			var item = Quarantine.Instance.Items.Single (i => i.Item.OriginalPath == file);
 			Assert.Equal ("Test.Malware", item.Item.MalwareName);
 
-			Assert.Single (Quarantine.Instance.RestoreItems (null, item).Result);
+			Assert.Single (await Quarantine.Instance.RestoreItems (null, item));
 			Assert.Equal ("payload", File.ReadAllText (file));
 			Assert.DoesNotContain (item, Quarantine.Instance.Items);
 			File.Delete (file);

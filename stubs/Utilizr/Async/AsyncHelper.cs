@@ -1,5 +1,4 @@
-// Stands in for the maker's Utilizr library: runs work on its own thread as an IAsyncResult; an
-// exception of the work is thrown again by EndExecute.
+// Stands in for the maker's Utilizr library: runs work on its own thread as an IAsyncResult; EndExecute throws the work's exception again.
 using System;
 using System.Runtime.ExceptionServices;
 using System.Threading;

@@ -1,5 +1,4 @@
-// Stands in for the maker's Utilizr library: facts about the operating system. The program is a
-// macOS one run here against a macOS stand-in, so any non-Windows host counts as the Mac.
+// Stands in for the maker's Utilizr library: facts about the operating system (any non-Windows host counts as the Mac, which this program's host stands in for).
 using System;
 
 namespace Utilizr.Info

@@ -1,5 +1,4 @@
-// Stands in for the maker's Utilizr library: the program's log. Lines go to the file given to
-// BasicConfigure (to the console before that), laid out by its format of named fields.
+// Stands in for the maker's Utilizr library: the program's log, to the file given to BasicConfigure (the console before that) in its format of named fields.
 using System;
 using System.IO;
 using System.Text.RegularExpressions;

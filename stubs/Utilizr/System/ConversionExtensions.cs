@@ -1,5 +1,4 @@
-// Stands in for the maker's Utilizr library: conversion extension methods, which its callers reach
-// with no using of their own (so they sit in namespace System).
+// Stands in for the maker's Utilizr library: conversion extension methods, in namespace System as their callers reach them with no using of their own.
 using Utilizr.Conversion;
 
 namespace System

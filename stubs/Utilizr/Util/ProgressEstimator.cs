@@ -1,5 +1,4 @@
-// Stands in for the maker's Utilizr library: estimates progress (0 to 1) from the time spent
-// against the expected duration of each segment; it stays below 1 until Finished(true).
+// Stands in for the maker's Utilizr library: progress (0 to 1) estimated from time spent against the segments' expected time, below 1 until Finished(true).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -22,7 +22,6 @@ namespace AppKit
 		public virtual NSObject Delegate { get; set; }
 		public virtual NSMenuItem [] ItemArray () => items.ToArray ();
 		public virtual void AddItem (NSMenuItem newItem) => items.Add (newItem);
-		public virtual void AwakeFromNib () { }
 
 		// A choice made in code, as a user's would be: raises the item's Activated.
 		public virtual void PerformActionForItem (nint index)

@@ -101,13 +101,22 @@ namespace AppKit
 				i = place == NSWindowOrderingMode.Below ? 0 : subviews.Count;
 			else if (place == NSWindowOrderingMode.Above)
 				i++;
-			if (oldWindow != Window)
-				aView.ViewWillMoveToWindow (Window);
+			var newWindow = Window;
+			if (oldWindow != newWindow)
+				aView.TellTree (v => v.ViewWillMoveToWindow (newWindow));
 			subviews.Insert (i, aView);
 			aView.Superview = this;
-			if (oldWindow != Window)
-				aView.ViewDidMoveToWindow ();
+			if (oldWindow != newWindow)
+				aView.TellTree (v => v.ViewDidMoveToWindow ());
 			NeedsLayout = true;
+		}
+
+		// AppKit tells a moved view and all of its subviews about the change of window.
+		void TellTree (Action<NSView> message)
+		{
+			message (this);
+			foreach (var v in subviews.ToArray ())
+				v.TellTree (message);
 		}
 
 		// Like AppKit, removing a view drops the constraints of its former ancestors that refer to it.
@@ -127,10 +136,10 @@ namespace AppKit
 				return;
 			var hadWindow = Window != null;
 			if (hadWindow)
-				ViewWillMoveToWindow (null);
+				TellTree (v => v.ViewWillMoveToWindow (null));
 			Superview.Detach (this);
 			if (hadWindow)
-				ViewDidMoveToWindow ();
+				TellTree (v => v.ViewDidMoveToWindow ());
 		}
 
 		public virtual void WillRemoveSubview (NSView subview) { }

@@ -15,6 +15,7 @@ namespace SharedDesktop.Brand
         public string BrandUrl { get; set; }
         public string SideMenuBackground { get; set; } = "#3e3e41";
         public string ApiServiceUrl { get; set; }
+        public string SdkUrl { get; set; }
         public string ListHighlightColor { get; set; }= "#29c3f6";
 
         protected override string CustomDesializeStep(string source)

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 using Foundation;
 using AppKit;
@@ -72,7 +73,7 @@ namespace Engine.Mac
 				}
 			}
 		}
-        public virtual void OnPropertyChanged(string propertyName)
+        public virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
         {
             // The handler is copied to a local so one removed between the check and the call
             // cannot cause a null invocation.

@@ -27,6 +27,8 @@ namespace GUI.Mac
 			RaygunClient.Current.ApplicationVersion = SSApp.VERSION_STRING + ".m";
 			RaygunClient.Current.SendingMessage += RaygunClient_Current_SendingMessage;
 			AppInfo.AppName = Config.Instance.BrandName;
+			if (!StringEx.IsNullOrEmpty (Config.Instance.SdkUrl))
+				AviraSDK.SDK_URL_MAC_ZIP = Config.Instance.SdkUrl;
 			NativeLibLoader.LoadLibs ();
 
 			NSApplication.Init ();

@@ -420,7 +420,7 @@ namespace GUI.Mac
 			// This query is deferred, so it is re-run against the current menu on every IsBusy
 			// change. First throws if no subitem matches a model's SubMenuType, so every scan
 			// model needs a matching menu entry.
-			IEnumerable<SubMenuItem> allMenuSubItems = Model.Menu.Instance.Items.SelectMany(a => a.SubItems);
+			IEnumerable<SubMenuItem> allMenuSubItems = Menu.Instance.Items.SelectMany(a => a.SubItems);
 			foreach (ScanItemViewModel item in this.ScanViewModels)
 			{
 				item.PropertyChanged += (object sender, PropertyChangedEventArgs e) =>
@@ -439,7 +439,7 @@ namespace GUI.Mac
 					if (e.PropertyName == "IsBusy")
 					{
 						// Throws if no top-level entry has this MenuType.
-						Model.Menu.Instance.Items.First(a => a.Type == item.MenuType).IsLoading = item.IsBusy;
+						Menu.Instance.Items.First(a => a.Type == item.MenuType).IsLoading = item.IsBusy;
 					}
 				};
 			}
@@ -453,7 +453,7 @@ namespace GUI.Mac
 			this.scrollView.BackgroundColor = sideMenuBgColorTmp.ToNSColor();
 			this.tableView.BackgroundColor = sideMenuBgColorTmp.ToNSColor();
 
-			var menu = Model.Menu.Instance;
+			var menu = Menu.Instance;
 
 			menu.Selected += (object sender, MenuSelectedEventArgs e) =>
 			{
@@ -668,14 +668,14 @@ namespace GUI.Mac
 		void RemoveSubitems()
 		{
 			// Requires exactly one expanded parent; Single throws on none or several.
-			var selectedParent = Model.Menu.Instance.Items.Single(p => p.Expanded);
+			var selectedParent = Menu.Instance.Items.Single(p => p.Expanded);
 			this.Adapter.RemoveSubitems(this.tableView, selectedParent);
 		}
 
 		void RemoveSubitems(MenuType menu)
 		{
 			// An unknown type is ignored here, unlike AddSubitems, where Single throws.
-			var selectedParent = Model.Menu.Instance.Items.SingleOrDefault(p => p.Type == menu);
+			var selectedParent = Menu.Instance.Items.SingleOrDefault(p => p.Type == menu);
 			if (selectedParent == null)
 			{
 				return;
@@ -687,7 +687,7 @@ namespace GUI.Mac
 		void AddSubitems(MenuType menu)
 		{
 			// Throws if the type is missing from the menu or appears more than once.
-			var selectedParent = Model.Menu.Instance.Items.Single(p => p.Type == menu);
+			var selectedParent = Menu.Instance.Items.Single(p => p.Type == menu);
 			this.Adapter.InsertSubitems(this.tableView, selectedParent);
 		}
 
@@ -708,7 +708,7 @@ namespace GUI.Mac
 			{
 				if (e.PropertyName == "BadgeCount" || e.PropertyName == "Progress" || e.PropertyName == "IsScanning")
 				{
-					var menu = Model.Menu.Instance.Items.First(a => a.Type == MenuType.Antivirus);
+					var menu = Menu.Instance.Items.First(a => a.Type == MenuType.Antivirus);
 
 					// During a smart scan only the quick scan runs, so leaving out the idle system
 					// scan keeps its weight from diluting the progress.
@@ -726,7 +726,7 @@ namespace GUI.Mac
 			{
 				if (e.PropertyName == "BadgeCount" || e.PropertyName == "Progress" || e.PropertyName == "IsScanning")
 				{
-					var menu = Model.Menu.Instance.Items.First(a => a.Type == MenuType.Antivirus);
+					var menu = Menu.Instance.Items.First(a => a.Type == MenuType.Antivirus);
 					menu.Badge = GenerateBadgeString(QuickScanViewModel, SystemScanViewModel);
 				}
 			};
@@ -735,7 +735,7 @@ namespace GUI.Mac
 			{
 				if (e.PropertyName == "BadgeCount" || e.PropertyName == "Progress" || e.PropertyName == "IsScanning")
 				{
-					var menu = Model.Menu.Instance.Items.First(a => a.Type == MenuType.SystemBoost);
+					var menu = Menu.Instance.Items.First(a => a.Type == MenuType.SystemBoost);
 					menu.Badge = GenerateBadgeString(StartupViewModel, UninstallViewModel);
 				}
 			};
@@ -743,7 +743,7 @@ namespace GUI.Mac
 			{
 				if (e.PropertyName == "BadgeCount" || e.PropertyName == "Progress" || e.PropertyName == "IsScanning")
 				{
-					var menu = Model.Menu.Instance.Items.First(a => a.Type == MenuType.SystemBoost);
+					var menu = Menu.Instance.Items.First(a => a.Type == MenuType.SystemBoost);
 					menu.Badge = GenerateBadgeString(StartupViewModel, UninstallViewModel);
 				}
 			};
@@ -752,7 +752,7 @@ namespace GUI.Mac
 			{
 				if (e.PropertyName == "BadgeCount" || e.PropertyName == "Progress" || e.PropertyName == "IsScanning")
 				{
-					var menu = Model.Menu.Instance.Items.First(a => a.Type == MenuType.DiskCleaner);
+					var menu = Menu.Instance.Items.First(a => a.Type == MenuType.DiskCleaner);
 					menu.Badge = GenerateBadgeString(JunkShredderViewModel, DuplicatesViewModel);
 				}
 			};
@@ -760,7 +760,7 @@ namespace GUI.Mac
 			{
 				if (e.PropertyName == "BadgeCount" || e.PropertyName == "Progress" || e.PropertyName == "IsScanning")
 				{
-					var menu = Model.Menu.Instance.Items.First(a => a.Type == MenuType.DiskCleaner);
+					var menu = Menu.Instance.Items.First(a => a.Type == MenuType.DiskCleaner);
 					menu.Badge = GenerateBadgeString(JunkShredderViewModel, DuplicatesViewModel);
 				}
 			};
@@ -769,7 +769,7 @@ namespace GUI.Mac
 			{
 				if (e.PropertyName == "BadgeCount" || e.PropertyName == "Progress" || e.PropertyName == "IsScanning")
 				{
-					var menu = Model.Menu.Instance.Items.First(a => a.Type == MenuType.WebSecurity);
+					var menu = Menu.Instance.Items.First(a => a.Type == MenuType.WebSecurity);
 					menu.Badge = GenerateBadgeString(FireWallViewModel);
 				}
 			};

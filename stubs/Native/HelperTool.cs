@@ -1,8 +1,8 @@
 // Stand-in for the privileged helper tool behind SSHelperClient (the antivirus engine, quarantine,
 // remove-as-root and the firewall switch). The antivirus engine loads one signature string per line
-// from signatures.txt in the SDK folder and reports a file holding one as malware; repair removes the
-// signature from the file. Quarantine moves files into the folder given at init. The firewall only
-// keeps its on/off state.
+// from signatures.txt in the SDK folder and reports a file holding one as malware, to be repaired unless
+// the file holds nothing but the signature; repair removes the signature from the file. Quarantine
+// moves files into the folder given at init. The firewall only keeps its on/off state.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -162,7 +162,7 @@ namespace Simple
 					var signature = Match (file);
 					if (signature != null) {
 						found.Add (Messaging.NewObject ("ScanFileResult", new Dictionary<string, object> {
-							{ "FileName", Path.GetFileName (file) }, { "FilePath", file }, { "IsMalware", true }, { "RepairRequired", true },
+							{ "FileName", Path.GetFileName (file) }, { "FilePath", file }, { "IsMalware", true }, { "RepairRequired", File.ReadAllText (file, Encoding.Latin1).Trim () != signature },
 							{ "MalwareName", Encoding.UTF8.GetString (Encoding.Latin1.GetBytes (signature)) }, { "MalwareType", "malware" },
 							{ "AdditionalInfo", "The file holds a known malware signature." } }));
 					}

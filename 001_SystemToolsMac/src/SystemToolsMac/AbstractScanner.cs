@@ -82,15 +82,15 @@ namespace SystemToolsMac {
 
                 try
                 {
-                    AsyncHelper.BeginExecute(() => { StartScanningImpl(scannerType); }, null, false, null);
-                    // This is set after queuing but still inside the lock. If the work finishes
-                    // very quickly, its reset in the finally block can run first and be
-                    // overwritten to true.
+                    // Set before queuing, so a scan that finishes very quickly cannot have its
+                    // reset in the finally block overwritten to true.
                     IsScanning = true;
+                    AsyncHelper.BeginExecute(() => { StartScanningImpl(scannerType); }, null, false, null);
                     return true;
                 }
                 catch (Exception e)
                 {
+                    IsScanning = false;
                     // The error flag is set when the scan fails to start; the next start clears it.
                     _error = true;
                     Log.Exception(e);

@@ -113,7 +113,7 @@ namespace Util
 				Utilizr.Logging.Log.Info ("SUPPORT", "Application version is: {0}", Engine.Mac.SSApp.VERSION_STRING);
 				Utilizr.Logging.Log.Info ("SUPPORT", "Operating system is: {0}", Utilizr.Info.Platform.OSVersion.ToString ());
 				Utilizr.Logging.Log.Info ("SUPPORT", "Thread culture is: {0}", System.Threading.Thread.CurrentThread.CurrentCulture.IetfLanguageTag);
-				var destinationFolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+				var destinationFolder = Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.Create);
 
 				// The name is brand plus Unix seconds, so saves in different seconds never
 				// collide.

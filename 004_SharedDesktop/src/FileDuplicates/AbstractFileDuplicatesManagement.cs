@@ -110,7 +110,7 @@ namespace SharedDesktop.FileDuplicates
 
                 blacklisted.Add(dir);
             } else if(Platform.IsMac) {
-                var home = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                var home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
                 availablePaths.Add(home);
                 blacklisted.Add(Path.Combine(home, "Library"));
                 blacklisted.Add(Path.Combine(home, "Applications"));

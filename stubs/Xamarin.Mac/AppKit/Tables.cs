@@ -135,7 +135,8 @@ namespace AppKit
 		public virtual NSIndexSet SelectedRows => NSIndexSet.FromArray (selected.Select (r => (int) r).ToArray ());
 
 		// No nib holds cell views here: a [Register(identifier)] view class is loaded as its nib, else null.
-		public virtual NSView MakeView (string identifier, NSObject owner) => NibLoader.MakeView (identifier);
+		// A column added in code has no cell view in the nib, so its identifier gives null, as in AppKit.
+		public virtual NSView MakeView (string identifier, NSObject owner) => columns.Any (c => c.Identifier == identifier) ? null : NibLoader.MakeView (identifier);
 
 		public virtual NSView GetView (nint column, nint row, bool makeIfNecessary) => row >= 0 && row < rows.Count ? rows [(int) row].ViewAtColumn (column) : null;
 

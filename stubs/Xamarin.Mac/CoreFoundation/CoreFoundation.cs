@@ -1,6 +1,7 @@
-// Stand-in for the macOS CoreFoundation framework (Xamarin.Mac binding): plain CFString values and a
-// dispatch queue on ObjCRuntime.MainLoop (main queue) or the thread pool.
+// Stand-in for the macOS CoreFoundation framework (Xamarin.Mac binding): plain CFString values (the handle
+// points at the UTF-8 text, for the native stand-in) and a dispatch queue on ObjCRuntime.MainLoop (main queue) or the thread pool.
 using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 using ObjCRuntime;
 
@@ -11,7 +12,7 @@ namespace CoreFoundation
 		public CFString (string str)
 		{
 			Value = str;
-			Handle = Runtime.AllocHandle ();
+			Handle = Marshal.StringToCoTaskMemUTF8 (str);
 		}
 
 		public string Value { get; }

@@ -1,5 +1,7 @@
-/* Stand-in for the macOS AppKit and ServiceManagement C functions that the project calls by P/Invoke: plain, does nothing. */
+/* Stand-in for the macOS AppKit and ServiceManagement C functions that the project calls by P/Invoke: plain, draws
+   nothing; the login items that SMLoginItemSetEnabled turns on are kept (by the CFString's text) until turned off. */
 #include <stddef.h>
+#include <string.h>
 
 typedef struct { double x, y, width, height; } CGRect;
 
@@ -15,14 +17,37 @@ void NSDrawNinePartImage (CGRect frame, void *topLeft, void *topEdge, void *topR
 	(void) bottomLeft; (void) bottomEdge; (void) bottomRight; (void) op; (void) alpha; (void) flipped;
 }
 
-int SMLoginItemSetEnabled (void *identifier, int enabled)
+#define MAX_LOGIN_ITEMS 16
+static char login_items [MAX_LOGIN_ITEMS][256];
+
+static int find_login_item (const char *identifier)
 {
-	(void) identifier; (void) enabled;
-	return 1;
+	for (int i = 0; i < MAX_LOGIN_ITEMS; i++)
+		if (login_items [i][0] && strcmp (login_items [i], identifier) == 0)
+			return i;
+	return -1;
 }
 
-void *SMJobCopyDictionary (void *domain, void *label)
+int SMLoginItemSetEnabled (const char *identifier, int enabled)
 {
-	(void) domain; (void) label;
-	return NULL;
+	int i = find_login_item (identifier);
+	if (i >= 0 && !enabled)
+		login_items [i][0] = 0;
+	if (i >= 0 || !enabled)
+		return 1;
+	for (i = 0; i < MAX_LOGIN_ITEMS; i++) {
+		if (!login_items [i][0]) {
+			strncpy (login_items [i], identifier, sizeof (login_items [i]) - 1);
+			return 1;
+		}
+	}
+	return 0;
+}
+
+/* Any non-NULL answer means the job is registered; the caller only compares it with NULL. */
+void *SMJobCopyDictionary (const char *domain, const char *label)
+{
+	(void) domain;
+	int i = find_login_item (label);
+	return i >= 0 ? login_items [i] : NULL;
 }

@@ -143,14 +143,10 @@ namespace Engine.Mac
 			{
 				case ScanType.QUICK:
 					OnQuickScanProgressChanged(progress);
-					if (progress.Complete)
-						OnQuickScanCompleted();
 					break;
 
 				case ScanType.SYSTEM:
 					OnSystemScanProgressChanged(progress);
-					if (progress.Complete)
-						OnSystemScanCompleted();
 					break;
 			}
 

@@ -105,7 +105,7 @@ namespace SystemToolsMac.SystemJunk
 		internal virtual IEnumerable<string> GetCacheDirectoriesToSearch()
 		{
 			var dirs = new[] { @"/System/Library/Caches", @"/Library/Caches"
-				, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Library/Caches") };
+				, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Library/Caches") };
 
 			foreach (string dir in dirs)
 				yield return dir;
@@ -114,7 +114,7 @@ namespace SystemToolsMac.SystemJunk
 		internal virtual IEnumerable<string> GetLogDirectoriesToSearch()
 		{
 			var dirs = new[] { @"/Library/Logs", @"/var/log"
-				, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Library/Logs") };
+				, Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Library/Logs") };
 
 			foreach (string dir in dirs)
 				yield return dir;

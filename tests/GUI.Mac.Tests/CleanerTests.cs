@@ -1,0 +1,429 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using AppKit;
+using CyleRia.Api.Requests;
+using CyleRia.User;
+using Engine.Mac;
+using Model;
+using Model.Boost;
+using Model.DiskCleaner;
+using Model.WebSecurity;
+using Util;
+using Utilizr.Info;
+using View;
+using ViewController;
+using Xunit;
+using Pushed = System.Collections.Generic.List<(ViewController.ContentPageViewController page, Util.IViewControllerDisplayer view, Model.BaseContentPageViewModel model)>;
+
+namespace GUI.Mac.Tests
+{
+	public class CleanerTests
+	{
+		// Cleaning stands behind the paywall: a fresh account is given a paid plan, fetched as the
+		// app does on a "refreshAccount" push. A new trial account is signed in again afterwards.
+		static void SignUpPaid ()
+		{
+			var app = SSApp.AppState;
+			var email = TestApi.NewEmail ();
+			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			TestApi.Server.SetPlan (email, "premium", "Premium", DateTime.UtcNow.AddYears (1));
+			FetchPlanUntil (() => Account.Instance.IsPaid);
+			OpenMainWindow ();
+		}
+
+		static void SignUpTrial ()
+		{
+			var app = SSApp.AppState;
+			app.EndCreateAccount (app.CreateAccountAsync ("Test User", TestApi.NewEmail (), "Secret-123"));
+			FetchPlanUntil (() => Account.Instance.IsTrial);
+		}
+
+		// An answer still on its way for the previous account may land after a fetch, so the plan
+		// is fetched until it holds.
+		static void FetchPlanUntil (Func<bool> holds)
+		{
+			Assert.True (SpinWait.SpinUntil (() => {
+				SSApp.AppState.APIClient.ExecuteRequest (new GetPlanRequest ());
+				return holds ();
+			}, 10000));
+		}
+
+		// What SideMenuViewController.HandlePushChildView does with a pushed page, short of showing
+		// it in the main window.
+		static PushChildView Push (Pushed pushed)
+		{
+			return (v, m) => {
+				var page = new ContentPageViewController ();
+				page.SetContent (v, m);
+				pushed.Add ((page, v, m));
+			};
+		}
+
+		static IEnumerable<NSView> Descendants (NSView view)
+		{
+			return view.Subviews.SelectMany (v => new [] { v }.Concat (Descendants (v)));
+		}
+
+		static void Click (NSView view, string title)
+		{
+			Descendants (view).OfType<ActionButton> ().Last (b => b.Title == title).PerformClick (null);
+		}
+
+		// Clicks the page's button as its ActionButton does (a disabled one ignores clicks). The
+		// button row is rebuilt off this thread while a scan or fix runs, so it is polled.
+		static void Click (BaseContentPageViewModel vm, string title)
+		{
+			ContentButtonViewModel button = null;
+			Assert.True (SpinWait.SpinUntil (() => {
+				try {
+					button = vm.Buttons.LastOrDefault (b => b.Title == title && !b.Disabled);
+				} catch (InvalidOperationException) {
+				}
+				return button != null;
+			}, 10000), title);
+			button.Clicked ();
+		}
+
+		// The section page's "Start Scan" runs the scan; once it has results, "Fix Issues" pushes
+		// the results page.
+		static (ContentPageViewController page, IViewControllerDisplayer view, BaseContentPageViewModel model) ScanAndOpenResults (ScanItemViewModel vm, Pushed pushed)
+		{
+			// Another test's smart scan may still be running this scanner.
+			Assert.True (SpinWait.SpinUntil (() => !vm.Scanner.IsScanning, 60000));
+			Click (vm, "Start Scan");
+			Assert.True (SpinWait.SpinUntil (() => vm.BadgeCount != null, 30000));
+			Click (vm, "Fix Issues");
+			return pushed.Single ();
+		}
+
+		static IEnumerable<ItemCell> Cells (NSTableView table)
+		{
+			return Enumerable.Range (0, (int) table.RowCount).SelectMany (r => Enumerable.Range (0, (int) table.ColumnCount).Select (c => table.GetView (c, r, false))).OfType<ItemCell> ();
+		}
+
+		static IEnumerable<CheckCell> CheckCells (NSTableView table)
+		{
+			return Cells (table).OfType<CheckCell> ();
+		}
+
+		// Results pages read the side menu's scans (PaywallViewModel), so the main window is made as
+		// the program's start makes it, once; later calls reuse it.
+		static void OpenMainWindow ()
+		{
+			var app = NSApplication.SharedApplication;
+			if (!(app.Delegate is AppDelegate)) {
+				// Installed first as the window does after login when it is missing, so that the
+				// window opens straight on the dashboard.
+				if (!AviraSDK.IsSDKInstalled) {
+					var install = new InstallSDKViewController ();
+					using (var done = new ManualResetEventSlim ()) {
+						install.SetupCompleted += (s, e) => done.Set ();
+						Assert.NotNull (install.View);
+						install.InstallSDK ();
+						Assert.True (done.Wait (60000));
+					}
+				}
+				typeof (AppDelegate).Assembly.GetType ("GUI.Mac.MainClass").GetField ("InstalledHelper").SetValue (null, true);
+				app.MainMenu ??= new NSMenu ("Main Menu");
+				app.Delegate = new AppDelegate ();
+				((AppDelegate) app.Delegate).DidFinishLaunching (null);
+			}
+			// The dashboard's smart scan (trial accounts without results) runs the same scanners.
+			Assert.True (SpinWait.SpinUntil (() => !MainWindowController.Instance.SideMenu.SmartScanViewModel.IsScanning, 120000));
+		}
+
+		static IEnumerable<GenericConfirmListItem<DuplicateResultItem>> ConfirmList (NSViewController confirm)
+		{
+			return Descendants (confirm.View).OfType<SimpleCell> ().Select (c => (GenericConfirmListItem<DuplicateResultItem>) c.Item);
+		}
+
+		static string Old (string file, string text)
+		{
+			Directory.CreateDirectory (Path.GetDirectoryName (file));
+			File.WriteAllText (file, text);
+			File.SetLastWriteTimeUtc (file, DateTime.UtcNow.AddDays (-30));
+			return file;
+		}
+
+		// The scan lists the user's login items as enabled and the ones the program keeps as
+		// disabled; ticking a disabled one and saving moves its agent back from the backup folder.
+		[Fact]
+		public void StartupScanListsItemsAndSavingEnablesTickedOne ()
+		{
+			var id = Guid.NewGuid ().ToString ("N");
+			var agents = Directory.CreateDirectory (Path.Combine (TestHome.Dir, "Library", "LaunchAgents")).FullName;
+			var backup = Directory.CreateDirectory (Path.Combine (TestHome.Dir, "Documents", "LaunchAgentsBak")).FullName;
+			var on = Path.Combine (agents, "com.example.on-" + id + ".plist");
+			var off = Path.Combine (agents, "com.example.off-" + id + ".plist");
+			File.WriteAllText (on, "on");
+			File.WriteAllText (Path.Combine (backup, Path.GetFileName (off)), "off");
+			var userItems = Path.Combine (Directory.CreateDirectory (Path.Combine (TestHome.Dir, "Library", "Preferences")).FullName, "loginitems.txt");
+			var programItems = Path.Combine (AppInfo.DataDirectory, "loginitems.txt");
+			var userOriginal = File.Exists (userItems) ? File.ReadAllText (userItems) : null;
+			var programOriginal = File.Exists (programItems) ? File.ReadAllText (programItems) : null;
+			File.AppendAllText (userItems, "\n" + on + "\n");
+			File.AppendAllText (programItems, "\n" + off + "\n");
+			SignUpPaid ();
+			var pushed = new Pushed ();
+			var section = new StartupItemsViewModel (Push (pushed));
+			try {
+				var (_, view, model) = ScanAndOpenResults (section, pushed);
+				Assert.IsType<StartupResultsViewModel> (model);
+				var cells = CheckCells (((ResultAndPreviewListViewController) view).TableView).ToList ();
+				var onCell = cells.Single (c => ((StartupResultItem) c.Item).Item.AppPath == on);
+				var offCell = cells.Single (c => ((StartupResultItem) c.Item).Item.AppPath == off);
+				Assert.Equal (NSCellStateValue.On, onCell.CheckBox.State);
+				Assert.Equal (NSCellStateValue.Off, offCell.CheckBox.State);
+
+				offCell.CheckBox.PerformClick (null);
+				Click (model, "Save Changes");
+
+				Assert.True (SpinWait.SpinUntil (() => File.Exists (off), 10000));
+				Assert.Equal ("off", File.ReadAllText (off));
+				Assert.True (File.Exists (on));
+				Assert.False (((StartupResultItem) offCell.Item).Item.ChangesPending);
+			} finally {
+				// Scanners keep the scan's completion for every page: reset as a logout does.
+				section.AbortScan ();
+				SignUpTrial ();
+				File.WriteAllText (userItems, userOriginal ?? string.Empty);
+				File.WriteAllText (programItems, programOriginal ?? string.Empty);
+				File.Delete (on);
+				File.Delete (off);
+			}
+		}
+
+		// The Spotlight query finds the bundles under ~/Applications; each lists the files named after
+		// it under ~/Library, and uninstalling the ticked one removes it with those files and leaves
+		// the other app alone.
+		[Fact]
+		public void UninstallRemovesTickedAppWithItsFiles ()
+		{
+			var id = Guid.NewGuid ().ToString ("N").Substring (0, 8);
+			var name = "CleanersApp" + id;
+			var apps = Path.Combine (TestHome.Dir, "Applications");
+			var app = Path.Combine (apps, name + ".app");
+			var other = Path.Combine (apps, "CleanersKeep" + id + ".app");
+			foreach (var bundle in new [] { app, other }) {
+				Directory.CreateDirectory (Path.Combine (bundle, "Contents", "MacOS"));
+				File.WriteAllText (Path.Combine (bundle, "Contents", "MacOS", "main"), "binary");
+				File.WriteAllText (Path.Combine (bundle, "Contents", "Info.plist"),
+					"<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<plist version=\"1.0\"><dict>" +
+					"<key>CFBundleIdentifier</key><string>com.example." + Path.GetFileNameWithoutExtension (bundle) + "</string>" +
+					"<key>CFBundleShortVersionString</key><string>1.2.3</string></dict></plist>\n");
+			}
+			var library = Path.Combine (TestHome.Dir, "Library");
+			var associated = new [] {
+				Path.Combine (library, "Caches", "com.example." + name, "cache.db"),
+				Path.Combine (library, "Preferences", "com.example." + name + ".plist"),
+				Path.Combine (library, "Application Support", name, "data.txt"),
+			};
+			foreach (var file in associated) {
+				Directory.CreateDirectory (Path.GetDirectoryName (file));
+				File.WriteAllText (file, "data");
+			}
+			SignUpPaid ();
+			var pushed = new Pushed ();
+			var section = new UninstallItemsViewModel (Push (pushed));
+			try {
+				var (_, view, model) = ScanAndOpenResults (section, pushed);
+				Assert.IsType<UninstallResultsViewModel> (model);
+				var cells = CheckCells (((ResultAndPreviewListViewController) view).TableView).ToList ();
+				var appCell = cells.Single (c => ((UninstallResultItem) c.Item).Item.AppPath == app);
+				Assert.Single (cells, c => ((UninstallResultItem) c.Item).Item.AppPath == other);
+				Assert.Equal (associated.OrderBy (f => f), ((UninstallResultItem) appCell.Item).Item.AssociatedFiles ().Where (f => f.IsFile).Select (f => f.FullPath).OrderBy (f => f));
+
+				appCell.CheckBox.PerformClick (null);
+				Click (model, "Uninstall");
+
+				Assert.True (SpinWait.SpinUntil (() => !Directory.Exists (app), 10000));
+				Assert.True (SpinWait.SpinUntil (() => associated.All (f => !File.Exists (f)), 10000));
+				Assert.True (Directory.Exists (other));
+			} finally {
+				// Scanners keep the scan's completion for every page: reset as a logout does.
+				section.AbortScan ();
+				SignUpTrial ();
+				Directory.Delete (other, true);
+			}
+		}
+
+		// Copies with the same content are grouped; the ticked copies are listed for confirmation and
+		// deleted on "Yes", leaving the unticked one and a file of other content.
+		[Fact]
+		public void DuplicatesDeletesConfirmedCopies ()
+		{
+			var id = Guid.NewGuid ().ToString ("N");
+			var dir = Path.Combine (TestHome.Dir, "cleaners-dup-" + id);
+			var original = Path.Combine (dir, "a.txt");
+			var copies = new [] { Path.Combine (dir, "b.txt"), Path.Combine (dir, "sub", "c.txt") };
+			var different = Path.Combine (dir, "d.txt");
+			Directory.CreateDirectory (Path.Combine (dir, "sub"));
+			foreach (var file in copies.Prepend (original))
+				File.WriteAllText (file, "same content " + id);
+			File.WriteAllText (different, "other content " + id);
+			SignUpPaid ();
+			var pushed = new Pushed ();
+			var section = new DuplicatesViewModel (Push (pushed));
+			try {
+				var (_, view, model) = ScanAndOpenResults (section, pushed);
+				var results = Assert.IsType<DuplicatesResultsViewModel> (model);
+				var outline = (NSOutlineView) ((ResultAndPreviewListViewController) view).TableView;
+				var group = Assert.Single (Cells (outline).Select (c => c.Item).OfType<DuplicateResultGroup> ().Distinct (), g => g.SubItems.Any (i => i.Item.FilePath == original));
+				Assert.Equal (copies.Prepend (original).OrderBy (f => f), group.SubItems.Select (i => i.Item.FilePath).OrderBy (f => f));
+
+				foreach (var copy in group.SubItems.Where (i => copies.Contains (i.Item.FilePath)))
+					((CheckCell) results.HandleGetChildView ("GroupedCountOrDupColumn", copy, outline)).CheckBox.PerformClick (null);
+				Click (model, "Delete");
+				var confirm = results.LightBoxViewController;
+				Assert.Equal (copies.OrderBy (f => f), ConfirmList (confirm).Select (i => i.ItemDescription).OrderBy (f => f));
+				Assert.True (File.Exists (copies [0]));
+
+				Click (confirm.View, "Yes");
+
+				Assert.True (SpinWait.SpinUntil (() => copies.All (f => !File.Exists (f)), 10000));
+				Assert.True (File.Exists (original));
+				Assert.True (File.Exists (different));
+			} finally {
+				// Scanners keep the scan's completion for every page: reset as a logout does.
+				section.AbortScan ();
+				SignUpTrial ();
+				Directory.Delete (dir, true);
+			}
+		}
+
+		// Ticking every copy of a file warns in the confirm list; "No" closes it and deletes nothing.
+		[Fact]
+		public void DuplicatesAllCopiesWarnsAndNoKeepsFiles ()
+		{
+			var dir = Path.Combine (TestHome.Dir, "cleaners-dup-" + Guid.NewGuid ().ToString ("N"));
+			var files = new [] { Path.Combine (dir, "a.txt"), Path.Combine (dir, "b.txt") };
+			Directory.CreateDirectory (dir);
+			foreach (var file in files)
+				File.WriteAllText (file, "same content " + dir);
+			SignUpPaid ();
+			var pushed = new Pushed ();
+			var section = new DuplicatesViewModel (Push (pushed));
+			try {
+				var (_, view, model) = ScanAndOpenResults (section, pushed);
+				var results = (DuplicatesResultsViewModel) model;
+				var outline = (NSOutlineView) ((ResultAndPreviewListViewController) view).TableView;
+				var group = Cells (outline).Select (c => c.Item).OfType<DuplicateResultGroup> ().First (g => g.SubItems.Any (i => i.Item.FilePath == files [0]));
+				foreach (var copy in group.SubItems.ToList ())
+					((CheckCell) results.HandleGetChildView ("GroupedCountOrDupColumn", copy, outline)).CheckBox.PerformClick (null);
+				Click (model, "Delete");
+				var confirm = results.LightBoxViewController;
+				Assert.Contains (Descendants (confirm.View).OfType<NSTextField> (), t => t.StringValue.Contains ("You are deleting all copies"));
+				Assert.All (ConfirmList (confirm), i => Assert.Same (ColorHelper.RED_COLOR, i.ItemDescriptionForeground));
+
+				Click (confirm.View, "No");
+
+				Assert.Null (results.LightBoxViewController);
+				Assert.All (files, f => Assert.True (File.Exists (f)));
+			} finally {
+				section.AbortScan ();
+				SignUpTrial ();
+				Directory.Delete (dir, true);
+			}
+		}
+
+		// Old cache files, old logs and the trash are found; removing with the log group unticked
+		// (it also lists /var/log) deletes the cache and trash items only.
+		[Fact]
+		public void JunkRemovesTickedGroups ()
+		{
+			var id = Guid.NewGuid ().ToString ("N");
+			var cache = Old (Path.Combine (TestHome.Dir, "Library", "Caches", "cleaners-" + id, "old.cache"), "cache");
+			var freshCache = Path.Combine (TestHome.Dir, "Library", "Caches", "cleaners-" + id, "fresh.cache");
+			File.WriteAllText (freshCache, "fresh");
+			var log = Old (Path.Combine (TestHome.Dir, "Library", "Logs", "cleaners-" + id + ".log"), "log");
+			var trash = Path.Combine (Directory.CreateDirectory (Path.Combine (TestHome.Dir, ".Trash")).FullName, "cleaners-" + id + ".txt");
+			File.WriteAllText (trash, "trash");
+			SignUpPaid ();
+			var pushed = new Pushed ();
+			var section = new ShredderViewModel (Push (pushed));
+			try {
+				var (_, view, model) = ScanAndOpenResults (section, pushed);
+				Assert.IsType<JunkResultsViewModel> (model);
+				var cells = CheckCells (((ResultListViewController) view).TableView).ToList ();
+				var groups = cells.Select (c => (GroupedJunkShredderItem) c.Item).ToList ();
+				Assert.Contains (log, groups.Single (g => g.Group == JunkShredderGroup.LogFile).SubItems.Select (i => i.FullPath));
+				Assert.Equal (new [] { cache }, groups.Single (g => g.Group == JunkShredderGroup.CachedFile).SubItems.Select (i => i.FullPath).Where (p => p.Contains (id)));
+				Assert.Equal (new [] { trash }, groups.Single (g => g.Group == JunkShredderGroup.TrashFile).SubItems.Select (i => i.FullPath).Where (p => p.Contains (id)));
+
+				cells.Single (c => ((GroupedJunkShredderItem) c.Item).Group == JunkShredderGroup.LogFile).CheckBox.PerformClick (null);
+				// Whole groups are removed: the ticked ones must hold only what this test made.
+				Assert.All (groups.Where (g => g.Checked).SelectMany (g => g.SubItems), i => Assert.Contains (id, i.FullPath));
+				Click (model, "Remove");
+
+				Assert.True (SpinWait.SpinUntil (() => !File.Exists (cache) && !File.Exists (trash), 10000));
+				Assert.True (File.Exists (freshCache));
+				Assert.True (File.Exists (log));
+			} finally {
+				// Scanners keep the scan's completion for every page: reset as a logout does.
+				section.AbortScan ();
+				SignUpTrial ();
+				Directory.Delete (Path.GetDirectoryName (freshCache), true);
+				File.Delete (log);
+			}
+		}
+
+		// The page reads the firewall's state through the helper; clicking it turns the firewall on,
+		// and clicking again turns it off.
+		[Fact]
+		public void FirewallTurnsOnAndOff ()
+		{
+			var helper = SSApp.HelperClient;
+			var wasOn = helper.GetFirewallState > 0;
+			SignUpPaid ();
+			try {
+				if (wasOn)
+					helper.DisableFirewallWithCallback (e => { });
+				var vm = new FirewallViewModel (Push (new Pushed ()));
+				Assert.False (vm.IsFirewallActive);
+				Assert.Equal (1, vm.ResultsCount);
+
+				vm.CircularProgress.Clicked ();
+				Assert.True (SpinWait.SpinUntil (() => helper.GetFirewallState > 0 && vm.IsComplete, 10000));
+				Assert.Equal (0, vm.ResultsCount);
+
+				vm.CircularProgress.Clicked ();
+				Assert.True (SpinWait.SpinUntil (() => helper.GetFirewallState == 0, 10000));
+				Assert.False (vm.IsFirewallActive);
+			} finally {
+				SignUpTrial ();
+				if (wasOn)
+					helper.EnableFirewallWithCallback (e => { });
+			}
+		}
+
+		// A trial account that first saw the firewall off gets the paywall instead of the switch.
+		[Fact]
+		public void FirewallOffOnTrialShowsPaywall ()
+		{
+			var helper = SSApp.HelperClient;
+			var wasOn = helper.GetFirewallState > 0;
+			SignUpPaid ();
+			SignUpTrial ();
+			try {
+				if (wasOn)
+					helper.DisableFirewallWithCallback (e => { });
+				var vm = new FirewallViewModel (Push (new Pushed ()));
+				var shown = false;
+				vm.ShowPaywallView += (s, e) => shown = true;
+				Assert.True (Account.Instance.IsTrial);
+
+				vm.CircularProgress.Clicked ();
+
+				Assert.True (shown);
+				Assert.Same (vm.UpgradeButton, Assert.Single (vm.Buttons));
+				Assert.Equal (0, helper.GetFirewallState);
+			} finally {
+				if (wasOn)
+					helper.EnableFirewallWithCallback (e => { });
+			}
+		}
+	}
+}

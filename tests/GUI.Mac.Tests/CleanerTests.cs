@@ -110,11 +110,11 @@ namespace GUI.Mac.Tests
 		}
 
 		// Results pages read the side menu's scans (PaywallViewModel), so the main window is made as
-		// the program's start makes it, once; later calls reuse it.
+		// the program's start makes it, once; later calls reuse it (or one another test made).
 		static void OpenMainWindow ()
 		{
 			var app = NSApplication.SharedApplication;
-			if (!(app.Delegate is AppDelegate)) {
+			if (MainWindowController.Instance == null) {
 				// Installed first as the window does after login when it is missing, so that the
 				// window opens straight on the dashboard.
 				if (!AviraSDK.IsSDKInstalled) {
@@ -138,6 +138,14 @@ namespace GUI.Mac.Tests
 		static IEnumerable<GenericConfirmListItem<DuplicateResultItem>> ConfirmList (NSViewController confirm)
 		{
 			return Descendants (confirm.View).OfType<SimpleCell> ().Select (c => (GenericConfirmListItem<DuplicateResultItem>) c.Item);
+		}
+
+		static void Restore (string file, string original)
+		{
+			if (original == null)
+				File.Delete (file);
+			else
+				File.WriteAllText (file, original);
 		}
 
 		static string Old (string file, string text)
@@ -189,15 +197,15 @@ namespace GUI.Mac.Tests
 				// Scanners keep the scan's completion for every page: reset as a logout does.
 				section.AbortScan ();
 				SignUpTrial ();
-				File.WriteAllText (userItems, userOriginal ?? string.Empty);
-				File.WriteAllText (programItems, programOriginal ?? string.Empty);
+				Restore (userItems, userOriginal);
+				Restore (programItems, programOriginal);
 				File.Delete (on);
 				File.Delete (off);
 			}
 		}
 
 		// The Spotlight query finds the bundles under ~/Applications; each lists the files named after
-		// it under ~/Library, and uninstalling the ticked one removes it with those files and leaves
+		// it under ~/Library (not those of a longer name), and uninstalling the ticked one removes it with those files and leaves
 		// the other app alone.
 		[Fact]
 		public void UninstallRemovesTickedAppWithItsFiles ()
@@ -221,7 +229,9 @@ namespace GUI.Mac.Tests
 				Path.Combine (library, "Preferences", "com.example." + name + ".plist"),
 				Path.Combine (library, "Application Support", name, "data.txt"),
 			};
-			foreach (var file in associated) {
+			// Named after another app whose name only starts the same way.
+			var unrelated = Path.Combine (library, "Preferences", "com.example." + name + "Helper.plist");
+			foreach (var file in associated.Append (unrelated)) {
 				Directory.CreateDirectory (Path.GetDirectoryName (file));
 				File.WriteAllText (file, "data");
 			}
@@ -242,11 +252,15 @@ namespace GUI.Mac.Tests
 				Assert.True (SpinWait.SpinUntil (() => !Directory.Exists (app), 10000));
 				Assert.True (SpinWait.SpinUntil (() => associated.All (f => !File.Exists (f)), 10000));
 				Assert.True (Directory.Exists (other));
+				Assert.True (File.Exists (unrelated));
 			} finally {
 				// Scanners keep the scan's completion for every page: reset as a logout does.
 				section.AbortScan ();
 				SignUpTrial ();
-				Directory.Delete (other, true);
+				foreach (var bundle in new [] { app, other, Path.GetDirectoryName (associated [0]), Path.GetDirectoryName (associated [2]) }.Where (Directory.Exists))
+					Directory.Delete (bundle, true);
+				File.Delete (associated [1]);
+				File.Delete (unrelated);
 			}
 		}
 
@@ -367,6 +381,7 @@ namespace GUI.Mac.Tests
 				SignUpTrial ();
 				Directory.Delete (Path.GetDirectoryName (freshCache), true);
 				File.Delete (log);
+				File.Delete (trash);
 			}
 		}
 

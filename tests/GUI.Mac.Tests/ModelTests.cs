@@ -17,13 +17,15 @@ namespace GUI.Mac.Tests
 		public void ScanProgressReachesSegmentAndOverview ()
 		{
 			var startup = new StartupItemsViewModel (null);
-			var overview = new BoostOverviewViewModel (null, startup, new UninstallItemsViewModel (null));
+			var uninstall = new UninstallItemsViewModel (null);
+			var overview = new BoostOverviewViewModel (null, startup, uninstall);
 
 			startup.Progress = 0.5f;
 
 			Assert.Equal (0.5f, startup.Segment.Progress);
-			// Two equally weighted scans, one half done.
-			Assert.Equal (0.25f, overview.OverviewProgressSegment.Progress);
+			// Two equally weighted scans: the overview is their mean (the uninstall scan may have
+			// finished in an earlier test, since the scanners are shared).
+			Assert.Equal ((0.5f + uninstall.Progress) / 2, overview.OverviewProgressSegment.Progress);
 		}
 
 		// Unticking a startup program makes a pending change; saving moves its file into the

@@ -68,6 +68,8 @@ namespace GUI.Mac.Tests
 			{
 				if (thread.IsAlive)
 					Quit ();
+				// The SDK download that the first screen may start ends before other tests run.
+				AviraSDK.InstallingSDK.WaitOne (30000);
 				Config.Instance.SdkUrl = sdkUrl;
 				AppInfo.AppName = appName;
 				AviraSDK.SDK_URL_MAC_ZIP = TestApi.Server.SdkUrl;

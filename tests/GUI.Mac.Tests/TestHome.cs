@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using SharedDesktop.Brand;
+using Utilizr.Info;
 using Xunit;
 
 [assembly: CollectionBehavior (DisableTestParallelization = true)]
@@ -18,6 +20,8 @@ namespace GUI.Mac.Tests
 		{
 			Directory.CreateDirectory (Dir);
 			Environment.SetEnvironmentVariable ("HOME", Dir);
+			// The program's folders are named after the brand, as MainClass.Main names them.
+			AppInfo.AppName = Config.Instance.BrandName;
 			AppDomain.CurrentDomain.ProcessExit += (s, e) => {
 				try { Directory.Delete (Dir, true); } catch (Exception) { }
 			};

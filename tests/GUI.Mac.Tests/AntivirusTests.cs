@@ -269,8 +269,18 @@ namespace GUI.Mac.Tests
 				Upgrade (email);
 				// The paywall's dismiss hands the buttons back.
 				results.OnHidePaywall ();
-				Click (results.Button);
-				Poll (() => !results.IsBusy);
+				// The fix runs off this thread and ends by selecting the page's menu entry again,
+				// after its last look at the rows.
+				using (var done = new ManualResetEventSlim ()) {
+					EventHandler<MenuSelectedEventArgs> selected = (s, e) => { if (e.SubType == results.ParentViewModel.SubMenuType) done.Set (); };
+					Menu.Instance.Selected += selected;
+					try {
+						Click (results.Button);
+						Assert.True (done.Wait (Timeout));
+					} finally {
+						Menu.Instance.Selected -= selected;
+					}
+				}
 				Assert.False (File.Exists (whole));
 				Assert.Contains (Quarantine.Instance.Items, i => i.Item.OriginalPath == whole);
 				Assert.Equal ("head  tail", File.ReadAllText (mixed));

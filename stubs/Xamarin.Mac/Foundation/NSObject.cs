@@ -82,12 +82,17 @@ namespace Foundation
 			return this;
 		}
 
+		// Without a running main loop the work runs on the caller's thread, but one piece at a time,
+		// as on AppKit's single main thread.
+		static readonly object mainThread = new object ();
+
 		public virtual void InvokeOnMainThread (Action action)
 		{
 			if (MainLoop.IsRunning)
 				MainLoop.Send (action);
 			else
-				action ();
+				lock (mainThread)
+					action ();
 		}
 
 		public virtual void BeginInvokeOnMainThread (Action action)
@@ -95,7 +100,8 @@ namespace Foundation
 			if (MainLoop.IsRunning)
 				MainLoop.Post (action);
 			else
-				action ();
+				lock (mainThread)
+					action ();
 		}
 
 		public virtual void PerformSelector (Selector sel, NSObject obj, double delay)

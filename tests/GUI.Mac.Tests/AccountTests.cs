@@ -15,6 +15,7 @@ using ViewController;
 using Utilizr;
 using Utilizr.Validation;
 using Xunit;
+using static GUI.Mac.Tests.TestApp;
 
 namespace GUI.Mac.Tests
 {
@@ -107,8 +108,7 @@ namespace GUI.Mac.Tests
 		public void SettingsChangesPassword ()
 		{
 			var app = SSApp.AppState;
-			var email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			var email = SignUp ();
 			var settings = new ViewController.SettingsViewController ();
 			Assert.NotNull (settings.View);
 
@@ -130,8 +130,7 @@ namespace GUI.Mac.Tests
 		public void SettingsPasswordMismatchShowsMessage ()
 		{
 			var app = SSApp.AppState;
-			var email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			var email = SignUp ();
 			var settings = new ViewController.SettingsViewController ();
 			Assert.NotNull (settings.View);
 			Outlet<NSButton> (settings, "changePasswordButton").PerformClick (null);
@@ -155,8 +154,7 @@ namespace GUI.Mac.Tests
 		{
 			var app = SSApp.AppState;
 			var window = OpenMainWindow ();
-			var email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			var email = SignUp ();
 			SpinWait.SpinUntil (() => app.RTMClient.IsConnected, 10000);
 			AppDelegate.Instance.ShowSettings ();
 			var settings = Field<ViewController.SettingsViewController> (window, "SettingsView");
@@ -179,7 +177,7 @@ namespace GUI.Mac.Tests
 			using var browser = new BrowserCapture ();
 			var app = SSApp.AppState;
 			var window = OpenMainWindow ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", TestApi.NewEmail (), "Secret-123"));
+			SignUp ();
 			var dir = Path.Combine (TestHome.Dir, "paywall-" + Guid.NewGuid ().ToString ("N"));
 			Directory.CreateDirectory (dir);
 			var file = Path.Combine (dir, "com.example.paywall.plist");
@@ -222,8 +220,7 @@ namespace GUI.Mac.Tests
 			var window = new MainWindowController ();
 			Assert.NotNull (window.Window);
 			Assert.True (AviraSDK.InstallingSDK.WaitOne (60000));
-			string email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			string email = SignUp ();
 			SpinWait.SpinUntil (() => app.RTMClient.IsConnected, 10000);
 			var upgraded = new ManualResetEventSlim ();
 			EventHandler onPaid = (s, e) => upgraded.Set ();
@@ -243,7 +240,7 @@ namespace GUI.Mac.Tests
 			} finally {
 				app.AccountUpgradedToPaid -= onPaid;
 				// Leave a trial account signed in for the tests that follow.
-				app.EndCreateAccount (app.CreateAccountAsync ("Test User", TestApi.NewEmail (), "Secret-123"));
+				SignUp ();
 			}
 		}
 
@@ -285,7 +282,7 @@ namespace GUI.Mac.Tests
 			using var browser = new BrowserCapture ();
 			var app = SSApp.AppState;
 			OpenMainWindow ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", TestApi.NewEmail (), "Secret-123"));
+			SignUp ();
 			var token = CyleRia.Api.ApiCredentials.Instance.SSOToken ().ToUnsecureString ();
 			Assert.False (string.IsNullOrEmpty (token));
 
@@ -302,9 +299,7 @@ namespace GUI.Mac.Tests
 		// An account made for the test and signed out again, as a returning user finds it.
 		static string SignedOutAccount ()
 		{
-			var app = SSApp.AppState;
-			var email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			var email = SignUp ();
 			LogOut ();
 			return email;
 		}
@@ -318,10 +313,7 @@ namespace GUI.Mac.Tests
 			var app = NSApplication.SharedApplication;
 			if (!(app.Delegate is AppDelegate)) {
 				LogOut ();
-				typeof (AppDelegate).Assembly.GetType ("GUI.Mac.MainClass").GetField ("InstalledHelper").SetValue (null, true);
-				app.MainMenu ??= new NSMenu ("Main Menu");
-				app.Delegate = new AppDelegate ();
-				((AppDelegate) app.Delegate).DidFinishLaunching (null);
+				Launch ();
 				Assert.True (AviraSDK.InstallingSDK.WaitOne (60000));
 			}
 			return Field<MainWindowController> (app.Delegate, "mainWindowController");
@@ -337,19 +329,9 @@ namespace GUI.Mac.Tests
 			app.LogOut (true);
 		}
 
-		static IEnumerable<NSView> Descendants (NSView view)
-		{
-			return view.Subviews.SelectMany (v => new [] { v }.Concat (Descendants (v)));
-		}
-
 		static T Field<T> (object owner, string name)
 		{
 			return (T) owner.GetType ().GetField (name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue (owner);
-		}
-
-		static T Outlet<T> (object controller, string name)
-		{
-			return (T) controller.GetType ().GetProperty (name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue (controller);
 		}
 
 		// Links hands pages to the desktop's opener (Process.Start with the shell, which runs

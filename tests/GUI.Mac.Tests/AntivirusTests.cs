@@ -7,8 +7,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using AppKit;
-using CyleRia.Api.Requests;
-using CyleRia.User;
 using Engine.Mac;
 using ixvaZo;
 using Model;
@@ -18,6 +16,7 @@ using Util;
 using View;
 using ViewController;
 using Xunit;
+using static GUI.Mac.Tests.TestApp;
 
 namespace GUI.Mac.Tests
 {
@@ -36,41 +35,6 @@ namespace GUI.Mac.Tests
 	public class AntivirusTests
 	{
 		static readonly TimeSpan Timeout = TimeSpan.FromSeconds (60);
-
-		// Installs the antivirus SDK the way the main window does after login when it is missing
-		// (MainWindowController.PostLoginInstallSDK). Tests that scan call this first.
-		internal static void EnsureSdk ()
-		{
-			if (!AviraSDK.IsSDKInstalled)
-				InstallSdk ();
-		}
-
-		static void InstallSdk ()
-		{
-			var install = new InstallSDKViewController ();
-			using (var done = new ManualResetEventSlim ()) {
-				install.SetupCompleted += (s, e) => done.Set ();
-				Assert.NotNull (install.View);
-				install.InstallSDK ();
-				Assert.True (done.Wait (Timeout));
-			}
-		}
-
-		static string SignUp ()
-		{
-			var app = SSApp.AppState;
-			var email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
-			return email;
-		}
-
-		// A paid plan for the test's own account, fetched the way a pushed account refresh does.
-		static void Upgrade (string email)
-		{
-			TestApi.Server.SetPlan (email, "premium", "Premium", DateTime.UtcNow.AddYears (1));
-			((Task) SSApp.AppState.APIClient.BeginExecuteRequest (new GetPlanRequest ())).Wait ();
-			Assert.True (Account.Instance.IsPaid);
-		}
 
 		// A file under $HOME/folder that holds a signature of the SDK's signatures.txt, alone or
 		// with other content around it.

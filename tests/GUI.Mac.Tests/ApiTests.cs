@@ -14,8 +14,7 @@ namespace GUI.Mac.Tests
 		public void WrongPasswordFailsWithServerMessage ()
 		{
 			var app = SSApp.AppState;
-			string email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			string email = TestApp.SignUp ();
 			SpinWait.SpinUntil (() => app.RTMClient.IsConnected, 10000);
 			app.LogOut (true);
 

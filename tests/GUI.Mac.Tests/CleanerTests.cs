@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using AppKit;
-using CyleRia.Api.Requests;
 using CyleRia.User;
 using Engine.Mac;
 using Model;
@@ -16,6 +15,7 @@ using Utilizr.Info;
 using View;
 using ViewController;
 using Xunit;
+using static GUI.Mac.Tests.TestApp;
 using Pushed = System.Collections.Generic.List<(ViewController.ContentPageViewController page, Util.IViewControllerDisplayer view, Model.BaseContentPageViewModel model)>;
 
 namespace GUI.Mac.Tests
@@ -26,29 +26,14 @@ namespace GUI.Mac.Tests
 		// app does on a "refreshAccount" push. A new trial account is signed in again afterwards.
 		static void SignUpPaid ()
 		{
-			var app = SSApp.AppState;
-			var email = TestApi.NewEmail ();
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
-			TestApi.Server.SetPlan (email, "premium", "Premium", DateTime.UtcNow.AddYears (1));
-			FetchPlanUntil (() => Account.Instance.IsPaid);
+			Upgrade (SignUp ());
 			OpenMainWindow ();
 		}
 
 		static void SignUpTrial ()
 		{
-			var app = SSApp.AppState;
-			app.EndCreateAccount (app.CreateAccountAsync ("Test User", TestApi.NewEmail (), "Secret-123"));
+			SignUp ();
 			FetchPlanUntil (() => Account.Instance.IsTrial);
-		}
-
-		// An answer still on its way for the previous account may land after a fetch, so the plan
-		// is fetched until it holds.
-		static void FetchPlanUntil (Func<bool> holds)
-		{
-			Assert.True (SpinWait.SpinUntil (() => {
-				SSApp.AppState.APIClient.ExecuteRequest (new GetPlanRequest ());
-				return holds ();
-			}, 10000));
 		}
 
 		// What SideMenuViewController.HandlePushChildView does with a pushed page, short of showing
@@ -60,11 +45,6 @@ namespace GUI.Mac.Tests
 				page.SetContent (v, m);
 				pushed.Add ((page, v, m));
 			};
-		}
-
-		static IEnumerable<NSView> Descendants (NSView view)
-		{
-			return view.Subviews.SelectMany (v => new [] { v }.Concat (Descendants (v)));
 		}
 
 		static void Click (NSView view, string title)
@@ -113,23 +93,11 @@ namespace GUI.Mac.Tests
 		// the program's start makes it, once; later calls reuse it (or one another test made).
 		static void OpenMainWindow ()
 		{
-			var app = NSApplication.SharedApplication;
 			if (MainWindowController.Instance == null) {
 				// Installed first as the window does after login when it is missing, so that the
 				// window opens straight on the dashboard.
-				if (!AviraSDK.IsSDKInstalled) {
-					var install = new InstallSDKViewController ();
-					using (var done = new ManualResetEventSlim ()) {
-						install.SetupCompleted += (s, e) => done.Set ();
-						Assert.NotNull (install.View);
-						install.InstallSDK ();
-						Assert.True (done.Wait (60000));
-					}
-				}
-				typeof (AppDelegate).Assembly.GetType ("GUI.Mac.MainClass").GetField ("InstalledHelper").SetValue (null, true);
-				app.MainMenu ??= new NSMenu ("Main Menu");
-				app.Delegate = new AppDelegate ();
-				((AppDelegate) app.Delegate).DidFinishLaunching (null);
+				EnsureSdk ();
+				Launch ();
 			}
 			// The dashboard's smart scan (trial accounts without results) runs the same scanners.
 			Assert.True (SpinWait.SpinUntil (() => !MainWindowController.Instance.SideMenu.SmartScanViewModel.IsScanning, 120000));

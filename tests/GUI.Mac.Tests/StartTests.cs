@@ -19,6 +19,7 @@ using Utilizr.Info;
 using Utilizr.Logging;
 using ViewController;
 using Xunit;
+using static GUI.Mac.Tests.TestApp;
 
 namespace GUI.Mac.Tests
 {
@@ -82,11 +83,6 @@ namespace GUI.Mac.Tests
 			if (MainLoop.IsRunning)
 				MainLoop.Send (() => result = check ());
 			return result;
-		}
-
-		static T Outlet<T> (MainWindowController w, string name)
-		{
-			return (T) typeof (MainWindowController).GetProperty (name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue (w);
 		}
 
 		static bool Contains<T> (NSView view)

@@ -61,21 +61,13 @@ namespace ObjCRuntime
 		}
 	}
 
-	public class Class
+	// Names (of classes or of selectors) and the handles handed out for them, both ways.
+	sealed class NameTable
 	{
-		static readonly Dictionary<string, IntPtr> byName = new Dictionary<string, IntPtr> ();
-		static readonly Dictionary<IntPtr, string> byHandle = new Dictionary<IntPtr, string> ();
+		readonly Dictionary<string, IntPtr> byName = new Dictionary<string, IntPtr> ();
+		readonly Dictionary<IntPtr, string> byHandle = new Dictionary<IntPtr, string> ();
 
-		public Class (IntPtr handle)
-		{
-			Handle = handle;
-		}
-
-		public IntPtr Handle { get; }
-
-		public string Name => Lookup (Handle);
-
-		public static IntPtr GetHandle (string name)
+		public IntPtr GetHandle (string name)
 		{
 			lock (byName) {
 				if (!byName.TryGetValue (name, out var h)) {
@@ -87,17 +79,34 @@ namespace ObjCRuntime
 			}
 		}
 
-		public static string Lookup (IntPtr handle)
+		public string Lookup (IntPtr handle)
 		{
 			lock (byName)
 				return byHandle.TryGetValue (handle, out var n) ? n : null;
 		}
 	}
 
+	public class Class
+	{
+		static readonly NameTable names = new NameTable ();
+
+		public Class (IntPtr handle)
+		{
+			Handle = handle;
+		}
+
+		public IntPtr Handle { get; }
+
+		public string Name => Lookup (Handle);
+
+		public static IntPtr GetHandle (string name) => names.GetHandle (name);
+
+		public static string Lookup (IntPtr handle) => names.Lookup (handle);
+	}
+
 	public class Selector
 	{
-		static readonly Dictionary<string, IntPtr> byName = new Dictionary<string, IntPtr> ();
-		static readonly Dictionary<IntPtr, string> byHandle = new Dictionary<IntPtr, string> ();
+		static readonly NameTable names = new NameTable ();
 
 		public Selector (string name)
 		{
@@ -113,27 +122,13 @@ namespace ObjCRuntime
 
 		public string Name => Lookup (Handle);
 
-		public static IntPtr GetHandle (string name)
-		{
-			lock (byName) {
-				if (!byName.TryGetValue (name, out var h)) {
-					h = Runtime.AllocHandle ();
-					byName [name] = h;
-					byHandle [h] = name;
-				}
-				return h;
-			}
-		}
+		public static IntPtr GetHandle (string name) => names.GetHandle (name);
 
 		public static Selector FromHandle (IntPtr handle)
 		{
 			return handle == IntPtr.Zero ? null : new Selector (handle);
 		}
 
-		public static string Lookup (IntPtr handle)
-		{
-			lock (byName)
-				return byHandle.TryGetValue (handle, out var n) ? n : null;
-		}
+		public static string Lookup (IntPtr handle) => names.Lookup (handle);
 	}
 }

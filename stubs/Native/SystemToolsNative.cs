@@ -38,6 +38,12 @@ namespace Simple
 			return items;
 		}
 
+		static void Write (string file, Dictionary<string, string> items)
+		{
+			Directory.CreateDirectory (Path.GetDirectoryName (file));
+			File.WriteAllLines (file, items.Values);
+		}
+
 		static NSArray Names (Dictionary<string, string> items) => NSArray.FromStrings (items.Keys.ToArray ());
 
 		static string PathOf (Dictionary<string, string> items, object name) => items.TryGetValue (Messaging.String (name), out var p) ? p : null;
@@ -57,6 +63,28 @@ namespace Simple
 				return Names (Read (programItems));
 			case "GetAppPathFromPlist:":
 				return PathOf (Read (programItems), args [0]);
+			case "RemoveItem:": {
+				var items = Read (UserItemsFile);
+				if (items.Remove (Messaging.String (args [0])))
+					Write (UserItemsFile, items);
+				return null;
+			}
+			case "AddItem:": {
+				// The path is the one the program recorded under that name.
+				var items = Read (UserItemsFile);
+				var path = PathOf (Read (programItems), args [0]);
+				if (path != null) {
+					items [Messaging.String (args [0])] = path;
+					Write (UserItemsFile, items);
+				}
+				return null;
+			}
+			case "SetAppPathToPlist:AppPath:": {
+				var items = Read (programItems);
+				items [Messaging.String (args [0])] = Messaging.String (args [1]);
+				Write (programItems, items);
+				return null;
+			}
 			case "GetIconReference:":
 			case "GetIconReferenceFromPath:":
 				// Icons are not drawn here: a nil image.

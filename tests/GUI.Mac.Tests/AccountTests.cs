@@ -185,7 +185,8 @@ namespace GUI.Mac.Tests
 			try {
 				// As StartupItemsViewModel.PushResultsView opens its results.
 				var side = window.SideMenu;
-				var page = new StartupResultsViewModel (new List<StartupItemsItem> { new StartupItemsItem ("Example", file, null, true) }, _ => { }, side.StartupViewModel);
+				var item = new StartupItemsItem ("Example", file, null, true);
+				var page = new StartupResultsViewModel (new List<StartupItemsItem> { item }, _ => { }, side.StartupViewModel);
 				var list = new ResultAndPreviewListViewController (false);
 				list.SetViewModel (page);
 				side.StartupViewModel.PushChild (list, page);
@@ -202,7 +203,7 @@ namespace GUI.Mac.Tests
 				Descendants (list.TableView).OfType<View.CheckCell> ().Single ().CheckBox.PerformClick (null);
 				PageButton (window, page.Button).PerformClick (null);
 				Assert.Single (Descendants (list.View).OfType<PaywallSlideUpView> ());
-				Assert.True (File.Exists (file));
+				Assert.True (item.ChangesPending);
 			} finally {
 				Directory.Delete (dir, true);
 			}

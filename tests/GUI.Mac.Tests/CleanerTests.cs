@@ -125,17 +125,16 @@ namespace GUI.Mac.Tests
 		}
 
 		// The scan lists the user's login items as enabled and the ones the program keeps as
-		// disabled; ticking a disabled one and saving moves its agent back from the backup folder.
+		// disabled; saving a disabled app bundle and an enabled item moves each to the other list,
+		// and the next scan shows them so.
 		[Fact]
-		public void StartupScanListsItemsAndSavingEnablesTickedOne ()
+		public void StartupSaveChangesLoginItems ()
 		{
 			var id = Guid.NewGuid ().ToString ("N");
-			var agents = Directory.CreateDirectory (Path.Combine (TestHome.Dir, "Library", "LaunchAgents")).FullName;
-			var backup = Directory.CreateDirectory (Path.Combine (TestHome.Dir, "Documents", "LaunchAgentsBak")).FullName;
-			var on = Path.Combine (agents, "com.example.on-" + id + ".plist");
-			var off = Path.Combine (agents, "com.example.off-" + id + ".plist");
-			File.WriteAllText (on, "on");
-			File.WriteAllText (Path.Combine (backup, Path.GetFileName (off)), "off");
+			var on = Directory.CreateDirectory (Path.Combine (TestHome.Dir, "Applications", "StartupOn" + id + ".app")).FullName;
+			var off = Path.Combine (TestHome.Dir, "startup-off-" + id);
+			File.WriteAllText (Path.Combine (on, "main"), "on");
+			File.WriteAllText (off, "off");
 			var userItems = Path.Combine (Directory.CreateDirectory (Path.Combine (TestHome.Dir, "Library", "Preferences")).FullName, "loginitems.txt");
 			var programItems = Path.Combine (AppInfo.DataDirectory, "loginitems.txt");
 			var userOriginal = File.Exists (userItems) ? File.ReadAllText (userItems) : null;
@@ -147,27 +146,40 @@ namespace GUI.Mac.Tests
 			var section = new StartupItemsViewModel (Push (pushed));
 			try {
 				var (_, view, model) = ScanAndOpenResults (section, pushed);
-				Assert.IsType<StartupResultsViewModel> (model);
+				var results = Assert.IsType<StartupResultsViewModel> (model);
 				var cells = CheckCells (((ResultAndPreviewListViewController) view).TableView).ToList ();
 				var onCell = cells.Single (c => ((StartupResultItem) c.Item).Item.AppPath == on);
 				var offCell = cells.Single (c => ((StartupResultItem) c.Item).Item.AppPath == off);
 				Assert.Equal (NSCellStateValue.On, onCell.CheckBox.State);
 				Assert.Equal (NSCellStateValue.Off, offCell.CheckBox.State);
 
+				onCell.CheckBox.PerformClick (null);
 				offCell.CheckBox.PerformClick (null);
+				Assert.EndsWith ("(Modified)", ((StartupResultItem) onCell.Item).Title);
 				Click (model, "Save Changes");
 
-				Assert.True (SpinWait.SpinUntil (() => File.Exists (off), 10000));
-				Assert.Equal ("off", File.ReadAllText (off));
-				Assert.True (File.Exists (on));
-				Assert.False (((StartupResultItem) offCell.Item).Item.ChangesPending);
+				Assert.True (SpinWait.SpinUntil (() => results.ProgressTitle == "2 Applications Updated", 10000), results.ProgressTitle);
+				var titles = Cells (((ResultAndPreviewListViewController) view).TableView).OfType<SimpleIconCell> ().Select (c => c.Title.StringValue).ToList ();
+				Assert.Contains ("StartupOn" + id, titles);
+				Assert.DoesNotContain (titles, t => t.EndsWith ("(Modified)"));
+				Assert.Contains (off, File.ReadAllLines (userItems));
+				Assert.DoesNotContain (on, File.ReadAllLines (userItems));
+				Assert.Contains (on, File.ReadAllLines (programItems));
+
+				section.AbortScan ();
+				pushed.Clear ();
+				(_, view, _) = ScanAndOpenResults (new StartupItemsViewModel (Push (pushed)), pushed);
+				cells = CheckCells (((ResultAndPreviewListViewController) view).TableView).ToList ();
+				Assert.Equal (NSCellStateValue.Off, cells.Single (c => ((StartupResultItem) c.Item).Item.AppPath == on).CheckBox.State);
+				Assert.Equal (NSCellStateValue.On, cells.Single (c => ((StartupResultItem) c.Item).Item.AppPath == off).CheckBox.State);
+				Assert.True (Directory.Exists (on));
 			} finally {
 				// Scanners keep the scan's completion for every page: reset as a logout does.
 				section.AbortScan ();
 				SignUpTrial ();
 				Restore (userItems, userOriginal);
 				Restore (programItems, programOriginal);
-				File.Delete (on);
+				Directory.Delete (on, true);
 				File.Delete (off);
 			}
 		}
@@ -328,7 +340,7 @@ namespace GUI.Mac.Tests
 			var section = new ShredderViewModel (Push (pushed));
 			try {
 				var (_, view, model) = ScanAndOpenResults (section, pushed);
-				Assert.IsType<JunkResultsViewModel> (model);
+				var results = Assert.IsType<JunkResultsViewModel> (model);
 				var cells = CheckCells (((ResultListViewController) view).TableView).ToList ();
 				var groups = cells.Select (c => (GroupedJunkShredderItem) c.Item).ToList ();
 				Assert.Contains (log, groups.Single (g => g.Group == JunkShredderGroup.LogFile).SubItems.Select (i => i.FullPath));
@@ -341,6 +353,7 @@ namespace GUI.Mac.Tests
 				Click (model, "Remove");
 
 				Assert.True (SpinWait.SpinUntil (() => !File.Exists (cache) && !File.Exists (trash), 10000));
+				Assert.True (SpinWait.SpinUntil (() => results.ProgressTitle == "10 B Space Successfully Removed", 10000), results.ProgressTitle);
 				Assert.True (File.Exists (freshCache));
 				Assert.True (File.Exists (log));
 			} finally {

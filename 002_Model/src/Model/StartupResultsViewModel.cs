@@ -16,6 +16,7 @@ using ViewController;
 using Foundation;
 using AppKit;
 using Utilizr;
+using Utilizr.Info;
 
 
 namespace Model
@@ -32,6 +33,7 @@ namespace Model
 		public StartupResultsViewModel (List<SystemToolsMac.StartupItems.StartupItemsItem> data, Action<SystemToolsMac.StartupItems.StartupItemsItem> itemRemoved, Model.Boost.StartupItemsViewModel parentViewModel) : base (parentViewModel)
 		{
 			LoginItems = new LoginItems ();
+			LoginItems.SetAppPath (AppInfo.DataDirectory);
 
             ItemRemoved = itemRemoved;
 			// One row wrapper is added per incoming item, in the order given. An empty list leaves
@@ -223,34 +225,32 @@ namespace Model
 
         public override async Task<long> ActionItems (IEnumerable<StartupResultItem> items)
         {
-
-            // Items are moved one at a time, each move on a worker task. Moves already done stay
+            // The rows are taken once: saving clears ChangesPending, which the filter reads.
+            items = items.ToList ();
+            // Items are saved one at a time, each on a worker task. Changes already saved stay
             // in place if a later one throws.
             foreach (var item in items)
             {
                 await Task.Factory.StartNew (() => {
-                    // Disabling moves the agent file into the backup folder in the user's home
-                    // under its file name only. Enabling moves the file of that name back.
-                    // File.Move throws if the destination already exists.
-                    var backupFolder = Path.Combine (Environment.GetFolderPath (Environment.SpecialFolder.UserProfile), "Documents", "LaunchAgentsBak");
-                    Directory.CreateDirectory (backupFolder);
+                    // Disabling records the item with its path in the program's list, from which
+                    // the scanner lists it as disabled, and removes it from the user's login items.
+                    // Enabling adds it back to the login items.
                     if (!item.Item.IsActiveDesiredState)                    
                     {
-                        var destinationPath = Path.Combine (backupFolder, Path.GetFileName(item.Item.AppPath));
-
-                        File.Move(item.Item.AppPath, destinationPath);
+                        LoginItems.SetAppPathToPlist (item.Item.DisplayName, item.Item.AppPath);
+                        LoginItems.RemoveItem (item.Item.DisplayName);
                     }
                     else
                     {
-                        var sourcePath = Path.Combine (backupFolder, Path.GetFileName(item.Item.AppPath));
-                        File.Move(sourcePath, item.Item.AppPath);
+                        LoginItems.AddItem (item.Item.DisplayName);
                     }
                     // The saved state is now the real one, so the change is no longer pending.
                     item.Item.IsActiveRealState = item.Item.IsActiveDesiredState;
+                    item.InvokeOnMainThread (() => item.OnPropertyChanged ("Title"));
                 });
 
             }
-            // This is the number of items passed in, counted again after all moves.
+            // This is the number of items passed in.
             return items.Count ();
         }
 	}

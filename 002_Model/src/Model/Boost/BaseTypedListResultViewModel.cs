@@ -152,16 +152,16 @@ namespace Model.Boost
             // end
             IsBusy = false;
             Button.Disabled = false;
-            ProgressTitle = ProgressTitleComplete (freedSize);
             Button.Title = ButtonTitleEmpty;
 
             // go completed screen
             if (ParentViewModel?.ResultsCount == 0)
                 ParentViewModel.ActivateCompleteState();
 
-            // Runs last so the base OnSelectionChange recomputes titles from what is still
-            // checked, overriding the complete text set above.
+            // The base OnSelectionChange recomputes the button from what is still checked; the
+            // complete text is set after it, so that it stands.
             OnFixedItems ();
+            ProgressTitle = ProgressTitleComplete (freedSize);
         }
 
         protected virtual void OnWillFixItems () {}

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's account API server (sign-up, sign-in, user, plan, config, version, push
-// token) and the antivirus SDK download; plain: keeps accounts in memory on 127.0.0.1 and answers every
-// account with an unpaid trial plan. Only a test's own in-process call (SetPlan) changes a plan.
+// token), the antivirus SDK download and the software update download; plain: keeps accounts in memory
+// on 127.0.0.1 and answers every account with an unpaid trial plan. Only a test's own in-process call
+// (SetPlan) changes a plan. An update archive is served only when it is given at the start.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,7 +17,7 @@ namespace ApiServer
 {
     public static class Program
     {
-        // ApiServer <port> [stream=version,...]
+        // ApiServer <port> [stream=version[:archive],...]
         public static void Main(string[] args)
         {
             Server.Start(int.Parse(args[0]), args.Length > 1 ? args[1] : null);
@@ -44,13 +45,15 @@ namespace ApiServer
         readonly Dictionary<string, Account> _tokens = new Dictionary<string, Account>();
         readonly HashSet<string> _challenges = new HashSet<string>();
         readonly List<object> _versions = new List<object>();
+        readonly Dictionary<string, byte[]> _updates = new Dictionary<string, byte[]>();
         readonly byte[] _sdkZip;
 
         public int Port { get; private set; }
         public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
         public string SdkUrl { get { return Url + SdkZipPath.TrimStart('/'); } }
 
-        // Port 0 picks a free port. versions: "live=1.2.0,beta=1.3.0".
+        // Port 0 picks a free port. versions: "live=1.2.0,beta=1.3.0:/path/update.zip"; a version's
+        // archive (a zip file, or a folder that is zipped) is served at its url, others get 404.
         public static Server Start(int port, string versions = null)
         {
             if (port == 0)
@@ -72,8 +75,12 @@ namespace ApiServer
             Port = port;
             foreach (var pair in (versions ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries))
             {
-                var parts = pair.Split('=');
-                _versions.Add(new { releaseStream = parts[0], version = parts[1], url = Url + "update/" + parts[0] + "/" + parts[1] });
+                var parts = pair.Split('=', 2);
+                var version = parts[1].Split(':', 2);
+                string path = "update/" + parts[0] + "/" + version[0];
+                _versions.Add(new { releaseStream = parts[0], version = version[0], url = Url + path });
+                if (version.Length > 1)
+                    _updates["/" + path] = Archive(version[1]);
             }
             using (var ms = new MemoryStream())
             {
@@ -114,7 +121,19 @@ namespace ApiServer
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    // A request that fails, e.g. when the client has dropped its connection, fails alone.
+                    try
+                    {
+                        Handle(context);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.Error.WriteLine(e.Message);
+                        context.Response.Abort();
+                    }
+                });
             }
         }
 
@@ -127,6 +146,10 @@ namespace ApiServer
             {
                 response.ContentType = "application/zip";
                 bytes = _sdkZip;
+            }
+            else if (request.HttpMethod == "GET" && _updates.TryGetValue(request.Url.AbsolutePath, out bytes))
+            {
+                response.ContentType = "application/zip";
             }
             else
             {
@@ -220,6 +243,12 @@ namespace ApiServer
                 case "GET version":
                     return _versions;
             }
+            if (route.StartsWith("GET update/", StringComparison.Ordinal))
+            {
+                status = 404;
+                error = "No update archive for " + route;
+                return null;
+            }
 
             if (account == null)
             {
@@ -263,6 +292,17 @@ namespace ApiServer
             string token = NewToken();
             _tokens[token] = account;
             return token;
+        }
+
+        static byte[] Archive(string path)
+        {
+            if (File.Exists(path))
+                return File.ReadAllBytes(path);
+            using (var ms = new MemoryStream())
+            {
+                ZipFile.CreateFromDirectory(path, ms);
+                return ms.ToArray();
+            }
         }
 
         static string NewToken()

@@ -7,8 +7,9 @@ namespace Utilizr
 	{
 		public static int Exec(string fileName, params string[] args)
 		{
-			// The arguments form one command line, so a caller quotes an argument that holds spaces.
-			var info = new ProcessStartInfo(fileName, string.Join(" ", args)) { UseShellExecute = false };
+			// The program and its arguments form one command line as typed at a shell, so a caller
+			// quotes an argument that holds spaces; /bin/sh splits it into words.
+			var info = new ProcessStartInfo("/bin/sh", new[] { "-c", fileName + " " + string.Join(" ", args) }) { UseShellExecute = false };
 			using (var process = Process.Start(info)) {
 				process.WaitForExit();
 				return process.ExitCode;

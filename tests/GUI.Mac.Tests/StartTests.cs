@@ -214,6 +214,45 @@ namespace GUI.Mac.Tests
 			Assert.Equal (files, Directory.GetFiles (AppInfo.AppDirectory).Select (f => f + File.GetLastWriteTimeUtc (f)).ToArray ());
 		}
 
+		// On the beta stream Check For Updates in the status menu finds 9.9.9: its archive is unpacked
+		// into the program's folder, the success alert is shown (then the updater hides) and the
+		// relaunch script runs to its end, where `open` is a script here that notes what it opens.
+		[Fact]
+		public void UpdateFromStatusMenuUnpacksAndRelaunches ()
+		{
+			SignUp ();
+			var unpacked = Path.Combine (AppInfo.AppDirectory, TestApi.UpdateFile);
+			var bin = Directory.CreateDirectory (Path.Combine (TestHome.Dir, "bin")).FullName;
+			var opened = Path.Combine (bin, "opened");
+			File.WriteAllText (Path.Combine (bin, "open"), "#!/bin/sh\necho \"$1\" > \"" + opened + "\"\n");
+			File.SetUnixFileMode (Path.Combine (bin, "open"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+			var path = Environment.GetEnvironmentVariable ("PATH");
+			var stream = SharedDesktop.Settings.Instance.ReleaseStream;
+			var updated = new ManualResetEventSlim ();
+			SharedDesktop.SoftwareUpdate.UpdateEventHandler done = (s, userAction) => { if (userAction) updated.Set (); };
+			using (NoAutoScan ())
+			using (var program = new Program (Dashboard)) {
+				var menu = StatusMenu ();
+				SharedDesktop.Settings.Instance.ReleaseStream = "beta";
+				Environment.SetEnvironmentVariable ("PATH", bin + ":" + path);
+				SSApp.AppState.UpdateManager.UpdatedSuccessfully += done;
+				try {
+					OnMain (() => { menu.PerformActionForItem (Array.FindIndex (menu.ItemArray (), i => i.Title.StartsWith ("Check For Updates", StringComparison.Ordinal))); return true; });
+					Assert.True (updated.Wait (15000), "updated successfully");
+					Assert.Equal ("9.9.9", File.ReadAllText (unpacked));
+					Assert.True (SpinWait.SpinUntil (() => OnMain (() => Outlet<TouchBlockView> (program.Window, "updateOverlay").Hidden), 5000), "updater hidden");
+					var app = Path.GetFullPath (AppInfo.AppDirectory + "../..").TrimEnd ('/');
+					Assert.True (SpinWait.SpinUntil (() => File.Exists (opened) && File.ReadAllText (opened) == app + "\n", 20000), "relaunch script ran");
+				} finally {
+					SSApp.AppState.UpdateManager.UpdatedSuccessfully -= done;
+					Environment.SetEnvironmentVariable ("PATH", path);
+					SharedDesktop.Settings.Instance.ReleaseStream = stream;
+					File.Delete (unpacked);
+				}
+			}
+			SSApp.AppState.LogOut (true);
+		}
+
 		// A logout forced by an API error shows a notification through NSUserNotificationCenter;
 		// clicking its button brings the window back and removes it.
 		[Fact]

@@ -34,7 +34,9 @@ namespace Utilizr.Rest
             public string Message { get; private set; }
         }
 
-        static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        // A pooled connection is dropped after 5 s idle, before the server drops it (15 s after a
+        // request), so no request goes out on a connection that the server is closing.
+        static readonly HttpClient Http = new HttpClient(new SocketsHttpHandler { PooledConnectionIdleTimeout = TimeSpan.FromSeconds(5) }) { Timeout = TimeSpan.FromSeconds(30) };
 
         public RestClient(string serviceUrl)
         {

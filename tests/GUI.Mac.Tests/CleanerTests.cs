@@ -323,8 +323,9 @@ namespace GUI.Mac.Tests
 			}
 		}
 
-		// Old cache files, old logs and the trash are found; removing with the log group unticked
-		// (it also lists /var/log) deletes the cache and trash items only.
+		// Old cache files, old logs and the trash (a file, and a folder with its file) are found;
+		// removing with the log group unticked (it also lists /var/log) deletes the cache and trash
+		// items only, and counts every byte removed.
 		[Fact]
 		public void JunkRemovesTickedGroups ()
 		{
@@ -335,6 +336,9 @@ namespace GUI.Mac.Tests
 			var log = Old (Path.Combine (TestHome.Dir, "Library", "Logs", "cleaners-" + id + ".log"), "log");
 			var trash = Path.Combine (Directory.CreateDirectory (Path.Combine (TestHome.Dir, ".Trash")).FullName, "cleaners-" + id + ".txt");
 			File.WriteAllText (trash, "trash");
+			var trashFolder = Path.Combine (TestHome.Dir, ".Trash", "folder-" + id);
+			var inner = Path.Combine (Directory.CreateDirectory (trashFolder).FullName, "inner.txt");
+			File.WriteAllText (inner, "inner");
 			SignUpPaid ();
 			var pushed = new Pushed ();
 			var section = new ShredderViewModel (Push (pushed));
@@ -345,15 +349,15 @@ namespace GUI.Mac.Tests
 				var groups = cells.Select (c => (GroupedJunkShredderItem) c.Item).ToList ();
 				Assert.Contains (log, groups.Single (g => g.Group == JunkShredderGroup.LogFile).SubItems.Select (i => i.FullPath));
 				Assert.Equal (new [] { cache }, groups.Single (g => g.Group == JunkShredderGroup.CachedFile).SubItems.Select (i => i.FullPath).Where (p => p.Contains (id)));
-				Assert.Equal (new [] { trash }, groups.Single (g => g.Group == JunkShredderGroup.TrashFile).SubItems.Select (i => i.FullPath).Where (p => p.Contains (id)));
+				Assert.Equal (new [] { trash, trashFolder, inner }.OrderBy (p => p), groups.Single (g => g.Group == JunkShredderGroup.TrashFile).SubItems.Select (i => i.FullPath).Where (p => p.Contains (id)).OrderBy (p => p));
 
 				cells.Single (c => ((GroupedJunkShredderItem) c.Item).Group == JunkShredderGroup.LogFile).CheckBox.PerformClick (null);
 				// Whole groups are removed: the ticked ones must hold only what this test made.
 				Assert.All (groups.Where (g => g.Checked).SelectMany (g => g.SubItems), i => Assert.Contains (id, i.FullPath));
 				Click (model, "Remove");
 
-				Assert.True (SpinWait.SpinUntil (() => !File.Exists (cache) && !File.Exists (trash), 10000));
-				Assert.True (SpinWait.SpinUntil (() => results.ProgressTitle == "10 B Space Successfully Removed", 10000), results.ProgressTitle);
+				Assert.True (SpinWait.SpinUntil (() => !File.Exists (cache) && !File.Exists (trash) && !Directory.Exists (trashFolder), 10000));
+				Assert.True (SpinWait.SpinUntil (() => results.ProgressTitle == "15 B Space Successfully Removed", 10000), results.ProgressTitle);
 				Assert.True (File.Exists (freshCache));
 				Assert.True (File.Exists (log));
 			} finally {
@@ -363,6 +367,8 @@ namespace GUI.Mac.Tests
 				Directory.Delete (Path.GetDirectoryName (freshCache), true);
 				File.Delete (log);
 				File.Delete (trash);
+				if (Directory.Exists (trashFolder))
+					Directory.Delete (trashFolder, true);
 			}
 		}
 

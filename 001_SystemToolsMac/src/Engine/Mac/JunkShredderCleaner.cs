@@ -103,7 +103,6 @@ namespace Engine.Mac {
 
         private void OnItemCleaned(string path) {
             JunkShredderItem item;
-            // Children of a removed trash folder are not items of their own.
             if (!_itemsByPath.TryGetValue(path, out item))
                 return;
 
@@ -154,8 +153,14 @@ namespace Engine.Mac {
             _trashTidyCleaner.ContinueCleaning = true;
 
             // Trash items are cleaned one at a time, and a failure is logged and skipped so the
-            // rest still get cleaned.
+            // rest still get cleaned. Items inside a folder removed before them went with it, so
+            // they are only counted, as the trash cleaner counts them.
+            var removedFolders = new List<string>();
             foreach (var item in trashJunk) {
+                if (removedFolders.Any((p) => item.FullPath.StartsWith(p + System.IO.Path.DirectorySeparatorChar))) {
+                    OnItemCleaned(item.FullPath);
+                    continue;
+                }
                 try {
                     TrashTidyItem trashItem;
                     // Directories need a directory wrapper; wrapping them as files would point the
@@ -168,6 +173,8 @@ namespace Engine.Mac {
                     }
                     trashItem.DeletePending = true;
                     _trashTidyCleaner.CleanItem(trashItem);
+                    if (!item.IsFile)
+                        removedFolders.Add(item.FullPath);
                 }
                 catch (Exception e) {
                     Log.Exception(e);

@@ -12,6 +12,7 @@ using ixvaZo;
 using Model;
 using Model.AV;
 using Model.Boost;
+using ObjCRuntime;
 using Util;
 using View;
 using ViewController;
@@ -306,6 +307,27 @@ namespace GUI.Mac.Tests
 				DeleteDir (destroyed);
 				SignUp ();
 			}
+		}
+
+		// Every progress report of a quarantine move, the last one too, reaches the main thread.
+		[Fact]
+		public async Task QuarantineReportsProgressOnMainThread ()
+		{
+			var file = PlantThreat ("Desktop", true);
+			var main = new Thread (MainLoop.Run) { IsBackground = true };
+			main.Start ();
+			var reports = new List<bool> ();
+			try {
+				Assert.True (SpinWait.SpinUntil (() => MainLoop.IsRunning, 5000));
+				var found = new ScanFileResult { FilePath = file, MalwareName = "Test.Malware", MalwareType = "malware", AdditionalInfo = "test" };
+				Assert.Single (await Quarantine.Instance.QuarantineItems (p => reports.Add (MainLoop.IsMainThread), found));
+			} finally {
+				MainLoop.Stop ();
+				main.Join ();
+				await Quarantine.Instance.PurgeItems (null, Quarantine.Instance.Items.Where (i => i.Item.OriginalPath == file).ToArray ());
+				DeleteDir (file);
+			}
+			Assert.Equal (new [] { true, true }, reports);
 		}
 
 		// An allowed (whitelisted) file is left out of a later scan's results and count.

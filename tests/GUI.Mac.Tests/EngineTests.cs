@@ -1,36 +1,64 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using Engine.Mac;
 using SystemToolsMac;
 using Xunit;
+using static GUI.Mac.Tests.TestApp;
 
 namespace GUI.Mac.Tests
 {
 	public class EngineTests
 	{
-		// Without signatures the engine refuses the scan: the scan ends as aborted instead of
-		// waiting for a completion that never comes.
+		// Runs the scanner to its end; a second completion, if one comes, is counted too.
+		static AbstractScanningCompleteEventArgs Scan (AbstractScanner scanner, out int completions)
+		{
+			AbstractScanningCompleteEventArgs result = null;
+			var count = 0;
+			using (var done = new ManualResetEventSlim ()) {
+				EventHandler<AbstractScanningCompleteEventArgs> completed = (s, e) => { result = e; Interlocked.Increment (ref count); done.Set (); };
+				scanner.ScannerCompleted += completed;
+				Assert.True (scanner.StartScanningAsync (scanner.ScannerType));
+				Assert.True (done.Wait (TimeSpan.FromSeconds (30)));
+				Thread.Sleep (500);
+				scanner.ScannerCompleted -= completed;
+			}
+			completions = count;
+			return result;
+		}
+
+		// Without signatures the engine fails to initialise: the SDK setup's init throws, so its
+		// retry runs instead of reporting the engine loaded, and the scan ends as aborted. With
+		// them back, the next scan ends without error, and the engine's completed event and the
+		// scanner's come once each.
 		[Fact]
 		public void RefusedScanEndsAborted ()
 		{
+			EnsureSdk ();
 			var signatures = Path.Combine (Directory.CreateDirectory (AviraSDK.SDKPath).FullName, "signatures.txt");
 			var original = File.Exists (signatures) ? File.ReadAllText (signatures) : null;
 			File.Delete (signatures);
+			var scanner = Scanners.Instance.QAntivirus;
 			try {
-				var scanner = Scanners.Instance.QAntivirus;
-				AbstractScanningCompleteEventArgs result = null;
-				using (var done = new ManualResetEventSlim ()) {
-					EventHandler<AbstractScanningCompleteEventArgs> completed = (s, e) => { result = e; done.Set (); };
-					scanner.ScannerCompleted += completed;
-					Assert.True (scanner.StartScanningAsync (scanner.ScannerType));
-					Assert.True (done.Wait (TimeSpan.FromSeconds (30)));
-					scanner.ScannerCompleted -= completed;
-				}
-				Assert.True (result.Aborted);
+				var statuses = new List<string> ();
+				Assert.ThrowsAny<Exception> (() => AviraSDK.InitialiseSDK ((done, total, status) => statuses.Add (status)));
+				Assert.DoesNotContain ("Antivirus Engine Loaded", statuses);
+				Assert.True (Scan (scanner, out _).Aborted);
 			} finally {
 				if (original != null)
 					File.WriteAllText (signatures, original);
+			}
+
+			var engineCompleted = 0;
+			EventHandler counted = (s, e) => Interlocked.Increment (ref engineCompleted);
+			Antivirus.Instance.QuickScanCompleted += counted;
+			try {
+				Assert.False (Scan (scanner, out var completions).Aborted);
+				Assert.Equal (1, completions);
+				Assert.Equal (1, engineCompleted);
+			} finally {
+				Antivirus.Instance.QuickScanCompleted -= counted;
 			}
 		}
 

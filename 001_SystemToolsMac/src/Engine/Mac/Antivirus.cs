@@ -98,6 +98,7 @@ namespace Engine.Mac
 					     // This blocks the background worker until the SDK reports back.
 					     // _initialised becomes true only when init returns no error.
 					     ManualResetEvent initDone = new ManualResetEvent(false);
+					     NSError initError = null;
 					     HelperClient.AVInit(_sdkPath, (error) =>
 					                                   {
 						                                   Log.Info(_logCat, "sdk init callback");
@@ -110,9 +111,13 @@ namespace Engine.Mac
 							                                   _initialised = true;
 						                                   }
 
+						                                   initError = error;
 						                                   initDone.Set();
 					                                   });
 					     initDone.WaitOne();
+					     // An init error is thrown, so EndInit throws it to the caller.
+					     if (initError != null)
+						     throw new NSErrorException(initError);
 				     }), null, true, null);
 		}
 
@@ -151,10 +156,16 @@ namespace Engine.Mac
 			}
 
 			// The scan type is reset only after the update is dispatched. The switch has no case
-			// for NONE, so resetting first would drop the final update.
+			// for NONE, so resetting first would drop the final update. The completed event of
+			// the finished scan comes after the reset, so its handlers can start another scan.
 			if (progress.Complete)
 			{
+				ScanType completedScanType = CurrentScanType;
 				CurrentScanType = ScanType.NONE;
+				if (completedScanType == ScanType.QUICK)
+					OnQuickScanCompleted();
+				else if (completedScanType == ScanType.SYSTEM)
+					OnSystemScanCompleted();
 			}
 		}
 

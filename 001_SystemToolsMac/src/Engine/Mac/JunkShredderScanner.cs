@@ -119,9 +119,9 @@ namespace Engine.Mac
             if (!isFile)
                 return;
 
-            // Counters are plain longs updated from child scanner callbacks without locks.
-            _totalScannedBytes += bytes;
-            _totalScanned++;
+            // The two child scanners call back in parallel, so the counters are updated atomically.
+            Interlocked.Add(ref _totalScannedBytes, bytes);
+            Interlocked.Increment(ref _totalScanned);
 
             var item = new JunkShredderItem(group, filePath, bytes, isFile);
 
@@ -135,8 +135,8 @@ namespace Engine.Mac
 
             if (isFile)
             {
-                _totalFound++;
-                _totalFoundBytes += bytes;
+                Interlocked.Increment(ref _totalFound);
+                Interlocked.Add(ref _totalFoundBytes, bytes);
             }
 
             var item = new JunkShredderItem(group, filePath, bytes, isFile);

@@ -201,9 +201,12 @@ namespace Engine.Mac
             }).ConfigureAwait(false);
 
             // Always report completion, even for an empty array where the loop never runs. Because
-            // of ConfigureAwait(false), this report can run on a pool thread instead of the main
-            // thread.
-            progress?.Invoke(1);
+            // of ConfigureAwait(false), this code can run on a pool thread, so the report goes to
+            // the main thread as the loop's reports do.
+            InvokeOnMainThread(() =>
+            {
+                progress?.Invoke(1);
+            });
 
             return successful;
         }

@@ -57,26 +57,26 @@ namespace Model.AV {
                 _ProgressEstimator.Start();
             };
 
-            EventHandler scanCompleted = (object s, EventArgs e) => {
-                OnScannerCompleted(ScannerType);
-            };
-
             // Handlers attach only to the event set matching the scan mode, so one instance never
-            // reacts to the other scan kind.
+            // reacts to the other scan kind. The engine's completed events are not bridged:
+            // ScannerCompleted comes once, from the base class when Implementation returns.
             if (_isQuickScan) {
                 _AV.QuickScanStarted += scanStarted;
                 _AV.QuickScanProgressChanged += FireProgress;
-                _AV.QuickScanCompleted += scanCompleted;
             }
             else {
                 _AV.SystemScanStarted += scanStarted;
                 _AV.SystemScanProgressChanged += FireProgress;
-                _AV.SystemScanCompleted += scanCompleted;
             }
         }
 
         protected internal override void Implementation() {
             using (var mre = new ManualResetEventSlim(false)) {
+                // Initialisation is run synchronously by ending it straight after it begins. It
+                // comes before any handler is attached, so a failed init that throws leaves none
+                // behind.
+                _AV.EndInit(_AV.BeginInit());
+
                 // An interrupted helper also releases the wait, so the scan thread is not blocked
                 // forever; Results then keep their previous contents.
                 EventHandler helperInterrupted = (e, a) => {
@@ -93,9 +93,6 @@ namespace Model.AV {
                     mre.Set();
                 };
                 _AV.ScanAborted += scanAborted;
-
-                // Initialisation is run synchronously by ending it straight after it begins.
-                _AV.EndInit(_AV.BeginInit());
 
                 ScanProgressDelegate scanProgress = (progress) => {
                     if (progress.Complete) {

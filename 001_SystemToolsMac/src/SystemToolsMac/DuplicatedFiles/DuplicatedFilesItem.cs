@@ -248,9 +248,12 @@ namespace SystemToolsMac.DuplicatedFiles {
         public bool IsActiveDesiredState {
             get { return _isActiveDesiredState; }
             set {
-                // Sends no change notification for itself or ChangesPending, so bound views do not
-                // refresh when only this changes.
+                WillChangeValue(IsActiveDesiredStateKey);
+                // ChangesPending depends on this value too.
+                WillChangeValue(ChangesPendingKey);
                 _isActiveDesiredState = value;
+                DidChangeValue(IsActiveDesiredStateKey);
+                DidChangeValue(ChangesPendingKey);
             }
         }
         [Foundation.Export(ModifiedDateKey)]

@@ -118,11 +118,12 @@ namespace SystemToolsMac.DuplicatedFiles
                     indexNumber++;
                     DuplicatedFilesSize += pFile.TotalDupSize;
                     // Throwing out of the callback is the only way to stop the native scan. The
-                    // catch below ends the scan quietly.
+                    // catch below ends a stopped scan quietly; any other failure is left to the
+                    // base class, which reports it as an error.
                     if (cancelToken.IsCancellationRequested) throw new Exception("Scanner Stopped");
                 });
             }
-            catch (Exception)
+            catch (Exception) when (cancelToken.IsCancellationRequested)
             {
             }
         }

@@ -79,6 +79,9 @@ namespace SystemToolsMac.TrashTidy
 			BytesCleaned = 0;
 			try {
 				foreach (TrashTidyItem item in FoundItems) {
+					// A stop ends the loop here too, as cleanFile does not check it.
+					if (!ContinueCleaning)
+						break;
 					try {
 						CleanItem (item);
 					} catch (Exception e) {

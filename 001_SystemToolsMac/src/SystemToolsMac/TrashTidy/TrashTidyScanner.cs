@@ -176,7 +176,13 @@ namespace SystemToolsMac.TrashTidy
 			foreach (var childDir in iDirInfo.GetDirectories()) {
 				if (cancelToken.IsCancellationRequested)
 					return;
-				this.WalkDirectory (childDir, parent);
+				// A subfolder that cannot be walked is logged and skipped, as a file is, so its
+				// siblings and the files of this folder are still listed.
+				try {
+					this.WalkDirectory (childDir, parent);
+				} catch (Exception ex) {
+					Log.Exception (ex);
+				}
 			}
 		}
 

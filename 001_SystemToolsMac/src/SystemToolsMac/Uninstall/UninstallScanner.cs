@@ -101,13 +101,12 @@ namespace SystemToolsMac.Uninstall {
                         query.StartQuery();
                     });
 
-                    // Waits at most 90 seconds for the gathering to finish; after that the scan
-                    // fails with an exception.
+                    // Waits at most 90 seconds for the gathering to finish; after that the query
+                    // is stopped and the scan fails with an exception.
                     completeNotification.WaitOne(TimeSpan.FromSeconds(90));
+                    query.StopQuery();
                     if(timeout)
                         throw new Exception("Timed out when searching for application locations");
-
-                    query.StopQuery();
                 }
 
                 // Reads the results after StopQuery, so the set no longer changes while it is
@@ -210,11 +209,11 @@ namespace SystemToolsMac.Uninstall {
                 new LogsScanner(app)
             };
 
-            // This count is never incremented, so every progress event here reports 0 scanned
-            // items.
+            // Counts each associated item found, so the progress events report the running total.
             int scannedTotal = 0;
             EventHandler<AssociatedItemEventArgs> assocatedAggregatedCounter = (s, e) =>
             {
+                scannedTotal++;
                 OnScannerProgress(new UninstallItemEventArgs(app, processingIndex, totalToProcess, scannedTotal));
                 OnAssociatedItemFound(s, e);
             };

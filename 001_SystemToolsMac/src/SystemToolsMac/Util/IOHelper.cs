@@ -20,9 +20,8 @@ namespace SystemToolsMac.Util
             // The attributes are read for the link itself rather than its target, so a symbolic
             // link reports SymbolicLink here.
             var attributes = NSFileManager.DefaultManager.GetAttributes(filePath);
-            // The Type value is read directly, so a path without attributes throws instead of
-            // returning false.
-            return attributes.Type.Value == NSFileType.SymbolicLink;
+            // A path without attributes (removed, or unreadable) is not an alias.
+            return attributes?.Type == NSFileType.SymbolicLink;
         }
 
         public static bool DirectoryIsAlias(IDirectoryInfo directoryInfo)
@@ -33,7 +32,7 @@ namespace SystemToolsMac.Util
         public static bool DirectoryIsAlias(string directoryPath)
         {
             var attributes = NSFileManager.DefaultManager.GetAttributes(directoryPath);
-            return attributes.Type.Value == NSFileType.SymbolicLink;
+            return attributes?.Type == NSFileType.SymbolicLink;
         }
 
         public static bool FileIsHidden(IFileInfo fileInfo)

@@ -409,6 +409,18 @@ namespace GUI.Mac.Tests
 				CaptureDisplay (smart, m => pushed = m);
 				var sections = new List<CompoundScanViewModel> ();
 				smart.CompoundScanCompleted += (s, e) => sections.Add (e);
+				// The dashboard opened from the side menu while the scan runs: its section circles,
+				// whose navigation is off until the scan ends, don't fade under the mouse.
+				nfloat? hovered = null;
+				smart.CompoundScanCompleted += (s, e) => {
+					if (hovered != null)
+						return;
+					var page = new GenericViewController (smart);
+					new ContentPageViewController ().SetContent (page, smart);
+					var circle = Descendants (page.View).OfType<ProgressItemView> ().First ();
+					circle.MouseEntered (new NSEvent ());
+					hovered = circle.AlphaValue;
+				};
 				// The scan ends by selecting the dashboard.
 				using (var done = new ManualResetEventSlim ()) {
 					EventHandler<MenuSelectedEventArgs> selected = (s, e) => done.Set ();
@@ -422,6 +434,7 @@ namespace GUI.Mac.Tests
 				}
 
 				Assert.Equal (new [] { side.AntivirusQuickscanOverviewViewModel, side.SystemBoostOverviewViewModel, side.DiskCleanerOverviewViewModel, side.WebSecurityOverviewViewModel }, sections);
+				Assert.Equal (1, hovered);
 				Assert.True (smart.HasResults);
 				Click (smart.Buttons.Single ());
 				var results = Assert.IsType<SmartScanResultsViewModel> (pushed);

@@ -97,9 +97,9 @@ namespace Util
 			cell.Item = item as Model.MenuItem;
 			if (!cell.HasClickHandler) {
 				cell.CellClicked += (object sender, Model.MenuItem e) => {
-					// The check uses the item captured when the handler was first attached, not
-					// the cell's current item.
-					if(_vm.IsScanning && item.Type != MenuType.Dashboard){
+					// The check uses the clicked cell's current item, not the one the handler was
+					// first attached for.
+					if(_vm.IsScanning && e.Type != MenuType.Dashboard){
 						return;
 					}
 					if(ItemPicked != null){
@@ -109,7 +109,7 @@ namespace Util
 			}
 			if (!cell.HasDoubleClickHandler) {
 				cell.CellDoubleClicked += (object sender, Model.MenuItem e) => {
-					if(_vm.IsScanning && item.Type != MenuType.Dashboard){
+					if(_vm.IsScanning && e.Type != MenuType.Dashboard){
 						return;
 					}
 					if(ItemDoubleClicked != null){

@@ -53,14 +53,17 @@ namespace View
 
 				Refresh();
 
-				// A new Activated handler is added on every assignment and never removed, so
-				// reassigning the model stacks click handlers.
-				base.Activated += (sender, e) =>
-				{
-					if (!_model.Disabled)
-						_model.Clicked?.Invoke();
-				};
+				// The handler reads the current model, so it is attached once however often the
+				// model is reassigned.
+				base.Activated -= _model_Activated;
+				base.Activated += _model_Activated;
 			}
+		}
+
+		private void _model_Activated(object sender, EventArgs e)
+		{
+			if (!_model.Disabled)
+				_model.Clicked?.Invoke();
 		}
 
 		private void _model_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -69,8 +72,8 @@ namespace View
 		}
 
 		/// <summary>
-		/// Clicked is raised only when the button is enabled and the model is not disabled; with no
-		/// model set, this throws.
+		/// Clicked is raised only when the button is enabled and no model, or a model that is not
+		/// disabled, is set.
 		/// </summary>
 		public override void MouseUp(NSEvent theEvent)
 		{
@@ -79,7 +82,7 @@ namespace View
 			if (!this.Enabled)
 				return;
 
-			if (!_model.Disabled)
+			if (_model == null || !_model.Disabled)
 				Clicked?.Invoke(this, null);
 		}
 
@@ -102,7 +105,7 @@ namespace View
 
 			// After a backing-property change, such as moving to a screen with another scale, the
 			// background is set to black and back after 0.05 s so it is redrawn.
-			NSWindow.Notifications.ObserveDidChangeBackingProperties((sender, e) =>
+			BackingPropertiesObserver = NSWindow.Notifications.ObserveDidChangeBackingProperties((sender, e) =>
 			{
 				DispatchQueue.CurrentQueue.DispatchAfter(new DispatchTime(DispatchTime.Now, TimeSpan.FromSeconds(0.05)), () =>
 				{
@@ -111,6 +114,14 @@ namespace View
 					this.BackgroundColor = backgroundColor;
 				});
 			});
+		}
+
+		NSObject BackingPropertiesObserver;
+		protected override void Dispose(bool disposing)
+		{
+			// The observer is held by the notification centre, so it is removed with the button.
+			BackingPropertiesObserver?.Dispose();
+			base.Dispose(disposing);
 		}
 
 		private void Refresh()

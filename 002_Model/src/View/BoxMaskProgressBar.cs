@@ -26,8 +26,8 @@ namespace View
         private NSView Bar;
 
         /// <summary>
-        /// Built from a nib through this constructor; Initialize runs later in AwakeFromNib so
-        /// subviews are not created twice.
+        /// Built from a nib through this constructor or the handle one; Initialize runs later in
+        /// AwakeFromNib so subviews are not created twice.
         /// </summary>
         public BoxMaskProgressBar(NSCoder coder) : base(coder)
         { }
@@ -39,7 +39,6 @@ namespace View
 
         public BoxMaskProgressBar(IntPtr handle) : base(handle)
         {
-            Initialize();
         }
 
         public float Progress

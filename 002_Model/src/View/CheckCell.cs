@@ -112,8 +112,9 @@ namespace View
 			else if (e.PropertyName == "GroupChecked")
 			{
 				var group = Item as BaseGroupItem;
-				// Null GroupChecked shows as mixed, even though the button disallows choosing
-				// mixed by clicking.
+				// Null GroupChecked shows as mixed. The button allows mixed only while it shows it,
+				// or the mixed state would be set as on; a click still never leaves it mixed.
+				CheckBox.AllowsMixedState = !group.GroupChecked.HasValue;
 				CheckBox.State = !group.GroupChecked.HasValue
 					? NSCellStateValue.Mixed
 					: group.GroupChecked.Value

@@ -9,7 +9,7 @@ namespace View
 {
     /// <summary>
     /// A 44-point ring with its value centred inside it and a small title 3 points below. The
-    /// intrinsic size of 44 × 60 leaves room for the 44-point ring, the 3-point gap and the
+    /// intrinsic size of 44 × 63 leaves room for the 44-point ring, the 3-point gap and the
     /// 16-point title.
     /// </summary>
     [Register("MiniCircularProgressView")]
@@ -69,7 +69,7 @@ namespace View
         {
             get
             {
-                return new CGSize(44, 60);
+                return new CGSize(44, 63);
             }
         }
     }

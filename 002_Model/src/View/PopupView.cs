@@ -149,9 +149,9 @@ namespace View
             Cross.Frame = new CGRect (Frame.Width - 27 - 25, 27, 27, 27);
 
             Label.SizeToFit ();
-            // Label width is Frame.Width - iconMaxX + 10 - 25; with width 311 and icon max X 52
-            // that gives 244.
-            Label.Frame = new CGRect (Icon.Frame.GetMaxX () + 10, Icon.Frame.GetMidY () - Label.Frame.Height / 2, Frame.Width - Icon.Frame.GetMaxX () + 10 - 25, Label.Frame.Height);
+            // Label width is Frame.Width - iconMaxX - 10 - 25; with width 311 and icon max X 52
+            // that gives 224.
+            Label.Frame = new CGRect (Icon.Frame.GetMaxX () + 10, Icon.Frame.GetMidY () - Label.Frame.Height / 2, Frame.Width - Icon.Frame.GetMaxX () - 10 - 25, Label.Frame.Height);
 
             // Message height is measured at the 25pt-margined width with a 10000 cap, so long text
             // is never clipped vertically.

@@ -102,6 +102,9 @@ namespace View
 				if (_item == value)
 					return;
 
+				// The old item must stop updating this view once it is replaced.
+				if (_item != null)
+					_item.PropertyChanged -= Item_PropertyChanged;
 				_item = value;
 				OnPropertyChanged ("Item");
 			}
@@ -271,6 +274,8 @@ namespace View
 					SubSubtitle.StringValue = Item.SubSubtitle ?? string.Empty;
 					SubSubtitle.TextColor = Style.Color.ParseHex ("#888888").ToNSColor ();
 					Progress.Value = Item.Progress;
+					DisableMouseOver = Item.DisableMouseOver;
+					DisableClick = Item.DisableClick;
 
 					if (Item.IconFile != null) {
 						Icon.Image = NSImage.ImageNamed (Item.IconFile);
@@ -347,17 +352,16 @@ namespace View
 			} else if (e.PropertyName == "EmptyColor") {
 				Progress.EmptyColor = Item.EmptyColor;
 			} else if (e.PropertyName == "Title") {
-				// Unlike the initial binding, a null title here leaves a null value rather than an
-				// empty string.
-				Title.AttributedStringValue = Item.Title?.ToAttributedString (Title.Font, NSTextAlignment.Right);
+				// As in the initial binding, a null title becomes an empty string.
+				Title.AttributedStringValue = Item.Title?.ToAttributedString (Title.Font, NSTextAlignment.Right) ?? new NSAttributedString (string.Empty);
 			} else if (e.PropertyName == "Subtitle") {
-				Subtitle.AttributedStringValue = Item.Subtitle?.ToAttributedString (Subtitle.Font, NSTextAlignment.Right);
+				Subtitle.AttributedStringValue = Item.Subtitle?.ToAttributedString (Subtitle.Font, NSTextAlignment.Right) ?? new NSAttributedString (string.Empty);
 			} else if (e.PropertyName == "SubSubtitle") {
 				SubSubtitle.StringValue = Item.SubSubtitle ?? string.Empty;
 			} else if (e.PropertyName == "Progress") {
 				Progress.Value = Item.Progress;
 			} else if (e.PropertyName == "IconFile") {
-				Icon.Image = NSImage.ImageNamed (Item.IconFile);
+				Icon.Image = Item.IconFile != null ? NSImage.ImageNamed (Item.IconFile) : null;
 			} else if (e.PropertyName == "IsInProgress") {
 				Spinning = Item.IsInProgress;
 			} else if (e.PropertyName == "DisableMouseOver") {

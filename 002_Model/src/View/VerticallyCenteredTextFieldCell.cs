@@ -49,6 +49,8 @@ namespace View {
 			if (bound.Size.Height < titleRect.Size.Height) {
 				bound.Location = new CGPoint (titleRect.Location.X, theRect.Location.Y + (theRect.Size.Height - bound.Size.Height) / 2);
 				bound.Size = new CGSize (titleRect.Size.Width, bound.Size.Height);
+			} else {
+				return titleRect;
 			}
 			return base.TitleRectForBounds (bound);
 		}

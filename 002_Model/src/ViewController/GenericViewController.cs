@@ -31,7 +31,6 @@ namespace ViewController {
 		#region Constructors
 		public GenericViewController (IntPtr handle) : base (handle)
 		{
-			Initialize ();
 		}
 
 		[Export ("initWithCoder:")]

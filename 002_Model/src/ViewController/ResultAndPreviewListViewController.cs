@@ -36,7 +36,6 @@ namespace ViewController {
 
 		public ResultAndPreviewListViewController (IntPtr handle) : base (handle)
 		{
-			Initialize ();
 		}
 
 		[Export ("initWithCoder:")]
@@ -156,8 +155,8 @@ namespace ViewController {
 		}
 
 		/// <summary>
-		/// Runs from the handle constructor and AwakeFromNib. It uses the outlets and ViewModel, so
-		/// both must already be set.
+		/// Runs from AwakeFromNib, once the outlets are connected. It uses ViewModel too, so
+		/// SetViewModel must come before the view is loaded.
 		/// </summary>
 		private void Initialize ()
 		{

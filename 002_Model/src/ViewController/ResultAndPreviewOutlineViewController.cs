@@ -62,12 +62,11 @@ namespace ViewController
         public BoxMaskProgressBar ProgressBar;
 
         /// <summary>
-        /// Initialize reads ViewModel, which is unset at this point, so this constructor path
-        /// relies on a model already being available.
+        /// Initialize is left to AwakeFromNib, since the outlets and ViewModel are unset at this
+        /// point.
         /// </summary>
         public ResultAndPreviewOutlineViewController(IntPtr handle) : base(handle)
         {
-            Initialize();
         }
 
         [Export("initWithCoder:")]
@@ -198,8 +197,7 @@ namespace ViewController
 
         void Initialize()
         {
-            // Called from both the handle constructor and AwakeFromNib, so on a path that runs
-            // both, a second progress bar is added and the table is bound twice.
+            // Called from AwakeFromNib only, so the progress bar is added and the table bound once.
             TableView.RowHeight = 45;
             TableView.ColumnAutoresizingStyle = NSTableViewColumnAutoresizingStyle.Uniform;
             ViewModel.ListHelper.Bind(TableView, false, ViewModel.LoadColumns());

@@ -25,7 +25,6 @@ namespace ViewController
 
         public ResultListViewController (IntPtr handle) : base(handle)
         {
-            Initialize ();
         }
 
         [Export ("initWithCoder:")]

@@ -48,12 +48,11 @@ namespace ViewController
 		#region Init
 
 		/// <summary>
-		/// The handle constructor initializes right away. The coder and nib constructors leave
-		/// initializing to AwakeFromNib, so Initialize runs once for each path.
+		/// Every constructor leaves initializing to AwakeFromNib, when the outlets are connected,
+		/// so Initialize runs once for each path.
 		/// </summary>
 		public SettingsViewController (IntPtr handle) : base (handle)
 		{
-			Initialize();
 		}
 		
 		[Export ("initWithCoder:")]

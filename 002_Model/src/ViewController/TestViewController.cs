@@ -39,7 +39,6 @@ namespace ViewController
     {
         public TestViewController (IntPtr handle) : base (handle)
         {
-            Initialize ();
         }
 
         [Export ("initWithCoder:")]
@@ -57,8 +56,8 @@ namespace ViewController
         public override void AwakeFromNib ()
         {
             base.AwakeFromNib ();
-            // Initialize runs here rather than in the coder constructor because the TableView
-            // outlet is only connected once the nib has loaded.
+            // Initialize runs here rather than in the coder or handle constructor because the
+            // TableView outlet is only connected once the nib has loaded.
             Initialize ();
         }
 

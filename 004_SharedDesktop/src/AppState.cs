@@ -203,6 +203,7 @@ namespace SharedDesktop
                 if (response.meta.statusCode == 200)
                 {
                     Utilizr.Loadable<ApiCredentials>.Instance.Pwd(newPassword);
+                    Utilizr.Loadable<ApiCredentials>.SaveInstance();
                     NotificationManager.ShowAdHocNotification(GetText.L.@_("Your password has been updated successfully."));
                 }
             }

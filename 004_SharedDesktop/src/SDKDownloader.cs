@@ -9,7 +9,7 @@ using Utilizr.Logging;
 namespace SharedDesktop
 {
     /// <summary>
-    /// Downloads definition archives to a temp file, unpacks them into the target folder, and
+    /// Downloads definition archives to temp files, unpacks them into the target folder, and
     /// retries after connection failures until it succeeds.
     /// </summary>
     public class SDKDownloader
@@ -108,9 +108,12 @@ namespace SharedDesktop
             }
             finally
             {
-                // delete the temp file if it exists
-                try { File.Delete(_tempFile); }
-                catch { }
+                // delete the temp files if they exist
+                for (int i = 0; i < _files.Length; i++)
+                {
+                    try { File.Delete(TempFile(i)); }
+                    catch { }
+                }
             }
 
         }
@@ -156,19 +159,24 @@ namespace SharedDesktop
             // result.
             AsyncHelper.BeginExecute(delegate
             {
-                foreach (string s in _files)
+                for (int i = 0; i < _files.Length && _ex == null; i++)
                 {
-                    // Every URL writes to the same temp file with FileMode.Create, so each one
-                    // overwrites the last.
-                    DownloadFile(new Uri(s), _tempFile);
+                    // Each URL writes to its own temp file, so no archive overwrites another.
+                    DownloadFile(new Uri(_files[i]), TempFile(i));
                 }
+                _downloadWait.Set();
             });
 
-            // Set is called after each file, so the wait ends as soon as the first file finishes
-            // or fails.
+            // Set is called once every file has finished or one has failed.
             _downloadWait.WaitOne();
 
             return _ex == null;
+        }
+
+        // The first URL downloads to _tempFile, each further one to its own file beside it.
+        private string TempFile(int index)
+        {
+            return index == 0 ? _tempFile : _tempFile + index;
         }
 
         private void DownloadFile(Uri uri, string location)
@@ -215,13 +223,11 @@ namespace SharedDesktop
 
                 UpdateProgress(1,1,_status);
                 Log.Info("SDK", string.Format("Download Complete {0}", uri.AbsolutePath));
-                _downloadWait.Set();
             }
             catch (Exception ex)
             {
                 Log.Exception("SDK", ex, string.Format("Failed to download {0}", uri.AbsolutePath));
                 _ex = ex;
-                _downloadWait.Set();
             }
         }
 
@@ -245,39 +251,45 @@ namespace SharedDesktop
                     Directory.CreateDirectory(_savapiDir);
                 }
 
-                if (!File.Exists(_tempFile))
+                // Each downloaded archive is extracted in turn.
+                for (int i = 0; i < _files.Length; i++)
                 {
-                    throw new Exception(string.Format("Zip file {0} not found", _tempFile));
-                }
-
-                using (ZipFile zp = new ZipFile(_tempFile))
-                {
-                    // Every entry is checked before anything is extracted, so one bad path rejects
-                    // the whole archive and nothing gets written.
-                    foreach (ZipEntry entry in zp.Entries)
+                    if (!File.Exists(TempFile(i)))
                     {
-                        if (!IsInsideFolder(_savapiDir, entry.FileName))
-                        {
-                            throw new Exception(string.Format("Zip entry {0} is outside the target folder", entry.FileName));
-                        }
+                        throw new Exception(string.Format("Zip file {0} not found", TempFile(i)));
                     }
 
-                    UpdateProgress(0,zp.Entries.Count,_status);
-
-                    zp.ExtractProgress += delegate(object sender, ExtractProgressEventArgs args)
+                    using (ZipFile zp = new ZipFile(TempFile(i)))
                     {
-                        if (args.EventType == ZipProgressEventType.Extracting_AfterExtractEntry)
+                        // Every entry is checked before anything is extracted, so one bad path rejects
+                        // the whole archive before any of it is written.
+                        foreach (ZipEntry entry in zp.Entries)
                         {
-                            UpdateProgress(args.EntriesExtracted, args.EntriesTotal, _status);
+                            if (!IsInsideFolder(_savapiDir, entry.FileName))
+                            {
+                                throw new Exception(string.Format("Zip entry {0} is outside the target folder", entry.FileName));
+                            }
                         }
-                    };
 
-                    zp.ExtractAll(_savapiDir);
+                        UpdateProgress(0,zp.Entries.Count,_status);
 
-                    Log.Info("SDK", "Extract Complete");
-                    // An empty archive counts as a failure, so the outer loop tries again.
-                    return zp.Entries.Count > 0;
+                        zp.ExtractProgress += delegate(object sender, ExtractProgressEventArgs args)
+                        {
+                            if (args.EventType == ZipProgressEventType.Extracting_AfterExtractEntry)
+                            {
+                                UpdateProgress(args.EntriesExtracted, args.EntriesTotal, _status);
+                            }
+                        };
+
+                        zp.ExtractAll(_savapiDir);
+
+                        Log.Info("SDK", "Extract Complete");
+                        // An empty archive counts as a failure, so the outer loop tries again.
+                        if (zp.Entries.Count == 0)
+                            return false;
+                    }
                 }
+                return true;
             }
             catch (Exception ex)
             {

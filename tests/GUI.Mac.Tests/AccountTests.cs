@@ -269,14 +269,15 @@ namespace GUI.Mac.Tests
 				// Signed out, so neither carries a sign-in token.
 				var urls = browser.WaitForUrls (2);
 				Assert.Contains ("https://login." + SharedDesktop.Brand.Config.Instance.BrandUrl + "/forgotten-password", urls);
-				Assert.Contains ("http://support." + SharedDesktop.Brand.Config.Instance.BrandUrl, urls);
+				Assert.Contains ("https://support." + SharedDesktop.Brand.Config.Instance.BrandUrl, urls);
 				Assert.True (refused.Wait (10000));
 			} finally {
 				app.APIClient.AuthenticationError -= onRefused;
 			}
 		}
 
-		// Signed in, a page opens with the sign-in token that login fetched, escaped into the query.
+		// Signed in, a page opens with the sign-in token that login fetched, escaped into the query,
+		// and only over https.
 		[Fact]
 		public void SignedInPagesCarryTheSignInToken ()
 		{
@@ -289,7 +290,9 @@ namespace GUI.Mac.Tests
 
 			AppDelegate.Instance.showHelp (null);
 
-			Assert.Equal (app.WebsiteLinks.Help + "?loginToken=" + Uri.EscapeDataString (token), browser.WaitForUrls (1) [0]);
+			var url = browser.WaitForUrls (1) [0];
+			Assert.Equal (app.WebsiteLinks.Help + "?loginToken=" + Uri.EscapeDataString (token), url);
+			Assert.StartsWith ("https://", url);
 		}
 
 		static View.ActionButton PageButton (MainWindowController window, Model.ContentButtonViewModel model)

@@ -214,6 +214,25 @@ namespace GUI.Mac.Tests
 			Assert.Equal (files, Directory.GetFiles (AppInfo.AppDirectory).Select (f => f + File.GetLastWriteTimeUtc (f)).ToArray ());
 		}
 
+		// The hourly check and the user's check started together: the user's finds the updater busy
+		// and is turned away, so only one check runs. The hourly check's thread is held at its start
+		// (an AsyncLocal's handler runs on each thread that the test's context flows to, before that
+		// thread's work) until the user's check has been asked for.
+		[Fact]
+		public void UpdateCheckWhileBusyIsTurnedAway ()
+		{
+			var updates = SSApp.AppState.UpdateManager;
+			var asked = new ManualResetEventSlim ();
+			var held = new AsyncLocal<bool> (e => { if (e.ThreadContextChanged && e.CurrentValue) asked.Wait (); });
+			held.Value = true;
+			var hourly = updates.CheckForUpdatesAsync (SharedDesktop.Settings.Instance.ReleaseStream);
+			held.Value = false;
+			var user = updates.CheckForUpdatesAsync (SharedDesktop.Settings.Instance.ReleaseStream, true);
+			asked.Set ();
+			updates.EndCheckForUpdates (hourly);
+			Assert.Null (user);
+		}
+
 		// On the beta stream Check For Updates in the status menu finds 9.9.9: its archive is unpacked
 		// into the program's folder, the success alert is shown (then the updater hides) and the
 		// relaunch script runs to its end, where `open` is a script here that notes what it opens.

@@ -129,14 +129,6 @@ namespace SharedDesktop.FileDuplicates
                 throw new ArgumentException(string.Format("{0} doesn't contain any paths", "directories"));
             }
 
-            // Blacklist entries add to earlier calls and are never cleared, so paths from a
-            // previous scan keep applying.
-            if (blacklistedDescendantDirectories != null)
-            {
-                BlacklistedDescendantDirectories.AddRange(blacklistedDescendantDirectories);
-                BlacklistedDescendantDirectories = BlacklistedDescendantDirectories.Distinct().ToList();
-            }
-
             lock (WORK_LOCK)
             {
                 // A second start while a scan or clean is running is silently ignored rather than
@@ -144,6 +136,14 @@ namespace SharedDesktop.FileDuplicates
                 if (IsWorking)
                 {
                     return;
+                }
+
+                // Blacklist entries add to earlier calls and are never cleared, so paths from a
+                // previous scan keep applying.
+                if (blacklistedDescendantDirectories != null)
+                {
+                    BlacklistedDescendantDirectories.AddRange(blacklistedDescendantDirectories);
+                    BlacklistedDescendantDirectories = BlacklistedDescendantDirectories.Distinct().ToList();
                 }
 
                 try

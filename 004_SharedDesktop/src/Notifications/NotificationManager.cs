@@ -28,7 +28,7 @@ namespace SharedDesktop.Notifications
                 //if this because of an error
                 if(args.Reason == LogoutReason.APIError)
                 {
-                    OnShowTrayNotification(new SimpleToastNotificationEventArgs(NotificationType.Error, _("Authentication Error"), _(string.Format("You have been logged out of {0} due to an authentication error\nError:{1}", Loadable<Config>.Instance.BrandDisplayName, args.Message)), null, null, 10 * 1000));
+                    OnShowTrayNotification(new SimpleToastNotificationEventArgs(NotificationType.Error, _("Authentication Error"), _("You have been logged out of {0} due to an authentication error\nError:{1}", Loadable<Config>.Instance.BrandDisplayName, args.Message), null, null, 10 * 1000));
                 }
             };
         }

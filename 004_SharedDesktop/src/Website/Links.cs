@@ -34,7 +34,7 @@ namespace SharedDesktop.Website
         [Obfuscation(Exclude = true, Feature = "renaming")]
         public string HomeUrl
         {
-            get { return string.Format("http://{0}", Config.Instance.BrandUrl); }
+            get { return string.Format("https://{0}", Config.Instance.BrandUrl); }
         }
 
         [Obfuscation(Exclude = true, Feature = "renaming")]
@@ -58,7 +58,7 @@ namespace SharedDesktop.Website
         [Obfuscation(Exclude = true, Feature = "renaming")]
         public string Help
         {
-            get { return string.Format("http://support.{0}", Config.Instance.BrandUrl); }
+            get { return string.Format("https://support.{0}", Config.Instance.BrandUrl); }
         }
 
         [Obfuscation(Exclude = true, Feature = "renaming")]
@@ -96,7 +96,7 @@ namespace SharedDesktop.Website
         [Obfuscation(Exclude = true, Feature = "renaming")]
         public string ContactSupport
         {
-            get { return string.Format("http://support.{0}/#lb-contact", Config.Instance.BrandUrl); }
+            get { return string.Format("https://support.{0}/#lb-contact", Config.Instance.BrandUrl); }
         }
 
         /// <summary>

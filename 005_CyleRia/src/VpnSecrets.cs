@@ -19,7 +19,7 @@ namespace CyleRia
 
         /// <summary>
         /// No transform is applied, so the secrets are written in the same form the serializer
-        /// produces.
+        /// produces, to a file that only its owner may read or write.
         /// </summary>
         protected override string CustomDesializeStep(string source)
         {
@@ -28,6 +28,8 @@ namespace CyleRia
 
         protected override string CustomSerializeStep(string source)
         {
+            File.Open(getLoadPath(), FileMode.OpenOrCreate).Dispose();
+            File.SetUnixFileMode(getLoadPath(), UnixFileMode.UserRead | UnixFileMode.UserWrite);
             return source;
         }
 

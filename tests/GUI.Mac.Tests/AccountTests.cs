@@ -72,6 +72,8 @@ namespace GUI.Mac.Tests
 			Assert.True (completed.Wait (10000));
 			Assert.True (app.IsLoggedIn);
 			Assert.Equal (email, Details.Instance.EmailAddress);
+			// The VPN secrets that login fetches are kept in a file that only the user may read.
+			Assert.Equal (UnixFileMode.UserRead | UnixFileMode.UserWrite, File.GetUnixFileMode (Path.Combine (Utilizr.Info.AppInfo.DataDirectory, "certs.jdat")));
 		}
 
 		// Ticking "Run on startup" in Settings saves the option to prefs.jdat and registers the

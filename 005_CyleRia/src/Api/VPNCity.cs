@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Newtonsoft.Json;
 using Utilizr;
@@ -58,7 +59,7 @@ namespace CyleRia.Api
             for (int i = 0; i < 2; i++)
             {
                 double d = 0;
-                double.TryParse(vals[i], out d);
+                double.TryParse(vals[i], NumberStyles.Float, CultureInfo.InvariantCulture, out d);
                 ret[i] = d;
             }
             return ret;

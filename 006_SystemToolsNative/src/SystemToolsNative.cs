@@ -332,18 +332,17 @@ namespace SystemToolsNative {
         }
 
         /// <summary>
-        /// This is the read side of SetItemPath. The setter takes an NSUrl, but this getter exposes
-        /// the value typed as NSString.
+        /// This is the read side of SetItemPath, typed as the NSUrl that the setter takes.
         /// </summary>
-        public virtual NSString ItemPath {
+        public virtual NSUrl ItemPath {
             [Export("ItemPath")]
             get {
-                NSString ret;
+                NSUrl ret;
                 if ((this.IsDirectBinding)) {
-                    ret = Runtime.GetNSObject<NSString>(Messaging.IntPtr_objc_msgSend(this.Handle, selItemPathHandle));
+                    ret = Runtime.GetNSObject<NSUrl>(Messaging.IntPtr_objc_msgSend(this.Handle, selItemPathHandle));
                 }
                 else {
-                    ret = Runtime.GetNSObject<NSString>(Messaging.IntPtr_objc_msgSendSuper(this.SuperHandle, selItemPathHandle));
+                    ret = Runtime.GetNSObject<NSUrl>(Messaging.IntPtr_objc_msgSendSuper(this.SuperHandle, selItemPathHandle));
                 }
                 return ret;
             }

@@ -392,6 +392,36 @@ namespace GUI.Mac.Tests
 			}
 		}
 
+		// Job 9: once the quick scan has found a threat, the overview's circle stays in the issues
+		// colour while the clean system scan runs and when it ends.
+		[Fact]
+		public void AntivirusOverviewKeepsIssuesOfEarlierScan ()
+		{
+			EnsureSdk ();
+			SignUp ();
+			var threat = PlantThreat ("Desktop");
+			var clean = Directory.CreateDirectory (Path.Combine (TestHome.Dir, "clean-" + Guid.NewGuid ().ToString ("N"))).FullName;
+			var root = SwapSystemScanLocations (new [] { clean });
+			try {
+				var side = new SideMenuViewController ();
+				var overview = side.AntivirusOverviewViewModel;
+				// From the quick scan's end on, the circle's colour is taken at each of its changes.
+				var colours = new List<NSColor> ();
+				side.QuickScanViewModel.ScanCompleted += (s, e) => overview.OverviewProgressItem.PropertyChanged += (o, p) => colours.Add (overview.OverviewProgressItem.ProgressColor);
+				using (var done = new ManualResetEventSlim ()) {
+					side.SystemScanViewModel.ScanCompleted += (s, e) => done.Set ();
+					Click (overview.Buttons.Single ());
+					Assert.True (done.Wait (Timeout));
+				}
+				Assert.Equal (0, side.SystemScanViewModel.ResultsCount);
+				Assert.All (colours, c => Assert.Same (ColorHelper.RED_COLOR, c));
+			} finally {
+				SwapSystemScanLocations (root);
+				DeleteDir (threat);
+				Directory.Delete (clean);
+			}
+		}
+
 		// Job 8: Smart Scan runs the antivirus quick scan, Boost, Disk and Web Security in turn; a
 		// trial account with threats found gets the results page, with one row per section and
 		// the Fix Issues button.
@@ -429,6 +459,31 @@ namespace GUI.Mac.Tests
 				Assert.Equal ("Fix Issues", Assert.Single (results.Buttons).Title);
 			} finally {
 				DeleteDir (threat);
+			}
+		}
+
+		// Job 8: a logout during the Smart Scan's last section aborts it for good: the run is not
+		// marked complete when that section ends, and the page offers a new scan.
+		[Fact]
+		public void SmartScanAbortedInLastSectionStaysAborted ()
+		{
+			EnsureSdk ();
+			OpenMainWindow ();
+			SignUp ();
+			var side = new SideMenuViewController ();
+			var smart = side.SmartScanViewModel;
+			using (var ended = new ManualResetEventSlim ()) {
+				smart.CompoundScanCompleted += (s, e) => { if (e == side.WebSecurityOverviewViewModel) ended.Set (); };
+				Click (smart.Buttons.Single ());
+				Poll (() => side.FireWallViewModel.IsScanning);
+				try {
+					SSApp.AppState.LogOut (true);
+					Assert.True (ended.Wait (Timeout));
+					Assert.False (SpinWait.SpinUntil (() => smart.IsComplete, 1000));
+					Assert.Equal ("Start Scan", smart.Buttons.Single ().Title);
+				} finally {
+					SignUp ();
+				}
 			}
 		}
 	}

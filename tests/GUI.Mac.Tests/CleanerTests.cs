@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
+using System.Threading.Tasks;
 using AppKit;
 using CyleRia.User;
 using Engine.Mac;
@@ -79,6 +82,15 @@ namespace GUI.Mac.Tests
 			return pushed.Single ();
 		}
 
+		// A table that hands out its last cell again, as AppKit hands a cell scrolled out of view to
+		// another row.
+		sealed class ReusingTable : NSTableView
+		{
+			public NSView Cell;
+
+			public override NSView MakeView (string identifier, Foundation.NSObject owner) => Cell;
+		}
+
 		static IEnumerable<ItemCell> Cells (NSTableView table)
 		{
 			return Enumerable.Range (0, (int) table.RowCount).SelectMany (r => Enumerable.Range (0, (int) table.ColumnCount).Select (c => table.GetView (c, r, false))).OfType<ItemCell> ();
@@ -152,10 +164,15 @@ namespace GUI.Mac.Tests
 				var offCell = cells.Single (c => ((StartupResultItem) c.Item).Item.AppPath == off);
 				Assert.Equal (NSCellStateValue.On, onCell.CheckBox.State);
 				Assert.Equal (NSCellStateValue.Off, offCell.CheckBox.State);
+				// A name cell made for one row and reused for the other follows the row it now shows.
+				var reusing = new ReusingTable ();
+				reusing.Cell = results.HandleGetView ("SimpleIconCell", (StartupResultItem) onCell.Item, reusing);
+				var reused = (SimpleIconCell) results.HandleGetView ("SimpleIconCell", (StartupResultItem) offCell.Item, reusing);
 
 				onCell.CheckBox.PerformClick (null);
 				offCell.CheckBox.PerformClick (null);
 				Assert.EndsWith ("(Modified)", ((StartupResultItem) onCell.Item).Title);
+				Assert.Equal (((StartupResultItem) offCell.Item).Title, reused.Title.StringValue);
 				Click (model, "Save Changes");
 
 				Assert.True (SpinWait.SpinUntil (() => results.ProgressTitle == "2 Applications Updated", 10000), results.ProgressTitle);
@@ -398,6 +415,37 @@ namespace GUI.Mac.Tests
 				SignUpTrial ();
 				if (wasOn)
 					helper.EnableFirewallWithCallback (e => { });
+			}
+		}
+
+		// The firewall's section scan waits for its animation's last frame; when the main thread is
+		// held up past that frame, no later frame signals the finished wait.
+		[Fact]
+		public void FirewallScanEndsCleanlyWithBusyMainThread ()
+		{
+			var disposed = 0;
+			EventHandler<FirstChanceExceptionEventArgs> late = (s, e) => {
+				if (e.Exception is ObjectDisposedException && new StackTrace ().ToString ().Contains (nameof (FirewallViewModel)))
+					Interlocked.Increment (ref disposed);
+			};
+			// A pool thread for every tick that arrives while the main thread is held.
+			ThreadPool.GetMinThreads (out var workers, out var ports);
+			ThreadPool.SetMinThreads (workers + 40, ports);
+			AppDomain.CurrentDomain.FirstChanceException += late;
+			try {
+				var vm = new FirewallViewModel (Push (new Pushed ()));
+				// Run off the main thread, as the Web Security section runs it; once the animation
+				// has begun, the main thread is kept busy for longer than it runs.
+				var scan = Task.Run (vm.StartScanning);
+				Assert.True (SpinWait.SpinUntil (() => vm.Progress < 1, 10000));
+				vm.InvokeOnMainThread (() => Thread.Sleep (1500));
+				Assert.True (scan.Wait (10000));
+				Thread.Sleep (500);
+				Assert.True (vm.IsComplete);
+				Assert.Equal (0, disposed);
+			} finally {
+				AppDomain.CurrentDomain.FirstChanceException -= late;
+				ThreadPool.SetMinThreads (workers, ports);
 			}
 		}
 

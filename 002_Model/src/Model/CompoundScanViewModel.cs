@@ -54,7 +54,7 @@ namespace Model
                         }
                     }
 
-                    var colour = a.HasResults ? IssuesColour : ColorHelper.GREEN_COLOR;
+                    var colour = HasResults ? IssuesColour : ColorHelper.GREEN_COLOR;
                     OverviewProgressItem.ProgressColor = colour;
                     OverviewProgressSegment.Color = colour;
 
@@ -367,9 +367,9 @@ namespace Model
             if (IsComplete)
             {
                 // This pushes the first child with results. FirstOrDefault returns null when none
-                // has any.
+                // has any, and then nothing is pushed.
                 var viewModel = Items.FirstOrDefault(a => a.HasResults);
-                viewModel.PushResultsView();
+                viewModel?.PushResultsView();
             }
         }
     }

@@ -270,11 +270,11 @@ namespace Model
 
                     view.ItemPropertyChanged += s =>
                     {
-                        // The handler closes over the item from cell creation. After reuse it may
-                        // read that item rather than the one bound now.
+                        // The handler reads the item bound now, not the one from cell creation,
+                        // because a reused cell is rebound to another group.
                         if (s == "SubItems")
                         {
-                            view.Title.StringValue = $"{item.SubItems.Count:N0}";
+                            view.Title.StringValue = $"{((GroupedJunkShredderItem)view.Item).SubItems.Count:N0}";
                         }
                     };
                 }
@@ -305,7 +305,7 @@ namespace Model
                         {
                             // With no TotalSize this shows a formatted zero; "??" binds the whole
                             // right side, so the ToBytesString call runs only then.
-                            view.Title.StringValue = item.TotalSize ?? 0L.ToBytesString(0);
+                            view.Title.StringValue = ((GroupedJunkShredderItem)view.Item).TotalSize ?? 0L.ToBytesString(0);
                         }
                     };
                 }

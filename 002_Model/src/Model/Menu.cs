@@ -102,11 +102,10 @@ namespace Model
         {
             foreach (var toplevel in Items) {
                 toplevel.Active = false;
-                if (toplevel.SubItems != null && toplevel.SubItems.Contains(item)) {
+                if (toplevel.SubItems != null) {
                     foreach (var subitem in toplevel.SubItems) {
                         subitem.Active = item == subitem;
                     }
-                    break;
                 }
             }
         }

@@ -180,9 +180,14 @@ namespace Model
                 }
             }
 
-            // Reached only when the loop was not left by an abort.
+            // An abort that lands while the last sub-scan runs ends the loop normally, so it is
+            // checked again here; an aborted run stays in the state AbortScan left.
             InvokeOnMainThread(() =>
             {
+                if (Aborted)
+                {
+                    return;
+                }
                 _isScanning = false;
                 _isComplete = true;
                 OnPropertyChanged("IsScanning", "IsComplete");

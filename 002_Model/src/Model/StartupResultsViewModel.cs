@@ -176,7 +176,7 @@ namespace Model
                 {
                     cell = new View.SimpleIconCell { Identifier = columnId, };
                     cell.ItemPropertyChanged += (obj) => {
-                        cell.Title.StringValue = item.Title;
+                        cell.Title.StringValue = ((StartupResultItem) cell.Item).Title;
                     };
                 }
                 cell.BindItem(item);

@@ -222,7 +222,7 @@ namespace Util
                 }
                 else if (cachedImage != null)
                 {
-                    cachedImage.DrawInRect(new CGRect(0, 0, cachedImageSize.Width, cachedImageSize.Height), CGRect.Empty, NSCompositingOperation.SourceOver, 1f);
+                    cachedImage.DrawInRect(dstSpacePortionRect, CGRect.Empty, NSCompositingOperation.SourceOver, 1f);
                     return;
                 }
 
@@ -232,7 +232,7 @@ namespace Util
                 // that image as the cache.
                 var image = new NSImage(cachedImageSize);
                 image.LockFocus();
-                ImageHelper.DrawNinePartImage(dstSpacePortionRect,
+                ImageHelper.DrawNinePartImage(new CGRect(CGPoint.Empty, cachedImageSize),
                                       slices[0], slices[1], slices[2],
                                       slices[3], slices[4], slices[5],
                                       slices[6], slices[7], slices[8],
@@ -240,7 +240,7 @@ namespace Util
                                       false);
                 image.UnlockFocus();
                 cachedImage = image;
-                cachedImage.DrawInRect(new CGRect(0, 0, cachedImageSize.Width, cachedImageSize.Height), CGRect.Empty, NSCompositingOperation.SourceOver, 1f);
+                cachedImage.DrawInRect(dstSpacePortionRect, CGRect.Empty, NSCompositingOperation.SourceOver, 1f);
             }
 
             /// <summary>

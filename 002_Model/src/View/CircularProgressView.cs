@@ -58,10 +58,10 @@ namespace View
 
 			// Line width is one eighteenth of the width, e.g. 90 points wide gives a 5 point line
 			// and a 42.5 radius, keeping the stroke inside the bounds.
-			var lineWidth = dirtyRect.Width / 18;
-			var radius = dirtyRect.Width / 2 - lineWidth / 2;
+			var lineWidth = Bounds.Width / 18;
+			var radius = Bounds.Width / 2 - lineWidth / 2;
 			var context = NSGraphicsContext.CurrentContext.GraphicsPort;
-			context.AddEllipseInRect (new CGRect (dirtyRect.Width / 2 - radius, dirtyRect.Height / 2 - radius, 2 * radius, 2 * radius));
+			context.AddEllipseInRect (new CGRect (Bounds.Width / 2 - radius, Bounds.Height / 2 - radius, 2 * radius, 2 * radius));
 			EmptyColor.SetStroke ();
 			context.SetLineWidth (lineWidth);
 			context.StrokePath ();
@@ -72,7 +72,7 @@ namespace View
 			nfloat start = (nfloat)(Math.PI / 2);
 
 			LineColor.SetStroke ();
-			context.AddArc ((nfloat)(dirtyRect.Width / 2.0), (nfloat)(dirtyRect.Height / 2.0), (nfloat)(radius), start, start - (nfloat)(Value * (Math.PI*2)), true);
+			context.AddArc ((nfloat)(Bounds.Width / 2.0), (nfloat)(Bounds.Height / 2.0), (nfloat)(radius), start, start - (nfloat)(Value * (Math.PI*2)), true);
 
 			context.StrokePath ();
 		}

@@ -17,6 +17,9 @@ namespace GUI.Mac
 	{
 		MainWindowController mainWindowController;
 		public StatusMenuManager MenuManager = new StatusMenuManager ();
+		// The click handlers of the last notification shown; each new notification replaces them.
+		NSObject notificationObserver;
+		EventHandler<UNCDidActivateNotificationEventArgs> notificationActivated;
 
 		public static AppDelegate Instance
 		{
@@ -168,7 +171,10 @@ namespace GUI.Mac
 			notification.InformativeText = s.Description;
 			notification.UserInfo = NSDictionary.FromObjectAndKey(new NSString(s.ID.ToString()), new NSString("ID"));
 
-			NSNotificationCenter.DefaultCenter.AddObserver (new NSString ("NSUserNotificationDefaultActionNotification"), (NSNotification n) => {
+			if (notificationObserver != null) {
+				NSNotificationCenter.DefaultCenter.RemoveObserver (notificationObserver);
+			}
+			notificationObserver = NSNotificationCenter.DefaultCenter.AddObserver (new NSString ("NSUserNotificationDefaultActionNotification"), (NSNotification n) => {
 				if (n.UserInfo.ContainsKey (new NSString ("NSUserNotificationAction"))) {
 					SSApp.AppState.NotificationManager.ClickNotificationLink (Int32.Parse (n.UserInfo [new NSString ("NSUserNotificationAction")].ToString ()));
 				}
@@ -177,7 +183,8 @@ namespace GUI.Mac
 				NSUserNotificationCenter.DefaultUserNotificationCenter.RemoveDeliveredNotification (notification);
 			});
 
-			NSUserNotificationCenter.DefaultUserNotificationCenter.DidActivateNotification += (sender, args) => {
+			NSUserNotificationCenter.DefaultUserNotificationCenter.DidActivateNotification -= notificationActivated;
+			notificationActivated = (sender, args) => {
 				var c = (NSUserNotificationCenter)sender;
 				var n = args.Notification;
 				switch (n.ActivationType) {
@@ -199,6 +206,7 @@ namespace GUI.Mac
 				LoadWindow ();
 				c.RemoveDeliveredNotification (n);
 			};
+			NSUserNotificationCenter.DefaultUserNotificationCenter.DidActivateNotification += notificationActivated;
 
 			NSUserNotificationCenter.DefaultUserNotificationCenter.ShouldPresentNotification = (NSUserNotificationCenter c, NSUserNotification n) => {
 				return true;

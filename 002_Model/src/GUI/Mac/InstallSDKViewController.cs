@@ -55,8 +55,8 @@ namespace GUI.Mac
 
 		void Initialise ()
 		{
-			title.StringValue = GetText.L._ ( string.Format("{0} Setup", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName) );
-			progressTitle.StringValue = GetText.L._ ( string.Format ("Please wait a few minutes while we complete your {0} setup", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName ));
+			title.StringValue = GetText.L._ ("{0} Setup", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName);
+			progressTitle.StringValue = GetText.L._ ("Please wait a few minutes while we complete your {0} setup", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName);
 			progressBar.Progress = 0;
 			progressText.StringValue = GetText.L._ ("Please wait...");
 		}

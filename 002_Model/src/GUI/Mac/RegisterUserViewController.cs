@@ -86,7 +86,7 @@ namespace GUI.Mac
 		void Initialise ()
 		{
 			/// HEADER
-			var largetTitle = GetText.L._ (string.Format ("Create your FREE {0} Account", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName));
+			var largetTitle = GetText.L._ ("Create your FREE {0} Account", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName);
 
 			// The brand name's position is found in the translated title, so the styled range
 			// follows it wherever a translation places it.
@@ -122,7 +122,7 @@ namespace GUI.Mac
 			var policy = GetText.L._ ("Policy Policies");
 			// Each link is found by searching the formatted sentence for its text, so the link
 			// ranges follow a translation's word order.
-			var agreementText = GetText.L._ (string.Format ("By creating an account you agree to our {0}, {1} and {2}", eula, terms, policy));
+			var agreementText = GetText.L._ ("By creating an account you agree to our {0}, {1} and {2}", eula, terms, policy);
 
 			var mutableString = new NSMutableAttributedString (agreementText);
 			mutableString.BeginEditing ();

@@ -64,9 +64,9 @@ namespace GUI.Mac
 		{
 			// Reads the user name at load time, so the user details must already be populated when
 			// this view loads.
-			titleLine1.StringValue = GetText.L._ (string.Format("Congratulations {0}!", Loadable<CyleRia.User.Details>.Instance.Name));
+			titleLine1.StringValue = GetText.L._ ("Congratulations {0}!", Loadable<CyleRia.User.Details>.Instance.Name);
 			titleLine2.StringValue = GetText.L._ ("Your Free License Has Been Activated");
-			progressTitle.StringValue = GetText.L._ ( string.Format ("Please wait a few minutes while we complete your {0} setup", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName ));
+			progressTitle.StringValue = GetText.L._ ("Please wait a few minutes while we complete your {0} setup", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName);
 			progressBar.Progress = 0;
 			progressText.StringValue = GetText.L._ ("Please wait...");
 		}

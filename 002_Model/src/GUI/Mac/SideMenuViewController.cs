@@ -489,10 +489,11 @@ namespace GUI.Mac
 								if (viewModel.IsComplete && viewModel.HasResults)
 								{
 									viewModel.PushResultsView();
-									// Returning here skips DisplayContentView and the AddSubitems
-									// step below, so the results view from PushResultsView is the
-									// only page shown.
-									return;
+									// Leaving with no page skips DisplayContentView, so the results
+									// view from PushResultsView is the only page shown; the
+									// AddSubitems step below still runs.
+									pageView = null;
+									break;
 								}
 								else
 								{
@@ -505,7 +506,8 @@ namespace GUI.Mac
 								if (viewModel.IsComplete && viewModel.HasResults)
 								{
 									viewModel.PushResultsView();
-									return;
+									pageView = null;
+									break;
 								}
 								else
 								{
@@ -541,7 +543,8 @@ namespace GUI.Mac
 								if (viewModel.IsComplete && viewModel.HasResults)
 								{
 									viewModel.PushResultsView();
-									return;
+									pageView = null;
+									break;
 								}
 								else
 								{
@@ -554,7 +557,8 @@ namespace GUI.Mac
 								if (viewModel.IsComplete && viewModel.HasResults)
 								{
 									viewModel.PushResultsView();
-									return;
+									pageView = null;
+									break;
 								}
 								else
 								{
@@ -576,7 +580,8 @@ namespace GUI.Mac
 								if (viewModel.IsComplete && viewModel.HasResults)
 								{
 									viewModel.PushResultsView();
-									return;
+									pageView = null;
+									break;
 								}
 								else
 								{
@@ -589,7 +594,8 @@ namespace GUI.Mac
 								if (vm.IsComplete && vm.HasResults)
 								{
 									vm.PushResultsView();
-									return;
+									pageView = null;
+									break;
 								}
 								else
 								{
@@ -611,7 +617,8 @@ namespace GUI.Mac
 								if (viewModel.IsComplete && viewModel.HasResults)
 								{
 									viewModel.PushResultsView();
-									return;
+									pageView = null;
+									break;
 								}
 								else
 								{
@@ -622,7 +629,10 @@ namespace GUI.Mac
 						break;
 				}
 
-				MainWindowController.Instance.DisplayContentView(pageView);
+				if (pageView != null)
+				{
+					MainWindowController.Instance.DisplayContentView(pageView);
+				}
 
 				// The dashboard page is displayed first so that the smart-scan results are pushed
 				// on top of it.

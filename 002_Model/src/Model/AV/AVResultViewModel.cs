@@ -168,9 +168,8 @@ namespace Model.AV
                         succesfullyRepaired.Add(itemsToRepair[i]);
                     }
 
-                    // Uses i, not i + 1, so the bar stops one step short of full after the last
-                    // repair.
-                    var newProgress = lastProgress + ((float)i / listItems.Count);
+                    // Counts the repair just done, so the bar is full after the last repair.
+                    var newProgress = lastProgress + ((float)(i + 1) / listItems.Count);
                     InvokeOnMainThread(() => {
                         ActionProgress = newProgress;
                     });

@@ -110,6 +110,7 @@ namespace Model.Boost
 				ProgressTitle = ProgressTitleIdle;
 				Button.Title = ButtonTitleDefault;
 				Button.Disabled = false;
+				Button.BackgroundColor = Style.Color.FromNSColor(ColorHelper.GREEN_COLOR);
 			} else {
 				Button.Title = ButtonTitleEmpty;
 				Button.Disabled = true;

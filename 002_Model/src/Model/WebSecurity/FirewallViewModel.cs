@@ -262,7 +262,8 @@ namespace Model.WebSecurity
             if (error != null)
             {
                 Log.Info(string.Format("{0} received error", method));
-                OnFirewallError(turningOn, error);
+                // The handlers show a modal alert, which must run on the main thread.
+                InvokeOnMainThread(() => OnFirewallError(turningOn, error));
             }
             // Raised even on success so the UI rereads the real state once the helper has
             // finished.
@@ -384,20 +385,23 @@ namespace Model.WebSecurity
                 t.AutoReset = true;
                 t.Elapsed += (sender, e) =>
                 {
-                    counter++;
+                    // Each tick takes its own frame number; ticks past the last frame, which can
+                    // arrive before the stop takes effect, are dropped, so the last frame runs once.
+                    var frame = Interlocked.Increment(ref counter);
+                    if (frame > frames)
+                        return;
                     InvokeOnMainThread(() =>
                     {
                         // Frames 1 to 20 give progress 0.05 to 1.0 in steps of 0.05.
-                        float progress = counter / (float)frames;
+                        float progress = frame / (float)frames;
 
                         Progress = progress;
                         CircularProgress.Progress = progress;
                         Segment.Progress = progress;
 
-                        if (counter >= frames)
+                        if (frame == frames)
                         {
-                            // Stops the timer on the main thread. Ticks already queued may still
-                            // arrive, and those run the callback again.
+                            // Stops the timer on the main thread.
                             t.AutoReset = false;
                             t.Stop();
 

@@ -150,7 +150,8 @@ namespace GUI.Mac.Tests
 				InstallSdk ();
 				Assert.True (AviraSDK.IsSDKInstalled);
 				Assert.Equal (ApiServer.Server.Signatures, File.ReadAllLines (Path.Combine (AviraSDK.SDKPath, "signatures.txt")));
-				Assert.True (AviraSDK.InstallingSDK.WaitOne (0));
+				// The install is marked done right after SetupCompleted is raised.
+				Assert.True (AviraSDK.InstallingSDK.WaitOne (10000));
 			} finally {
 				if (aside != null) {
 					Directory.Delete (AviraSDK.SDKPath, true);

@@ -19,6 +19,9 @@ namespace GUI.Mac.Tests
 			var app = SSApp.AppState;
 			var email = TestApi.NewEmail ();
 			app.EndCreateAccount (app.CreateAccountAsync ("Test User", email, "Secret-123"));
+			// The push connection's token request, sent after sign-up, answers with the plan of that
+			// moment: it lands before a test changes the plan.
+			Assert.True (SpinWait.SpinUntil (() => app.RTMClient.IsConnected, 10000));
 			return email;
 		}
 

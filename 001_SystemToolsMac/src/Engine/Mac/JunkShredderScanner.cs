@@ -149,11 +149,15 @@ namespace Engine.Mac
 
         private void HandleScannerCompleted(AbstractScanner scanner)
         {
-            _scannersCompleted[scanner.ScannerType] = true;
+            // The two child scanners complete in parallel, so the state is read and written under a lock.
+            lock (_scannersCompleted)
+            {
+                _scannersCompleted[scanner.ScannerType] = true;
 
-            // Fires only after every scanner type has completed in this run.
-            if (_scannersCompleted.All(p => p.Value))
-                _completed.Set();
+                // Fires only after every scanner type has completed in this run.
+                if (_scannersCompleted.All(p => p.Value))
+                    _completed.Set();
+            }
         }
 
         protected virtual void OnItemScanned(JunkShredderItemEventArgs args)

@@ -1,5 +1,5 @@
 // Stand-in for the Objective-C runtime's message sending (objc_msgSend / objc_msgSendSuper) that the
-// bindings in 003_ixvaZo and 006_SystemToolsNative call. Each message goes to a managed stand-in of
+// bindings in src/ixvaZo and src/SystemToolsNative call. Each message goes to a managed stand-in of
 // the receiver's native class, picked by the class name; objects the native side creates get managed
 // peers of the bindings' classes. A block crosses as a GCHandle of its delegate, owned by the callee.
 using System;

@@ -27,7 +27,7 @@ namespace Model.AV {
             get {
                 // Quick and full scans report distinct scanner type codes, and the completion
                 // callback passes this value on.
-                return _isQuickScan ? 8 : 9;
+                return _isQuickScan ? ScannerID.AntivirusQuickScan : ScannerID.AntivirusSystemScan;
             }
         }
 

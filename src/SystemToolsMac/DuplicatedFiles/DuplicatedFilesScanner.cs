@@ -47,7 +47,7 @@ namespace SystemToolsMac.DuplicatedFiles
         /// <summary>
         /// This value is what the parameterless StartScanningAsync passes to the base class.
         /// </summary>
-        public override int ScannerType => 6;
+        public override int ScannerType => ScannerID.DuplicateFiles;
 
         /// <summary>
         /// Clears the results and totals so that a new scan starts from zero.

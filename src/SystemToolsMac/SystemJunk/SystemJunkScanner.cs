@@ -17,7 +17,7 @@ namespace SystemToolsMac.SystemJunk
 	public class SystemJunkScanner : AbstractScanner
 	{
 		public List<string> Blacklist { get; set; } = new List<string>();
-		public override int ScannerType => 1;
+		public override int ScannerType => ScannerID.SystemJunk;
 
 		bool _includeCacheFiles;
 		bool _includeLogFiles;

@@ -68,7 +68,7 @@ namespace SystemToolsMac.TrashTidy
 
 		public override int ScannerType {
 			get {
-				return 3;
+				return ScannerID.TrashTidy;
 			}
 		}
 

@@ -12,21 +12,21 @@ namespace System {
         /// </summary>
         public static void DeleteAsRoot(this IFileInfo fileInfo)
         {
-            PrivellegedFS.RemoveItemAtPath(fileInfo.FullName);
+            PrivilegedFS.RemoveItemAtPath(fileInfo.FullName);
         }
 
         public static void DeleteAsRoot(this IDirectoryInfo directoryInfo)
         {
-            PrivellegedFS.RemoveItemAtPath(directoryInfo.FullName);
+            PrivilegedFS.RemoveItemAtPath(directoryInfo.FullName);
         }
 
         public static void DeleteAsRoot (this DirectoryInfo directory) {
-            PrivellegedFS.RemoveItemAtPath (directory.FullName);
+            PrivilegedFS.RemoveItemAtPath (directory.FullName);
         }
 
         public static void RemoveItemAsRootAtPath(this NSFileManager manager, string path)
         {
-            PrivellegedFS.RemoveItemAtPath(path);
+            PrivilegedFS.RemoveItemAtPath(path);
         }
     }
 }

@@ -83,7 +83,7 @@ namespace SystemToolsMac {
                 {
                     // Uses -f so a file that is already gone does not make the shell fail; the
                     // path is quoted because it goes through "sh -c".
-                    Auth.ExecuteSHPrivillaged("rm", $"-f {QuoteForShell(iFile.FullName)}");
+                    Auth.ExecuteSHPrivileged("rm", $"-f {QuoteForShell(iFile.FullName)}");
                 }
                 else {
                     CustomIFileDeleteAction(iFile);
@@ -110,7 +110,7 @@ namespace SystemToolsMac {
                 {
                     // Uses -rf to match the recursive managed delete; the quoting keeps spaces and
                     // shell characters in the path literal.
-                    Auth.ExecuteSHPrivillaged("rm", $"-rf {QuoteForShell(directory.FullName)}");
+                    Auth.ExecuteSHPrivileged("rm", $"-rf {QuoteForShell(directory.FullName)}");
                 }
                 else {
                     CustomIDirectoryDeleteAction(directory);

@@ -5,7 +5,7 @@ namespace SystemToolsMac {
     {
         private static Authorization _auth;
 
-        public static int ExecuteSHPrivillaged(string cmd, string args)
+        public static int ExecuteSHPrivileged(string cmd, string args)
         {
             CreateAuth();
             // The whole command is passed to "sh -c" as a single argument, so callers must quote

@@ -10,13 +10,13 @@ namespace Engine.Mac {
 
     public class JunkShredderItemEventArgs : EventArgs {
         public JunkShredderItemEventArgs(JunkShredderItem item,
-            long totalScannned = 0L, long totalScannedBytes = 0L,
+            long totalScanned = 0L, long totalScannedBytes = 0L,
             long totalFound = 0L, long totalFoundBytes = 0L,
             long cleaningIndex = 0, long cleaningTotal = 0, long cleaningBytes = 0L) {
 
             Item = item;
 
-            TotalScanned = totalScannned;
+            TotalScanned = totalScanned;
             TotalScannedBytes = totalScannedBytes;
 
             TotalFound = totalFound;
@@ -90,7 +90,7 @@ namespace Engine.Mac {
         // Items that need privileged access are removed through the helper. Each item the two
         // cleaners remove is reported with the running count and bytes.
         public JunkShredderCleaner(IEnumerable<GroupedJunkShredderItem> toClean)
-            : base((f) => PrivellegedFS.RemoveItemAtPath(f.FullName), (d) => PrivellegedFS.RemoveItemAtPath(d.FullName)) {
+            : base((f) => PrivilegedFS.RemoveItemAtPath(f.FullName), (d) => PrivilegedFS.RemoveItemAtPath(d.FullName)) {
             _toClean = toClean;
             foreach (var item in toClean.SelectMany((p) => p.SubItems))
                 _itemsByPath[item.FullPath] = item;

@@ -62,7 +62,7 @@ namespace Engine.Mac
 
             _scannersCompleted = new Dictionary<int, bool>();
 
-            ResetScannersCompeltedState();
+            ResetScannersCompletedState();
         }
 
         public event EventHandler<JunkShredderItemEventArgs> ItemScanned, ItemFound;
@@ -73,7 +73,7 @@ namespace Engine.Mac
 
         public override bool Error => _junkScanner.Error || _trashScanner.Error;
 
-        private void ResetScannersCompeltedState()
+        private void ResetScannersCompletedState()
         {
             foreach (var scanner in _scanners) _scannersCompleted[scanner.ScannerType] = false;
         }
@@ -83,7 +83,7 @@ namespace Engine.Mac
             // Reset before the children start, so a fast completion cannot be lost.
             _completed.Reset();
 
-            ResetScannersCompeltedState();
+            ResetScannersCompletedState();
 
             _totalScanned = 0;
             _totalScannedBytes = 0;

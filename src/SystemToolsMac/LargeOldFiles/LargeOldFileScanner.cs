@@ -17,7 +17,7 @@ namespace SystemToolsMac.LargeOldFiles
         /// Any file whose full path contains one of these substrings is skipped, so a short entry
         /// can match many unrelated paths.
         /// </summary>
-        public List<string> Backlist { get; set; } = new List<string>();
+        public List<string> Blacklist { get; set; } = new List<string>();
 
         bool _includeOldFiles;
         bool _includeLargeFiles;
@@ -81,7 +81,7 @@ namespace SystemToolsMac.LargeOldFiles
         /// Yields the user's Personal folder, which on macOS resolves to the home directory;
         /// subclasses may override to change the roots.
         /// </summary>
-        internal virtual System.Collections.Generic.IEnumerable<String> DirectoriestoSearch
+        internal virtual System.Collections.Generic.IEnumerable<String> DirectoriesToSearch
         {
             get
             {
@@ -159,7 +159,7 @@ namespace SystemToolsMac.LargeOldFiles
 
             try
             {
-                foreach (string dir in DirectoriestoSearch)
+                foreach (string dir in DirectoriesToSearch)
                 {
                     if (cancelToken.IsCancellationRequested)
                         break;
@@ -266,7 +266,7 @@ namespace SystemToolsMac.LargeOldFiles
 
         internal virtual bool InvalidFile(IFileInfo fi)
         {
-            return Util.IOHelper.FileIsHidden(fi) || Backlist.Any(p => fi.FullName.Contains(p));
+            return Util.IOHelper.FileIsHidden(fi) || Blacklist.Any(p => fi.FullName.Contains(p));
         }
 
         internal virtual void ItemFound(IFileInfo fi, bool oldFileMet, bool largeFileMet)

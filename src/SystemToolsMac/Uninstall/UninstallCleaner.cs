@@ -92,9 +92,9 @@ namespace SystemToolsMac.Uninstall {
             // are left and HasBeenDeleted stays false.
             DeleteIDirectoryItem(uninstallDir);
 
-            foreach (IAssociatedItem assiciatedFile in item.AssociatedFiles())
+            foreach (IAssociatedItem associatedFile in item.AssociatedFiles())
             {
-                DeleteAssociatedItem(assiciatedFile);
+                DeleteAssociatedItem(associatedFile);
             }
 
             // The app is marked deleted even if some associated deletes failed, since those

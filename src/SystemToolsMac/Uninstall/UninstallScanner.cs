@@ -17,7 +17,7 @@ namespace SystemToolsMac.Uninstall {
     public class UninstallScanner : AbstractScanner {
         private readonly List<IUninstallItem> _results;
 
-        public virtual List<string> Backlist { get; set; } = new List<string>();
+        public virtual List<string> Blacklist { get; set; } = new List<string>();
 
         /// <summary>
         /// Constructor
@@ -43,7 +43,7 @@ namespace SystemToolsMac.Uninstall {
             get { return _results; }
         }
 
-        public virtual List<string> BacklistSearchingLocations
+        public virtual List<string> BlacklistSearchingLocations
         {
             get
             {
@@ -156,12 +156,12 @@ namespace SystemToolsMac.Uninstall {
         internal bool IsBlackListedItem(string path) {
             // Any path under a location in this list is excluded, for example
             // /System/Library/CoreServices/Finder.app.
-            if (BacklistSearchingLocations.Any(path.StartsWith))
+            if (BlacklistSearchingLocations.Any(path.StartsWith))
                 return true;
             
             // Matches a substring anywhere in the path, not a prefix, so a short entry can exclude
             // many apps.
-            if (Backlist.Any(path.Contains))
+            if (Blacklist.Any(path.Contains))
                 return true;
 
             return false;
@@ -178,7 +178,7 @@ namespace SystemToolsMac.Uninstall {
             IUninstallItem app = AddApplicationResult(path, displayName, appSize);
 
             int scannedItemTotal = 0;
-            SearchForAssociatesFiles(app, processingIndex, totalToProcess, out scannedItemTotal);
+            SearchForAssociatedFiles(app, processingIndex, totalToProcess, out scannedItemTotal);
 
             //Complete the count, no longer need to track the scanned items count.
             OnScannerProgress(new UninstallItemEventArgs(app, processingIndex, totalToProcess, scannedItemTotal));
@@ -196,7 +196,7 @@ namespace SystemToolsMac.Uninstall {
             return app;
         }
 
-        internal virtual void SearchForAssociatesFiles(IUninstallItem app, int processingIndex, int totalToProcess, out int scannedFilestotal) {
+        internal virtual void SearchForAssociatedFiles(IUninstallItem app, int processingIndex, int totalToProcess, out int scannedFilesTotal) {
             var associatedScanners = new List<AbstractAssociatedFileScanner> {
                 new ApplicationSupportScanner(app),
                 new CrashReportedScanner(app),
@@ -211,7 +211,7 @@ namespace SystemToolsMac.Uninstall {
 
             // Counts each associated item found, so the progress events report the running total.
             int scannedTotal = 0;
-            EventHandler<AssociatedItemEventArgs> assocatedAggregatedCounter = (s, e) =>
+            EventHandler<AssociatedItemEventArgs> associatedAggregatedCounter = (s, e) =>
             {
                 scannedTotal++;
                 OnScannerProgress(new UninstallItemEventArgs(app, processingIndex, totalToProcess, scannedTotal));
@@ -226,7 +226,7 @@ namespace SystemToolsMac.Uninstall {
                     if (cancelToken.IsCancellationRequested) {
                         break;
                     }
-                    associatedScanner.AssociatedItemFound += assocatedAggregatedCounter;
+                    associatedScanner.AssociatedItemFound += associatedAggregatedCounter;
                     associatedScanner.FindAssociates();
                 }
                 catch (Exception e) {
@@ -235,11 +235,11 @@ namespace SystemToolsMac.Uninstall {
                 finally {
                     // The handler is detached in finally, so a scanner that throws never keeps
                     // this closure alive.
-                    associatedScanner.AssociatedItemFound -= assocatedAggregatedCounter;
+                    associatedScanner.AssociatedItemFound -= associatedAggregatedCounter;
                 }
             }
 
-            scannedFilestotal = scannedTotal;
+            scannedFilesTotal = scannedTotal;
         }
 
         #region Events

@@ -9,7 +9,7 @@ namespace Engine.Mac {
     /// Blocks the calling thread until the helper answers, turning its callback into a synchronous
     /// call that rethrows the helper's error.
     /// </summary>
-    public static class PrivellegedFS {
+    public static class PrivilegedFS {
         public static void RemoveItemAtPath (string path) {
 
             Exception ex = null;

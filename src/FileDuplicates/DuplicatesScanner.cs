@@ -100,18 +100,18 @@ namespace FileDuplicates {
         }
 
         protected internal override void Implementation() {
-            using (var manaul = new ManualResetEvent(false)) {
+            using (var scanDone = new ManualResetEvent(false)) {
                 // Subscribed before the scan starts, so a scan that finishes at once still
                 // releases the wait.
                 EventHandler ScanCompleted = (s, e) => {
-                    manaul.Set();
+                    scanDone.Set();
                 };
 
                 _manager.ScanCompleted += ScanCompleted;
                 _manager.StartScanAsync();
                 // Blocks the scanner thread until the manager reports completion; there is no
                 // timeout.
-                manaul.WaitOne();
+                scanDone.WaitOne();
                 _manager.ScanCompleted -= ScanCompleted;
             }
         }

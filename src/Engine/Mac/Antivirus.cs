@@ -49,11 +49,11 @@ namespace Engine.Mac
 		{
 			_progressLimiter = new RateLimiter(100);
 
-			var home = NSSearchPath.GetDirectories(NSSearchPathDirectory.DownloadsDirectory, NSSearchPathDomain.User, true)[0];
-			var homedirs = NSSearchPath.GetDirectories(NSSearchPathDirectory.DownloadsDirectory, NSSearchPathDomain.User, true);
-			if (homedirs != null && homedirs.Length > 0)
+			var downloads = NSSearchPath.GetDirectories(NSSearchPathDirectory.DownloadsDirectory, NSSearchPathDomain.User, true)[0];
+			var downloadDirs = NSSearchPath.GetDirectories(NSSearchPathDirectory.DownloadsDirectory, NSSearchPathDomain.User, true);
+			if (downloadDirs != null && downloadDirs.Length > 0)
 			{
-				home = homedirs[0];
+				downloads = downloadDirs[0];
 			}
 
 			// Quick scans cover the user's desktop, documents and downloads folders.
@@ -61,7 +61,7 @@ namespace Engine.Mac
 			{
 				System.Environment.GetFolderPath(System.Environment.SpecialFolder.DesktopDirectory),
 				NSSearchPath.GetDirectories(NSSearchPathDirectory.DocumentDirectory, NSSearchPathDomain.User, true)[0],
-				home
+				downloads
 			};
 
 			// The delegate is kept in a field and held by a GCHandle for the singleton's lifetime,

@@ -221,7 +221,7 @@ namespace SystemToolsMac.SystemJunk
 			// A fresh item is created here only for the event; the one kept in the results is
 			// created again in ItemFound.
 			var item = CreateSystemJunkItem(fileInfo, isLog, isCache);
-			OnScannerScanner(new SystemJunkItemEventArgs(
+			OnScannerScanned(new SystemJunkItemEventArgs(
 				item: item,
 				totalScanned: ScannedFiles,
 				totalScannedBytes: ScannedFilesBytes));
@@ -259,7 +259,7 @@ namespace SystemToolsMac.SystemJunk
 			return new SystemJunkItem(iFileInfo, isLog, isCache);
 		}
 
-		protected virtual void OnScannerScanner(SystemJunkItemEventArgs args)
+		protected virtual void OnScannerScanned(SystemJunkItemEventArgs args)
 		{
 			ScannerScanned?.Invoke(this, args);
 		}

@@ -111,13 +111,13 @@ namespace SystemToolsMac.TrashTidy
 		private void cleanFile (ITrashTidyItem fileItem)
 		{
 			var fileInfo = CreateFileObjectFromTrashTidyItem (fileItem);
-			var derp = Path.Combine (fileInfo.DirectoryName, fileInfo.Name);
+			var filePath = Path.Combine (fileInfo.DirectoryName, fileInfo.Name);
 			// Files are only deleted when they were marked for deletion and still exist; if not,
 			// the throw is caught and logged in Implementation.
 			if (!fileItem.DeletePending)
-				throw new InvalidOperationException (string.Format ("Cannot delete file when file is not pending deletion File: {0}", derp));
+				throw new InvalidOperationException (string.Format ("Cannot delete file when file is not pending deletion File: {0}", filePath));
 			if (!fileInfo.Exists)
-				throw new InvalidOperationException (string.Format ("Cannot delete file when it doesn't exist. File: {0}", derp));
+				throw new InvalidOperationException (string.Format ("Cannot delete file when it doesn't exist. File: {0}", filePath));
 			DeleteIFileItem (fileInfo);
 			ItemsCleaned++;
 			// BytesCleaned is read before FileSize is set to 0, since setting 0 also takes the

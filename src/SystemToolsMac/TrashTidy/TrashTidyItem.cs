@@ -128,7 +128,7 @@ namespace SystemToolsMac.TrashTidy
 		}
 
 		[Export (_lastModifiedDateKey)]
-		public NSDate lastModifiedDate {
+		public NSDate LastModifiedDate {
 			get{ return NSDate.FromTimeIntervalSince1970 (_lastModifiedUtc); }
 		}
 

@@ -192,23 +192,23 @@ namespace SystemToolsMac.TrashTidy
 		/// </summary>
 		internal virtual void ItemScanned (IFileInfo iFileInfo)
 		{
-			var trashTidyIItem = CreateTrashTidyItem (iFileInfo);
+			var trashTidyItem = CreateTrashTidyItem (iFileInfo);
 			FilesScanned++;
-			BytesScanned += trashTidyIItem.FileSize;
-			OnScannerScanned (new TrashTidyItemEventArgs (trashTidyIItem));
+			BytesScanned += trashTidyItem.FileSize;
+			OnScannerScanned (new TrashTidyItemEventArgs (trashTidyItem));
 		}
 
 		internal virtual void ItemFound (IFileInfo iFileInfo, TrashTidyItem parent)
 		{
-			var trashTidyIItem = CreateTrashTidyItem (iFileInfo);
+			var trashTidyItem = CreateTrashTidyItem (iFileInfo);
 			if (parent == null) {
-				_results.Add (trashTidyIItem);
+				_results.Add (trashTidyItem);
 			} else {
-				parent.AddChild (trashTidyIItem);
+				parent.AddChild (trashTidyItem);
 			}
 			FilesFound++;
-			BytesFound += trashTidyIItem.FileSize;
-			OnScannerProgress (new TrashTidyItemEventArgs (trashTidyIItem));
+			BytesFound += trashTidyItem.FileSize;
+			OnScannerProgress (new TrashTidyItemEventArgs (trashTidyItem));
 		}
 
 		internal virtual TrashTidyItem CreateTrashTidyItem (IFileInfo iFileInfo)

@@ -141,16 +141,16 @@ namespace SystemToolsMac.Uninstall {
         }
 
         internal virtual List<NSMetadataItem> FilterBlacklistedQueryItems(NSMetadataItem[] queryItems) {
-            List<NSMetadataItem> _items = new List<NSMetadataItem>();
+            List<NSMetadataItem> items = new List<NSMetadataItem>();
 
             foreach (NSMetadataItem item in queryItems) {
                 if (IsBlackListedItem((string)item.Path)) 
                     continue;
 
-                _items.Add (item);
+                items.Add (item);
             }
 
-            return _items;
+            return items;
         }
 
         internal bool IsBlackListedItem(string path) {

@@ -81,12 +81,12 @@ namespace SystemToolsMac.Uninstall.AssociatedFiles
             // With "Foo", the pattern ".Foo" matches "com.x.Foo" and is case-insensitive, but it
             // also matches "com.x.bar.Foo" from any vendor.
             string dotAppName = string.Format(".{0}", appName);
-            foreach (var file in dirs)
+            foreach (var directory in dirs)
             {
                 OnAssociatedItemScanned();
-                if (file.Name.EndsWith(dotAppName, StringComparison.OrdinalIgnoreCase))
+                if (directory.Name.EndsWith(dotAppName, StringComparison.OrdinalIgnoreCase))
                 {
-                    paths.Add(file.FullName);
+                    paths.Add(directory.FullName);
                 }
             }
             return paths.Count > 0;

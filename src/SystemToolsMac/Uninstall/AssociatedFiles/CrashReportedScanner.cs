@@ -77,11 +77,11 @@ namespace SystemToolsMac.Uninstall.AssociatedFiles
         {
             filePaths = new List<string>();
             // With "Foo", the pattern "Foo_" matches "foo_2020.plist" but not "FooBar_x".
-            string dotAppName = string.Format("{0}_", appName);
+            string appNamePrefix = string.Format("{0}_", appName);
             foreach (var file in files)
             {
                 OnAssociatedItemScanned();
-                if (file.Name.StartsWith(dotAppName, StringComparison.OrdinalIgnoreCase))
+                if (file.Name.StartsWith(appNamePrefix, StringComparison.OrdinalIgnoreCase))
                 {
                     filePaths.Add(file.FullName);
                 }

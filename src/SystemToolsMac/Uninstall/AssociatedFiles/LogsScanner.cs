@@ -90,11 +90,11 @@ namespace SystemToolsMac.Uninstall.AssociatedFiles
             filePaths = new List<string>();
             // A starts-with test, so with "Foo" both "Foo.log" and rotated files such as
             // "Foo.log.1" match, but "Foo-1.log" does not.
-            string dotAppName = string.Format("{0}.log", appName);
+            string logFileName = string.Format("{0}.log", appName);
             foreach (var file in files)
             {
                 OnAssociatedItemScanned();
-                if (file.Name.StartsWith(dotAppName, StringComparison.OrdinalIgnoreCase))
+                if (file.Name.StartsWith(logFileName, StringComparison.OrdinalIgnoreCase))
                 {
                     filePaths.Add(file.FullName);
                 }

@@ -44,11 +44,11 @@ namespace SystemToolsMac.Uninstall.AssociatedFiles
 		public override void FindAssociatesForPath (string folderPath)
 		{	
 			try {
-				var appSupportFiles = ChildFiles (folderPath);
-				var appSupporDirectories = ChildDirectories (folderPath);
+				var childFiles = ChildFiles (folderPath);
+				var childDirs = ChildDirectories (folderPath);
 				//based off these specs http://developer.apple.com/library/mac/#documentation/MacOSX/Conceptual/BPFileSystem/Articles/BundleVsNormalFolders.html
 				List<string> filePaths;
-				if (AppNamePartOfFileFullAppName (appSupportFiles, _uninstallItem.DisplayName, out filePaths)) {
+				if (AppNamePartOfFileFullAppName (childFiles, _uninstallItem.DisplayName, out filePaths)) {
 					foreach (var filePath in filePaths)
 						AddFile (new FileInfoWrapper (filePath));
 				}
@@ -56,7 +56,7 @@ namespace SystemToolsMac.Uninstall.AssociatedFiles
 				List<string> directoryPaths;
 				// Folders must equal the display name exactly, ignoring case, while files only
 				// need to contain it as a dotted part.
-				if (AppNameMatchesFolderName (appSupporDirectories, _uninstallItem.DisplayName, out directoryPaths)) {
+				if (AppNameMatchesFolderName (childDirs, _uninstallItem.DisplayName, out directoryPaths)) {
 					foreach (var directoryPath in directoryPaths)
 						AddChildItems (new DirectoryInfoWrapper (directoryPath));
 				}

@@ -44,13 +44,13 @@ namespace SystemToolsMac.Uninstall.AssociatedFiles
 		public override void FindAssociatesForPath (string folderPath)
 		{	
 			try {
-				var appSupporDirectories = ChildDirectories (folderPath);
+				var childDirs = ChildDirectories (folderPath);
 				//based off these specs http://developer.apple.com/library/mac/#documentation/MacOSX/Conceptual/BPFileSystem/Articles/BundleVsNormalFolders.html
 
 				List<string> directoryPaths;
 				// Saved state folders are usually named "<bundle id>.savedState", so the name is
 				// matched as a dotted part rather than as the whole folder name.
-				if (FullAppFolderNamesContainsAppName (appSupporDirectories, _uninstallItem.DisplayName, out directoryPaths)) {
+				if (FullAppFolderNamesContainsAppName (childDirs, _uninstallItem.DisplayName, out directoryPaths)) {
 					foreach (var directoryPath in directoryPaths)
 						AddChildItems (new DirectoryInfoWrapper (directoryPath));
 				}

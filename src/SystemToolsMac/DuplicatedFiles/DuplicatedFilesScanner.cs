@@ -82,10 +82,9 @@ namespace SystemToolsMac.DuplicatedFiles
             }
 
             // custom scan paths
-            var directories = directoriesArray;
-            for (nuint index = 0; index < directories.Count; index++)
+            for (nuint index = 0; index < directoriesArray.Count; index++)
             {
-                DuplicatedFilesItem activeDir = directories.GetItem<DuplicatedFilesItem>(index);
+                DuplicatedFilesItem activeDir = directoriesArray.GetItem<DuplicatedFilesItem>(index);
                 // Only the folders the user left ticked are scanned.
                 if (activeDir.IsActiveRealState)
                     listPaths.Add(activeDir.AppPath);

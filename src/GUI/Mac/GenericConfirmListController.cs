@@ -55,7 +55,7 @@ namespace GUI.Mac {
             Title.StringValue = _vm.Title;
             Message.StringValue = _vm.Message;
 
-            _vm.ListHelper.Bind(TableView, false, _vm.ColumnDefintions);
+            _vm.ListHelper.Bind(TableView, false, _vm.ColumnDefinitions);
 
             // The leading spacer is later tied to the same width as the trailing one so the button
             // row stays centred.
@@ -76,9 +76,9 @@ namespace GUI.Mac {
                 // A gap view goes before every button except the first.
                 if (!isFirst)
                 {
-                    var btn = new NSView();
-                    ButtonStack.AddSubview(btn);
-                    btn
+                    var gap = new NSView();
+                    ButtonStack.AddSubview(gap);
+                    gap
                         .BuildConstraint()
                         .H()
                             .LeadingSpace(0, lastBtn)
@@ -88,8 +88,8 @@ namespace GUI.Mac {
                         .Build();
                     // Required hugging keeps the 20-point gap from stretching when the row is
                     // wider than the buttons.
-                    btn.SetContentHuggingPriorityForOrientation((float)NSLayoutPriority.Required, NSLayoutConstraintOrientation.Horizontal);
-                    container = btn;
+                    gap.SetContentHuggingPriorityForOrientation((float)NSLayoutPriority.Required, NSLayoutConstraintOrientation.Horizontal);
+                    container = gap;
                 }
                     
                 var actionBtn = new View.ActionButton(btnVm);

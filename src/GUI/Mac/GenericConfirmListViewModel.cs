@@ -86,7 +86,7 @@ namespace GUI.Mac
             }
         }
 
-        public ColumnDef[] ColumnDefintions
+        public ColumnDef[] ColumnDefinitions
         {
             get
             {

@@ -48,13 +48,13 @@ namespace GUI.Mac
 		/// Guards against a second login while one is in flight; the setter only acts on a real
 		/// change.
 		/// </summary>
-		bool _logginIn;
+		bool _loggingIn;
 
 		bool loggingIn {
-			get { return _logginIn; }
+			get { return _loggingIn; }
 			set { 
-				if (_logginIn != value) {
-					_logginIn = value;
+				if (_loggingIn != value) {
+					_loggingIn = value;
 
 					// The login callback may run off the main thread, so form and button updates
 					// are marshalled back to it.
@@ -95,8 +95,8 @@ namespace GUI.Mac
 			string fullText = L._("Sign in to your {0} Account", Config.Instance.BrandDisplayName);
 			// Start of the brand name within the localised title, so the formatting covers the
 			// brand name to the end of the string.
-			var lastSpace = fullText.IndexOf(Config.Instance.BrandDisplayName);
-			titleLine1.AttributedStringValue = NSStringUtil.FormatTitleString(fullText, titleLine1.Font, lastSpace, fullText.Length - lastSpace);
+			var brandStart = fullText.IndexOf(Config.Instance.BrandDisplayName);
+			titleLine1.AttributedStringValue = NSStringUtil.FormatTitleString(fullText, titleLine1.Font, brandStart, fullText.Length - brandStart);
 
 			titleLine2.StringValue = "& Start Protecting Now!";
 

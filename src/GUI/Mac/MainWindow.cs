@@ -340,7 +340,7 @@ namespace GUI.Mac
 			lightBox.Frame = new CGRect (0, 0, Window.ContentView.Bounds.Width, Window.ContentView.Bounds.Height);
 			login.SignUp += (sender, e) => ShowSignUp();
 			login.ForgottenPassword += (sender, e) => ForgottenPassword();
-			login.LoginCompleted += (sender, e) => InvokeOnMainThread(PostLoginRegisterSucess);
+			login.LoginCompleted += (sender, e) => InvokeOnMainThread(PostLoginRegisterSuccess);
 			lightBox.SetContent (login.View);
 			login.BecomeFirstResponder ();
 		}
@@ -355,7 +355,7 @@ namespace GUI.Mac
 			var signUp = new RegisterUserViewController();
 			lightBox.Frame = new CGRect (0, 0, Window.ContentView.Bounds.Width, Window.ContentView.Bounds.Height);
 			signUp.Login += (sender, e) => ShowLogin();
-			signUp.RegisterCompleted += (sender, e) => InvokeOnMainThread(PostLoginRegisterSucess);
+			signUp.RegisterCompleted += (sender, e) => InvokeOnMainThread(PostLoginRegisterSuccess);
 			lightBox.SetContent (signUp.View);
 			signUp.BecomeFirstResponder ();
 		}
@@ -420,7 +420,7 @@ namespace GUI.Mac
 			install.InstallSDK ();
 		}
 
-		void PostLoginRegisterSucess()
+		void PostLoginRegisterSuccess()
 		{
 			// If we need to wait for the SDK install to finish, then show the set up screen
 			if (NeedsSetup)

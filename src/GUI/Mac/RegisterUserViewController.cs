@@ -18,7 +18,7 @@ namespace GUI.Mac
     [Register("RegisterUserViewController")]
 	public class RegisterUserViewController : NSViewController
 	{
-		private bool _logginIn = false;
+		private bool _loggingIn = false;
 
 		#region Constructors
 
@@ -51,10 +51,10 @@ namespace GUI.Mac
 		/// the current value is ignored, so there are no duplicate UI updates.
 		/// </summary>
 		bool loggingIn {
-			get { return _logginIn; }
+			get { return _loggingIn; }
 			set {
-				if (_logginIn != value) {
-					_logginIn = value;
+				if (_loggingIn != value) {
+					_loggingIn = value;
 					InvokeOnMainThread (() => {
 						
 						EnableForm (!value);
@@ -86,12 +86,12 @@ namespace GUI.Mac
 		void Initialise ()
 		{
 			/// HEADER
-			var largetTitle = GetText.L._ ("Create your FREE {0} Account", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName);
+			var largeTitle = GetText.L._ ("Create your FREE {0} Account", Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName);
 
 			// The brand name's position is found in the translated title, so the styled range
 			// follows it wherever a translation places it.
-			int indexOf = largetTitle.IndexOf (Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName, StringComparison.Ordinal);
-			titleLine1.AttributedStringValue = Util.NSStringUtil.FormatTitleString (largetTitle, titleLine1.Font, indexOf, largetTitle.Length - indexOf);
+			int indexOf = largeTitle.IndexOf (Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName, StringComparison.Ordinal);
+			titleLine1.AttributedStringValue = Util.NSStringUtil.FormatTitleString (largeTitle, titleLine1.Font, indexOf, largeTitle.Length - indexOf);
 
 			var secondLine = "& Register Your Free Copy!";
 			titleLine2.StringValue = secondLine;
@@ -133,9 +133,9 @@ namespace GUI.Mac
 
 			//EULA
 			indexOf = agreementText.IndexOf (eula, StringComparison.Ordinal);
-			var terms_and_eula_length = eula.Length;
-			mutableString.AddAttribute (NSStringAttributeKey.Link, new NSUrl (AppState.WebsiteLinks.Terms), new NSRange (indexOf, terms_and_eula_length));
-			mutableString.AddAttribute (NSStringAttributeKey.ForegroundColor, linkNormal, new NSRange (indexOf, terms_and_eula_length));
+			var eulaLength = eula.Length;
+			mutableString.AddAttribute (NSStringAttributeKey.Link, new NSUrl (AppState.WebsiteLinks.Terms), new NSRange (indexOf, eulaLength));
+			mutableString.AddAttribute (NSStringAttributeKey.ForegroundColor, linkNormal, new NSRange (indexOf, eulaLength));
 
 			//Terms
 			indexOf = agreementText.IndexOf (terms, StringComparison.Ordinal);

@@ -448,10 +448,10 @@ namespace GUI.Mac
 
 			// One parsed colour is applied to the root view's layer, the scroll view and the
 			// table, so the list shows no different backing colour.
-			var sideMenuBgColorTmp = Style.Color.ParseHex(Loadable<Config>.Instance.SideMenuBackground);
-			this.View.Layer.BackgroundColor = sideMenuBgColorTmp.ToCGColor();
-			this.scrollView.BackgroundColor = sideMenuBgColorTmp.ToNSColor();
-			this.tableView.BackgroundColor = sideMenuBgColorTmp.ToNSColor();
+			var sideMenuBgColor = Style.Color.ParseHex(Loadable<Config>.Instance.SideMenuBackground);
+			this.View.Layer.BackgroundColor = sideMenuBgColor.ToCGColor();
+			this.scrollView.BackgroundColor = sideMenuBgColor.ToNSColor();
+			this.tableView.BackgroundColor = sideMenuBgColor.ToNSColor();
 
 			var menu = Menu.Instance;
 

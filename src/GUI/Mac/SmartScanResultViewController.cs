@@ -15,8 +15,8 @@ namespace GUI.Mac
         private NSTextField _progressTitle;
         private NSView _severityPanelContainer;
 
-        public const int _sidePadding = 50;
-        public const int _bottomPanelHeight = 98;
+        public const int SidePadding = 50;
+        public const int BottomPanelHeight = 98;
 
         public SmartScanResultViewController (IntPtr handle) : base (handle)
         {
@@ -86,10 +86,10 @@ namespace GUI.Mac
             _segmentedProgress
                 .BuildConstraint ()
                 .H ()
-                .FillParent (_sidePadding)
+                .FillParent (SidePadding)
                 .V ()
                 .Height (30)
-                .TopSpace (_sidePadding)
+                .TopSpace (SidePadding)
                 .Build ();
 
             _segmentedProgress.SetComponents (_viewModel.ProgressSegments.ToArray ());

@@ -117,10 +117,10 @@ namespace GUI.Mac
             {
                 // Setting brightness to 1 pushes the spinner's pixels toward white. The filter is
                 // only applied on El Capitan or later.
-                var CIColorControls = CoreImage.CIFilter.FromName ("CIColorControls");
-                CIColorControls.SetDefaults ();
-                CIColorControls.SetValueForKey (Foundation.NSNumber.FromFloat(1.0f), new NSString("inputBrightness"));
-                Progress.ContentFilters = new [] { CIColorControls };
+                var brightnessFilter = CoreImage.CIFilter.FromName ("CIColorControls");
+                brightnessFilter.SetDefaults ();
+                brightnessFilter.SetValueForKey (Foundation.NSNumber.FromFloat(1.0f), new NSString("inputBrightness"));
+                Progress.ContentFilters = new [] { brightnessFilter };
             }
         }
 
@@ -211,9 +211,9 @@ namespace GUI.Mac
                 RemoveTrackingArea (ta);
             }
             var options = NSTrackingAreaOptions.ActiveAlways | NSTrackingAreaOptions.MouseEnteredAndExited;
-            var ocr = new NSDictionary ();
-            var nst = new NSTrackingArea (this.Bounds, options, this, ocr);
-            AddTrackingArea (nst);
+            var userInfo = new NSDictionary ();
+            var trackingArea = new NSTrackingArea (this.Bounds, options, this, userInfo);
+            AddTrackingArea (trackingArea);
         }
 
         /// <summary>

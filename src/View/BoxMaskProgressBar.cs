@@ -81,15 +81,15 @@ namespace View
             // animation.
             Bar.Frame = ProgressFrame();
 
-            var _xPos = 0f;
+            var xPos = 0f;
 
             // SizeToFit is only used to get a single-line height; the width is then stretched to
             // the whole bar so centred text lines up.
             UnderText.SizeToFit();
-            UnderText.Frame = new CGRect(_xPos, (float)Bounds.Height / 2 - (float)UnderText.Frame.Height / 2, Bounds.Width - _xPos, UnderText.Frame.Height);
+            UnderText.Frame = new CGRect(xPos, (float)Bounds.Height / 2 - (float)UnderText.Frame.Height / 2, Bounds.Width - xPos, UnderText.Frame.Height);
             // OverText lives inside Bar, whose origin is the bar's origin, so the same frame puts
             // it exactly over UnderText; Bar then clips it to the filled width.
-            OverText.Frame = new CGRect(_xPos, (float)Bounds.Height / 2 - (float)UnderText.Frame.Height / 2, Bounds.Width - _xPos, UnderText.Frame.Height);
+            OverText.Frame = new CGRect(xPos, (float)Bounds.Height / 2 - (float)UnderText.Frame.Height / 2, Bounds.Width - xPos, UnderText.Frame.Height);
 
             base.Layout();
         }

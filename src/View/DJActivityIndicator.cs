@@ -165,16 +165,16 @@ namespace View {
             }
 
             if (isFadingOut) {
-                bool noiseFoundInAlphaLevels = true;
+                bool fadedOut = true;
                 for (nuint i = 0; i < finColors.Count; i++) {
                     // Fading is treated as finished once every fin is within 0.01 of the floor.
                     if (Math.Abs (finColors.GetItem<NSColor> (i).AlphaComponent - minAlpha) > 0.01) {
-                        noiseFoundInAlphaLevels = false;
+                        fadedOut = false;
                         break;
                     }
                 }
 
-                if (noiseFoundInAlphaLevels) {
+                if (fadedOut) {
                     ActuallyStopAnimation ();
                 }
             } else {

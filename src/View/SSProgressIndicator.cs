@@ -14,7 +14,7 @@ namespace View
 		/// <summary>
 		/// Token for the deminiaturize observer; disposing it stops the callback.
 		/// </summary>
-		NSObject DidDeminit;
+		NSObject DeminiaturizeObserver;
 
 		public SSProgressIndicator (NSCoder coder) : base (coder)
 		{
@@ -37,21 +37,21 @@ namespace View
 
 		void Initialize ()
 		{
-			DidDeminit = NSWindow.Notifications.ObserveDidDeminiaturize ((s, e) => {
+			DeminiaturizeObserver = NSWindow.Notifications.ObserveDidDeminiaturize ((s, e) => {
 				// Restores animation only when it was last started and not explicitly stopped by
 				// another sender.
-				if (_internalState) {
+				if (_animating) {
 					StartAnimation(this);
 				}
 			});
 		}
 
-		bool _internalState;
+		bool _animating;
 
 		public override void StartAnimation (Foundation.NSObject sender)
 		{
 			base.StartAnimation (sender);
-			_internalState = true;
+			_animating = true;
 		}
 
 		public override void StopAnimation (Foundation.NSObject sender)
@@ -60,15 +60,15 @@ namespace View
 			// A stop sent with this indicator as the sender leaves the flag set, so a later
 			// restore still restarts the animation; any other sender clears it.
 			if (sender != this) {
-				_internalState = false;
+				_animating = false;
 			}
 		}
 
 		protected override void Dispose (bool disposing)
 		{
-			if (disposing && DidDeminit != null) {
-				DidDeminit.Dispose ();
-				DidDeminit = null;
+			if (disposing && DeminiaturizeObserver != null) {
+				DeminiaturizeObserver.Dispose ();
+				DeminiaturizeObserver = null;
 			}
 
 			base.Dispose (disposing);

@@ -129,10 +129,10 @@ namespace ViewController
                     overlay.AddSubview(indicator);
                     indicator.BuildConstraint().V().Center().H().Center()
                         .Build();
-                    var CIColorControls = CoreImage.CIFilter.FromName ("CIColorControls");
-                    CIColorControls.SetDefaults ();
-                    CIColorControls.SetValueForKey (Foundation.NSNumber.FromFloat (1.0f), new NSString ("inputBrightness"));
-                    indicator.ContentFilters = new[] { CIColorControls };
+                    var brightnessFilter = CoreImage.CIFilter.FromName ("CIColorControls");
+                    brightnessFilter.SetDefaults ();
+                    brightnessFilter.SetValueForKey (Foundation.NSNumber.FromFloat (1.0f), new NSString ("inputBrightness"));
+                    indicator.ContentFilters = new[] { brightnessFilter };
                 }
                 
             }

@@ -369,12 +369,12 @@ namespace ViewController
 			if (IsUpdatingPassword)
 				return;
 			var password = passwordField.Text;
-			var password2 = confirmPasswordField.Text;
+			var confirmPassword = confirmPasswordField.Text;
 			var result = passwordField.InputValidater.Validate (password);
 			if (!result.IsValid) {
 				return;
 			}
-			result = confirmPasswordField.InputValidater.Validate (password2);
+			result = confirmPasswordField.InputValidater.Validate (confirmPassword);
 			if (!result.IsValid) {
 				return;
 			}

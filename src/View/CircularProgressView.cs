@@ -72,7 +72,7 @@ namespace View
 			nfloat start = (nfloat)(Math.PI / 2);
 
 			LineColor.SetStroke ();
-			context.AddArc ((nfloat)(Bounds.Width / 2.0), (nfloat)(Bounds.Height / 2.0), (nfloat)(radius), start, start - (nfloat)(Value * (Math.PI*2)), true);
+			context.AddArc ((nfloat)(Bounds.Width / 2.0), (nfloat)(Bounds.Height / 2.0), radius, start, start - (nfloat)(Value * (Math.PI*2)), true);
 
 			context.StrokePath ();
 		}

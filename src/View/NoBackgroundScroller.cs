@@ -58,7 +58,7 @@ using CoreGraphics;
 	        // round ends.
 	        var rect = RectForPart (NSScrollerPart.Knob).Inset (4, 0);
 	        var bezier = new NSBezierPath ();
-	        bezier.AppendPathWithRoundedRect (rect, (nfloat)rect.Width / 2, (nfloat)rect.Width / 2);
+	        bezier.AppendPathWithRoundedRect (rect, rect.Width / 2, rect.Width / 2);
 	        Color.SetFill ();
 	        bezier.Fill ();
 

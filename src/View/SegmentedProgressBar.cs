@@ -220,7 +220,7 @@ namespace View
 
                 for (int i = 0; i < _bars.Count; i++)
                 {
-                    sum += ((double)_bars[i].Progress * (_segments[i].Weight / total));
+                    sum += (_bars[i].Progress * (_segments[i].Weight / total));
                 }
 
                 return sum;

@@ -63,7 +63,7 @@ namespace ViewController
                 if (VersionHelper.IsYosemiteOrHigher() && !VersionHelper.IsElCapitanOrHigher())
                 {
                     View.ContentView.RemoveConstraints(View.ContentView.Constraints);
-                    ((ConstraintBuilder)View.ContentView.BuildConstraint().H().FillParent()).Build();
+                    View.ContentView.BuildConstraint().H().FillParent().Build();
                 }
             
         }

@@ -153,8 +153,8 @@ namespace ViewController
                 // s group, so they run together.
                 NSAnimationContext.BeginGrouping();
                 NSAnimationContext.CurrentContext.Duration = 0.3f;
-                ((NSView)overlay.Animator).AlphaValue = 1;
-                ((NSLayoutConstraint)c.Animator).Constant = 0;
+                overlay.Animator.AlphaValue = 1;
+                c.Animator.Constant = 0;
                 NSAnimationContext.EndGrouping();
             };
         }

@@ -32,7 +32,7 @@ namespace GUI.Mac
             var scroller = ((tableView.Superview?.Superview as NSScrollView)?.VerticalScroller);
             nfloat scrollerWidth = scroller != null ? scroller.Frame.Width * 3 : 45;
 
-            var item = (GenericConfirmListItem<T>)Data [(int)row];
+            var item = Data [(int)row];
             var cell = new NSTextFieldCell (item.ItemDescription);
             cell.UsesSingleLineMode = false;
             cell.LineBreakMode = NSLineBreakMode.ByWordWrapping;

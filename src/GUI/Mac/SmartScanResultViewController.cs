@@ -109,7 +109,7 @@ namespace GUI.Mac
             // Only the view is kept in the hierarchy; the controller itself is held only by this
             // local variable.
             var results = new ViewController.SeverityTableViewController (); 
-            this._severityPanelContainer.AddSubview((AppKit.NSView)results.View);
+            this._severityPanelContainer.AddSubview(results.View);
 
             results.View
                 .BuildConstraint ()

@@ -10,7 +10,6 @@ using Extensions;
 using CoreAnimation;
 using Engine.Mac;
 using UI;
-using View;
 
 namespace ViewController {
 	[Register ("GenericViewController")]

@@ -93,8 +93,7 @@ namespace GUI.Mac
 			int indexOf = largeTitle.IndexOf (Utilizr.Loadable<SharedDesktop.Brand.Config>.Instance.BrandDisplayName, StringComparison.Ordinal);
 			titleLine1.AttributedStringValue = Util.NSStringUtil.FormatTitleString (largeTitle, titleLine1.Font, indexOf, largeTitle.Length - indexOf);
 
-			var secondLine = "& Register Your Free Copy!";
-			titleLine2.StringValue = secondLine;
+			titleLine2.StringValue = "& Register Your Free Copy!";
 
 			fullname.PlaceholderText = GetText.L._ ("Full Name");
 			emailAddress.PlaceholderText = GetText.L._ ("Email Address");

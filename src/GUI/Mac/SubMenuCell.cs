@@ -165,7 +165,7 @@ namespace GUI.Mac
             // event on the second.
             if (theEvent.ClickCount == 1)
             {
-               if (CellClicked==null){} else
+                if (CellClicked!=null)
                 {
                     CellClicked (this, Item);
                 }

@@ -177,7 +177,7 @@ namespace ViewController
                     spacer.BuildConstraint().H().LeadingSpace(0, lastButton).Width(20)
                         .V().Height(38)
                         .Build();
-                    spacer.SetContentHuggingPriorityForOrientation(1000, NSLayoutConstraintOrientation.Horizontal);
+                    spacer.SetContentHuggingPriorityForOrientation((float)NSLayoutPriority.Required, NSLayoutConstraintOrientation.Horizontal);
 
                     lastSpacer = spacer;
                 }

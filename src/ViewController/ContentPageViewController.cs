@@ -63,7 +63,7 @@ namespace ViewController
                 if (VersionHelper.IsYosemiteOrHigher() && !VersionHelper.IsElCapitanOrHigher())
                 {
                     View.ContentView.RemoveConstraints(View.ContentView.Constraints);
-                    ((ConstraintBuilder)View.ContentView.BuildConstraint().H().FillParent()).Build();
+                    View.ContentView.BuildConstraint().H().FillParent().Build();
                 }
             
         }
@@ -129,10 +129,10 @@ namespace ViewController
                     overlay.AddSubview(indicator);
                     indicator.BuildConstraint().V().Center().H().Center()
                         .Build();
-                    var CIColorControls = CoreImage.CIFilter.FromName ("CIColorControls");
-                    CIColorControls.SetDefaults ();
-                    CIColorControls.SetValueForKey (Foundation.NSNumber.FromFloat (1.0f), new NSString ("inputBrightness"));
-                    indicator.ContentFilters = new[] { CIColorControls };
+                    var brightnessFilter = CoreImage.CIFilter.FromName ("CIColorControls");
+                    brightnessFilter.SetDefaults ();
+                    brightnessFilter.SetValueForKey (Foundation.NSNumber.FromFloat (1.0f), new NSString ("inputBrightness"));
+                    indicator.ContentFilters = new[] { brightnessFilter };
                 }
                 
             }
@@ -177,7 +177,7 @@ namespace ViewController
                     spacer.BuildConstraint().H().LeadingSpace(0, lastButton).Width(20)
                         .V().Height(38)
                         .Build();
-                    spacer.SetContentHuggingPriorityForOrientation(1000, NSLayoutConstraintOrientation.Horizontal);
+                    spacer.SetContentHuggingPriorityForOrientation((float)NSLayoutPriority.Required, NSLayoutConstraintOrientation.Horizontal);
 
                     lastSpacer = spacer;
                 }

@@ -24,7 +24,7 @@ namespace Util
         static extern void NSDrawNinePartImage(CGRect frame,
                                        IntPtr topLeftCorner,  IntPtr topEdgeFill,  IntPtr topRightCorner,
                                        IntPtr leftEdgeFill,   IntPtr centerFill,   IntPtr rightEdgeFill,
-                                       IntPtr bottomLeftCorner, IntPtr bottomEdgeFill, IntPtr bottomRightCnint,
+                                       IntPtr bottomLeftCorner, IntPtr bottomEdgeFill, IntPtr bottomRightCorner,
                                        nint op, nfloat alphaFraction, bool flipped);
 
         /// <summary>

@@ -65,9 +65,9 @@ namespace Util
 			var runningApps = NSWorkspace.SharedWorkspace.RunningApplications;
 			if (runningApps != null)
 			{
-				foreach (var runnning in runningApps)
+				foreach (var running in runningApps)
 				{
-					if (runnning.BundleIdentifier == HELPER_BUNDLE_ID)
+					if (running.BundleIdentifier == HELPER_BUNDLE_ID)
 					{
 						fromHelper = true;
 						break;

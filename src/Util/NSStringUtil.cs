@@ -56,7 +56,7 @@ namespace Util
 			// The bold face is derived from the family name at the same size.
 			CTFont boldFont = new CTFont(font.FamilyName, font.PointSize);
 
-			CTStringAttributes boldAtribute = new CTStringAttributes
+			CTStringAttributes boldAttribute = new CTStringAttributes
 			{
 				Font = boldFont.WithSymbolicTraits(font.PointSize, CTFontSymbolicTraits.Bold, CTFontSymbolicTraits.Bold)
 			};
@@ -65,7 +65,7 @@ namespace Util
 			NSMutableAttributedString myAttributedString = new NSMutableAttributedString(text);
 			myAttributedString.BeginEditing();
 			myAttributedString.AddAttributes(centreAttribute, wholeThing);
-			myAttributedString.AddAttributes(boldAtribute, boldRange);
+			myAttributedString.AddAttributes(boldAttribute, boldRange);
 			myAttributedString.EndEditing();
 
 			return myAttributedString;

@@ -138,7 +138,7 @@ namespace Model
                     {
                         StyledHelper.Data.Remove (uninstallable);
                         if (ItemRemoved != null)
-                            ItemRemoved (uninstallable.Item as IUninstallItem);
+                            ItemRemoved (uninstallable.Item);
                     }
 					// ProcessingIndex is zero-based, hence the +1. Index 2 of 5 gives 0.6, and the
 					// last item gives 1.0. A total of 0 yields Infinity or NaN, not an exception.

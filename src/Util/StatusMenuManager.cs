@@ -48,7 +48,7 @@ namespace Util
 				// From Yosemite on the image is set on the status item's button; older systems
 				// only have the item's own Image.
 				if (VersionHelper.IsYosemiteOrHigher ()) {
-					((NSButton) StatusItem.Button).Image = iconImage;
+					StatusItem.Button.Image = iconImage;
 				} else {
 					StatusItem.Image = iconImage;
 				}

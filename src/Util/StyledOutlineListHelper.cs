@@ -72,7 +72,7 @@ namespace Util
 			// Selects the first row when data arrived before the table was bound, because the
 			// reload-time selection had no view to act on then.
 			if (Data.Count > 0) {
-				table.SelectRow ((nint)0, false);
+				table.SelectRow (0, false);
 			}
 		}
 
@@ -122,12 +122,10 @@ namespace Util
 				return null;
 			}
 
-			var thing = item as NSObject;
-
-			if (thing is G) {
-				return ViewGetter (tableColumn?.Identifier, thing as G, outlineView);
+			if (item is G) {
+				return ViewGetter (tableColumn?.Identifier, item as G, outlineView);
 			} else {
-				return ChildViewGetter (tableColumn?.Identifier, thing as T, outlineView);
+				return ChildViewGetter (tableColumn?.Identifier, item as T, outlineView);
 			}
 		}
 

@@ -55,7 +55,7 @@ namespace Util
 
             ret_img.LockFocus();
             color.SetFill();
-            NSRectFillUsingOperation(new CGRect(0,0,(float)ret_img.Size.Width, (float)ret_img.Size.Height), 5);
+            NSRectFillUsingOperation(new CGRect(0,0,(float)ret_img.Size.Width, (float)ret_img.Size.Height), (int)NSCompositingOperation.SourceAtop);
             ret_img.UnlockFocus();
 
             return ret_img;

@@ -38,7 +38,7 @@ namespace Model.AV
 					Progress = e.Progress;
 					CircularProgress.Subtitle = new AttributedString(L._p("Scanned {0:N0} File", "Scanned {0:N0} Files", e.FilesScanned, e.FilesScanned));
 				});
-			};;
+			};
 		}
 
 		public override MenuType MenuType {

@@ -14,12 +14,12 @@ namespace Model.Base
 		/// Set while GroupChecked is derived from sub-items, so that change is not pushed back
 		/// down.
 		/// </summary>
-		bool SuppressPropChangePropogation;
+		bool SuppressPropChangePropagation;
 		/// <summary>
 		/// Set while the group pushes its value down, so each sub-item change does not recompute
 		/// GroupChecked halfway through.
 		/// </summary>
-		bool SuppressSubItemPropChangePropogation;
+		bool SuppressSubItemPropChangePropagation;
 
 		public ObservableCollection<T> SubItems {
 			get;
@@ -32,12 +32,12 @@ namespace Model.Base
 			SubItems.CollectionChanged += (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e) => {
 				if (e.NewItems != null) {
 					foreach (Engine.Mac.BaseListItem item in e.NewItems) {
-						item.PropertyChanged += N_PropertyChanged;
+						item.PropertyChanged += SubItem_PropertyChanged;
 					}
 				}
 				if (e.OldItems != null) {
 					foreach (Engine.Mac.BaseListItem item in e.OldItems) {
-						item.PropertyChanged -= N_PropertyChanged;
+						item.PropertyChanged -= SubItem_PropertyChanged;
 					}
 				}
 				// Raised on every add or remove so the outline helper reloads the rows.
@@ -47,35 +47,35 @@ namespace Model.Base
 				if (e.PropertyName == "GroupChecked") {
 					// A null (mixed) value is never pushed down; only true or false sets every
 					// sub-item.
-					if (GroupChecked != null && !SuppressPropChangePropogation) {
-						SuppressSubItemPropChangePropogation = true;
+					if (GroupChecked != null && !SuppressPropChangePropagation) {
+						SuppressSubItemPropChangePropagation = true;
 						foreach (T item in SubItems) {
 							item.Checked = GroupChecked.Value;
 						}
-						SuppressSubItemPropChangePropogation = false;
+						SuppressSubItemPropChangePropagation = false;
 					}
 				}
 			};
 		}
 
-		void N_PropertyChanged (object sender, PropertyChangedEventArgs e)
+		void SubItem_PropertyChanged (object sender, PropertyChangedEventArgs e)
 		{
-			if (SuppressSubItemPropChangePropogation) {
+			if (SuppressSubItemPropChangePropagation) {
 				return;
 			}
 			// An empty SubItems makes All true, so an empty group becomes checked.
 			if (SubItems.All (a => a.Checked)) {
-				SuppressPropChangePropogation = true;
+				SuppressPropChangePropagation = true;
 				GroupChecked = true;
-				SuppressPropChangePropogation = false;
+				SuppressPropChangePropagation = false;
 			} else if (SubItems.All (a => !a.Checked)) {
-				SuppressPropChangePropogation = true;
+				SuppressPropChangePropagation = true;
 				GroupChecked = false;
-				SuppressPropChangePropogation = false;
+				SuppressPropChangePropagation = false;
 			} else {
-				SuppressPropChangePropogation = true;
+				SuppressPropChangePropagation = true;
 				GroupChecked = null;
-				SuppressPropChangePropogation = false;
+				SuppressPropChangePropagation = false;
 			}
 		}
 	}

@@ -84,18 +84,14 @@ namespace Model
             }
         }
 
-        /// <summary>
-        /// The backing field name differs from the property, but the change notification uses
-        /// "Footer", the name bindings see.
-        /// </summary>
-        private string _fooder;
+        private string _footer;
         public string Footer
         {
-            get { return _fooder; }
+            get { return _footer; }
             set
             {
-                if (string.Equals(_fooder, value)) return;
-                _fooder = value;
+                if (string.Equals(_footer, value)) return;
+                _footer = value;
                 OnPropertyChanged("Footer");
             }
         }

@@ -153,19 +153,19 @@ namespace Model.AV
             float lastProgress = 0;
             // Progress callbacks may arrive off the main thread, so UI-bound progress is set
             // through InvokeOnMainThread.
-            var succesfullyQuarantined = await Engine.Mac.Quarantine.Instance.QuarantineItems(progress => {
+            var successfullyQuarantined = await Engine.Mac.Quarantine.Instance.QuarantineItems(progress => {
                 InvokeOnMainThread(() => {
                     ActionProgress = lastProgress = progress * quarantineProgressFactor;
                 });
             }, itemsToQuarantine);
 
-            var succesfullyRepaired = new List<ScanFileResult> ();
+            var successfullyRepaired = new List<ScanFileResult> ();
             // Repairs are attempted one at a time on a background task; a false return leaves the
             // item in the list.
             await Task.Factory.StartNew(() => {
                 for (int i = 0; i < itemsToRepair.Length; i++) {
                     if (Engine.Mac.Antivirus.Instance.AttemptFileRepair(itemsToRepair[i].FilePath)) {
-                        succesfullyRepaired.Add(itemsToRepair[i]);
+                        successfullyRepaired.Add(itemsToRepair[i]);
                     }
 
                     // Counts the repair just done, so the bar is full after the last repair.
@@ -178,7 +178,7 @@ namespace Model.AV
             
             // Only items that were quarantined or repaired are removed; failures stay listed and
             // checked.
-            var successfullyFixed = items.Where(a => succesfullyQuarantined.Contains(a.Item) || succesfullyRepaired.Contains(a.Item)).ToList();
+            var successfullyFixed = items.Where(a => successfullyQuarantined.Contains(a.Item) || successfullyRepaired.Contains(a.Item)).ToList();
             foreach (var item in successfullyFixed) {
                 StyledHelper.Data.Remove(item);
                 if (ItemRemoved != null)
@@ -249,9 +249,9 @@ namespace Model.AV
                     view.Button.Activated += (object sender, EventArgs e) => {
                         // The item is read from the cell when clicked, not captured, because a
                         // reused cell is bound to a different row.
-                        var bc = view.Item as AVResultListItem;
-                        if (bc != null)
-                            OnInfo(bc, view.Button);
+                        var resultItem = view.Item as AVResultListItem;
+                        if (resultItem != null)
+                            OnInfo(resultItem, view.Button);
                     };
                 }
 

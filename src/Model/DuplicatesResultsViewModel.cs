@@ -148,11 +148,11 @@ namespace Model
 				// Uses the first visible copy for the group's name and icon, so this assumes a
 				// shown group always has at least one sub-item. ActionItems removes groups once
 				// they become empty.
-				var twm = item.SubItems[0].Item;
+				var fileItem = item.SubItems[0].Item;
 
 				view.BindItem(item);
-                view.Title.StringValue = twm.FileName;
-                view.Icon.Image = AppsHelper.GetIconForFile(twm.FilePath);
+                view.Title.StringValue = fileItem.FileName;
+                view.Icon.Image = AppsHelper.GetIconForFile(fileItem.FilePath);
 
                 return view;
             }
@@ -207,11 +207,11 @@ namespace Model
                     view.Identifier = columnId;
                 }
 
-				var twm = item.Item;
+				var fileItem = item.Item;
 
 				view.BindItem(item);
-                view.Title.StringValue = twm.FileName;
-                view.Icon.Image = AppsHelper.GetIconForFile(twm.FilePath);
+                view.Title.StringValue = fileItem.FileName;
+                view.Icon.Image = AppsHelper.GetIconForFile(fileItem.FilePath);
 
                 return view;
             }
@@ -329,11 +329,9 @@ namespace Model
 
         public override async Task<long> ActionItems(IEnumerable<DuplicateResultItem> items)
         {
-            long actualC = 0;
-
             //wait for the clean to complete, updating progress as items are deleted
-            int c = 0;
-            int actualC2 = 0;
+            int processedCount = 0;
+            int deletedCount = 0;
             // Deferred query over items; it is materialised with ToList only when handed to the
             // scanner.
             var itemsToDelete = items.Select(a => a.Item);
@@ -347,16 +345,17 @@ namespace Model
                     EventHandler onCleanCompleted = (sender, e) => mre.Set();
                     EventHandler<FileDuplicateItemDeletedEventArgs> onItemDeleted = (sender, e) =>
                     {
-                        // Runs on the worker thread that waits below; c and actualC2 are only read
-                        // after the wait returns, so their final values are complete by then.
-                        c++;
+                        // Runs on the worker thread that waits below; processedCount and deletedCount
+                        // are only read after the wait returns, so their final values are complete by
+                        // then.
+                        processedCount++;
                         if(e.SuccessfullyDeleted) {
-                            actualC2++;
+                            deletedCount++;
                         }
 
                         // Progress is the fraction of deleted notifications seen so far, e.g. 3 of
                         // 12 selected items gives 0.25. items is re-counted on every notification.
-                        InvokeUIRateLimited(() => ActionProgress = (float) c / items.Count(), true);
+                        InvokeUIRateLimited(() => ActionProgress = (float) processedCount / items.Count(), true);
                     };
 
                     Scanners.Instance.DuplicatesScanner.CleanCompleted += onCleanCompleted;
@@ -384,7 +383,6 @@ namespace Model
             ActionProgress = 1;
 
             //clear the duplicates from the view
-            actualC = actualC2;
             // ToList copies items first because it can be the lazy SelectedItems query. Removing
             // rows would otherwise change the sequence while it is enumerated.
             items.ToList().ForEach(b =>
@@ -406,7 +404,7 @@ namespace Model
                 group.GroupChecked = false;
             }
 
-            return actualC;
+            return deletedCount;
         }
     }
 

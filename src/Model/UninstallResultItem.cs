@@ -24,9 +24,9 @@ namespace Model
                 if (!_Bytes.HasValue)
                 {
                     long bytes;
-                    long totalBytes;
+                    long count;
                     // Only the second out value is kept.
-                    FileSystem.CalculateChildren(Item.AppPath, out totalBytes, out bytes);
+                    FileSystem.CalculateChildren(Item.AppPath, out count, out bytes);
                     _Bytes = bytes;
                 }
                 return _Bytes ?? 0;

@@ -114,8 +114,8 @@ namespace Model
             // completion.
             var count = await Task.Factory.StartNew (() =>
             { 
-                var sizeNames = items.Select (a => a.Item);
-                foreach (var item in sizeNames)
+                var uninstallItems = items.Select (a => a.Item);
+                foreach (var item in uninstallItems)
                 {
                     item.DeletePending = true;
                 }
@@ -127,7 +127,7 @@ namespace Model
                     dir => FSExtensions.DeleteAsRoot (dir)
                     );
 
-				cleaner.SetResults (sizeNames);
+				cleaner.SetResults (uninstallItems);
 				// Progress events are handled on the main thread because they remove table rows
 				// and change ActionProgress, which drive the UI.
 				cleaner.CleanerProgress += (sender, e) => InvokeOnMainThread (() => {
@@ -156,7 +156,7 @@ namespace Model
 
                 // This is the number of items handed to the cleaner, not the number actually
                 // removed.
-                return sizeNames.Count();
+                return uninstallItems.Count();
             });
             // This ensures the bar ends full even when no progress event was raised.
             ActionProgress = 1f;

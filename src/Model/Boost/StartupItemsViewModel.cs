@@ -143,9 +143,9 @@ namespace Model.Boost
 				// A null badge hides it when no issues remain.
 				this.BadgeCount = this.ResultsCount > 0 ? (long?)this.ResultsCount : null;
 			}, this);
-            var provider = new ViewController.ResultAndPreviewListViewController (false);
-			provider.SetViewModel (resultList);
-			this.PushChild?.Invoke (provider, resultList);
+            var controller = new ViewController.ResultAndPreviewListViewController (false);
+			controller.SetViewModel (resultList);
+			this.PushChild?.Invoke (controller, resultList);
 		}
 	}
 }

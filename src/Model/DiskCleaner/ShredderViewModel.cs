@@ -223,10 +223,10 @@ namespace Model.DiskCleaner
             // Requires ResultItems to be set, which happens only after a non-aborted scan.
             var groups = ResultItems.ToList();
 
-            var ivm = new JunkResultsViewModel(groups.Select(p => p.Value).ToList(), this);
+            var resultsViewModel = new JunkResultsViewModel(groups.Select(p => p.Value).ToList(), this);
             // After removal the badge shows the remaining file count, or is cleared when nothing
             // is left.
-            ivm.ItemsModified += delegate
+            resultsViewModel.ItemsModified += delegate
             {
                 OnPropertyChanged(nameof(ResultsCount));
 
@@ -241,9 +241,9 @@ namespace Model.DiskCleaner
             };
 
             var resultsVc = new ViewController.ResultListViewController();
-            resultsVc.SetViewModel(ivm);
+            resultsVc.SetViewModel(resultsViewModel);
 
-            PushChild?.Invoke(resultsVc, ivm);
+            PushChild?.Invoke(resultsVc, resultsViewModel);
         }
 
         #endregion

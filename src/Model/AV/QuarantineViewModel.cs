@@ -44,7 +44,7 @@ namespace Model.AV
                 Clicked = () => {
                     // The returned task is not awaited, so the click handler returns at once while
                     // the purge runs.
-                    AbolishItems();
+                    DeleteItems();
                 }
             };
 
@@ -53,7 +53,7 @@ namespace Model.AV
             OnSelectionChange();
         }
 
-        async Task AbolishItems()
+        async Task DeleteItems()
         {
             // Destroy stays disabled for the whole purge so the same checked items cannot be
             // submitted twice. It is turned back on only after the purge completes.

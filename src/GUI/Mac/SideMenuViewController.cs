@@ -813,7 +813,7 @@ namespace GUI.Mac
 
 			// If any model in the group uses the exclamation style, the whole group does. The mark
 			// shows only when the summed counts are above zero, with null counts taken as zero.
-			if (models.Any(p => p.BadgeCountUsesExcalamation))
+			if (models.Any(p => p.BadgeCountUsesExclamation))
 			{
 				return models.Sum(p => p.BadgeCount ?? 0) > 0 ? " ! " : null;
 			}

@@ -163,7 +163,7 @@ namespace Model.Boost
             }
         }
 
-        public virtual bool BadgeCountUsesExcalamation
+        public virtual bool BadgeCountUsesExclamation
         {
             get { return false; }
         }

@@ -165,7 +165,7 @@ namespace Model.WebSecurity
             get { return null; }
         }
 
-        public override bool BadgeCountUsesExcalamation
+        public override bool BadgeCountUsesExclamation
         {
             get { return true; }
         }

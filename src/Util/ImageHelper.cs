@@ -24,7 +24,7 @@ namespace Util
         static extern void NSDrawNinePartImage(CGRect frame,
                                        IntPtr topLeftCorner,  IntPtr topEdgeFill,  IntPtr topRightCorner,
                                        IntPtr leftEdgeFill,   IntPtr centerFill,   IntPtr rightEdgeFill,
-                                       IntPtr bottomLeftCorner, IntPtr bottomEdgeFill, IntPtr bottomRightCnint,
+                                       IntPtr bottomLeftCorner, IntPtr bottomEdgeFill, IntPtr bottomRightCorner,
                                        nint op, nfloat alphaFraction, bool flipped);
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Util
 
             ret_img.LockFocus();
             color.SetFill();
-            NSRectFillUsingOperation(new CGRect(0,0,(float)ret_img.Size.Width, (float)ret_img.Size.Height), 5);
+            NSRectFillUsingOperation(new CGRect(0,0,(float)ret_img.Size.Width, (float)ret_img.Size.Height), (int)NSCompositingOperation.SourceAtop);
             ret_img.UnlockFocus();
 
             return ret_img;

@@ -353,7 +353,7 @@ namespace ixvaZo
 
 		// -(void)quarantineRestoreWithItem:(QuarantineItem *)item withCallback:(void (^)(NSError *))callback;
 		[Export ("quarantineRestoreWithItem:withCallback:")]
-		public virtual void QuarantineRetoreItem (QuarantineItem item, Action<NSError> callback)
+		public virtual void QuarantineRestoreItem (QuarantineItem item, Action<NSError> callback)
 		{
 			if (IsDirectBinding) {
 				Messaging.void_objc_msgSend_IntPtr_IntPtr (this.Handle, selQuarantineRestoreWithItem_WithCallback_Handle, item.Handle, ErrorBlock (callback));

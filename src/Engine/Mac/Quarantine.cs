@@ -287,7 +287,7 @@ namespace Engine.Mac
                 foreach (var i in items)
                 {
                     var mre = new ManualResetEventSlim(false);
-                    SSApp.HelperClient.QuarantineRetoreItem(i.Item, (obj) =>
+                    SSApp.HelperClient.QuarantineRestoreItem(i.Item, (obj) =>
                     {
                         if (obj == null)
                         {
@@ -306,7 +306,7 @@ namespace Engine.Mac
                         else
                         {
                             mre.Set();
-                            Log.Error("QuarantineRetoreItem error: " + obj);
+                            Log.Error("QuarantineRestoreItem error: " + obj);
 
                             InvokeOnMainThread(() =>
                             {

@@ -70,7 +70,7 @@ namespace Engine.Mac
 
 			// Restores the item from the first move, which puts the file back so the second move
 			// can isolate it again.
-			SSApp.HelperClient.QuarantineRetoreItem(qItem, (error) =>
+			SSApp.HelperClient.QuarantineRestoreItem(qItem, (error) =>
 			{
 				Console.WriteLine(error);
 				waitdone.Set();

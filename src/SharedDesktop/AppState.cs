@@ -333,7 +333,7 @@ namespace SharedDesktop
         {
             // Runs for every API response. It syncs user and plan data into local state and works
             // out whether the plan has been upgraded.
-            this.APIClient.ResponseRecieved += (Object response, Type requestType) =>
+            this.APIClient.ResponseReceived += (Object response, Type requestType) =>
             {
                 IBaseResponse responseObject = (IBaseResponse)response;
                 IData responseData = responseObject.idata;

@@ -10,7 +10,7 @@ using Utilizr.Rest;
 
 namespace CyleRia.Api
 {
-    public delegate void ResponseRecievedHandler(object response, Type requestType);
+    public delegate void ResponseReceivedHandler(object response, Type requestType);
 
     /// <summary>
     /// Sends requests to the account API. Every request carries the email address and the stored
@@ -28,7 +28,7 @@ namespace CyleRia.Api
             _version = version;
         }
 
-        public event ResponseRecievedHandler ResponseRecieved;
+        public event ResponseReceivedHandler ResponseReceived;
 
         public string EmailAddress { get; set; }
 
@@ -42,7 +42,7 @@ namespace CyleRia.Api
         }
 
         /// <summary>
-        /// The custom hooks of the request's type run before ResponseRecieved.
+        /// The custom hooks of the request's type run before ResponseReceived.
         /// </summary>
         public T ExecuteRequest<T>(AbstractRequest<T> request) where T : IBaseResponse
         {
@@ -71,9 +71,9 @@ namespace CyleRia.Api
             {
                 hook.Value(request, response);
             }
-            if (ResponseRecieved != null)
+            if (ResponseReceived != null)
             {
-                ResponseRecieved(response, request.GetType());
+                ResponseReceived(response, request.GetType());
             }
             return response;
         }

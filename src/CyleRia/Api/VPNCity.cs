@@ -91,12 +91,12 @@ namespace CyleRia.Api
                 string[] countryNames = CountryName.Split(' ');
                 if (countryNames.Length < 2)
                     return string.Empty;
-                string abrreviation = string.Empty;
+                string abbreviation = string.Empty;
                 foreach (string s in countryNames)
                 {
-                    abrreviation += s[0]; 
+                    abbreviation += s[0]; 
                 }
-                return abrreviation;
+                return abbreviation;
             }
         }
 

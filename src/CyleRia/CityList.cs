@@ -17,8 +17,7 @@ namespace CyleRia
         { 
             get
             {
-                Api.VPNCity[] clone = GetShallowClone();
-                return clone;
+                return GetShallowClone();
             }
         }
 

@@ -28,7 +28,7 @@ namespace SharedDesktop
 
         private const int READ_BUFFER_SIZE = 4096;
         private const int REQUEST_TIME_OUT = 30000;
-        private const int READ_TIMOUT_OUT = 20000;
+        private const int READ_TIME_OUT = 20000;
 
         public SDKDownloader()
         { }
@@ -50,7 +50,7 @@ namespace SharedDesktop
                 // generate a temp file
                 try
                 {
-                    bool dummy = true;
+                    bool tempFileExists = true;
                     string dir = Path.GetTempPath();
                     Log.Info("SDK", string.Format("Got temp folder path: {0}", dir));
 
@@ -61,11 +61,11 @@ namespace SharedDesktop
                     }
 
                     // Keeps generating GUID names until one doesn't already exist on disk.
-                    while(dummy)
+                    while(tempFileExists)
                     {
                         _tempFile = Path.Combine(dir, string.Format("{0}.tmp", Guid.NewGuid().ToString()));
-                        dummy = File.Exists(_tempFile);
-                        Log.Info("SDK", string.Format("Created temp file path: {0}, already exists: {1}", _tempFile, dummy));
+                        tempFileExists = File.Exists(_tempFile);
+                        Log.Info("SDK", string.Format("Created temp file path: {0}, already exists: {1}", _tempFile, tempFileExists));
                     }
                 }
                 catch(Exception e)
@@ -187,7 +187,7 @@ namespace SharedDesktop
             {
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(uri);
                 request.Timeout = REQUEST_TIME_OUT;
-                request.ReadWriteTimeout = READ_TIMOUT_OUT;
+                request.ReadWriteTimeout = READ_TIME_OUT;
 
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 {

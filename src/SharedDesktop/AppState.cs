@@ -103,13 +103,13 @@ namespace SharedDesktop
             this.UpdateManager = new UpdateManager(this, updateHandler);
             this.NotificationManager = new NotificationManager(this);
 
-            SetupRTMCLient();
+            SetupRTMClient();
 
             ScanScheduler = new ScanScheduler();
 
         }
 
-        private void SetupRTMCLient()
+        private void SetupRTMClient()
         {
             this.RTMClient = new RTMClient(this);
             this.RTMClient.RefreshAccount += message =>

@@ -142,9 +142,9 @@ namespace SharedDesktop.SoftwareUpdate
             }
         }
 
-        public void RequestApplicationRestart(bool issUserAction = false)
+        public void RequestApplicationRestart(bool isUserAction = false)
         {
-            OnRestartRequired(issUserAction);
+            OnRestartRequired(isUserAction);
         }
 
         protected virtual void OnRestartRequired(bool isUserAction)

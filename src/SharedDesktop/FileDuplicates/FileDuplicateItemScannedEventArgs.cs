@@ -5,13 +5,13 @@ namespace SharedDesktop.FileDuplicates
         #region Constructor(s)
 
         /// <summary>
-        /// Despite the parameter names, the scanner passes its running scanned totals, covering
-        /// every file counted so far, including empty ones.
+        /// The scanner passes its running scanned totals, covering every file counted so far,
+        /// including empty ones.
         /// </summary>
-        public FileDuplicateItemScannedEventArgs(long foundCount, long foundByteCount, IFileDuplicateItem newItem)
+        public FileDuplicateItemScannedEventArgs(long scannedCount, long scannedByteCount, IFileDuplicateItem newItem)
         {
-            Total = foundCount;
-            TotalBytes = foundByteCount;
+            Total = scannedCount;
+            TotalBytes = scannedByteCount;
             Item = newItem;
         }
 

@@ -168,7 +168,7 @@ namespace SharedDesktop
                 deviceName = Environment.MachineName
             };
             // The result is not read here; the completion hook applies the token as a side effect.
-            var response = request.EndExecute(request.Execute(APIClient));
+            request.EndExecute(request.Execute(APIClient));
 
             OnLoggedIn();
             PostLoginSetup();

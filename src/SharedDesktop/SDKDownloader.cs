@@ -137,7 +137,7 @@ namespace SharedDesktop
                         {
                             // The response is discarded; any successful fetch counts as a working
                             // connection, with 2 second sleeps between tries.
-                            var s = client.DownloadString("http://google.com");
+                            client.DownloadString("http://google.com");
                             break;
                         }
                         catch (Exception)

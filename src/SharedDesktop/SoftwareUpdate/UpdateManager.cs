@@ -69,7 +69,6 @@ namespace SharedDesktop.SoftwareUpdate
                 }
                 Log.Info("UPDATE", "Checking for software updates");
                 OnCheckingForUpdates();
-                var req = new GetVersionRequest();
                 // Set under the lock, so a check that starts before the worker runs finds it busy.
                 _busy = true;
 

@@ -74,20 +74,20 @@ namespace SystemToolsNative {
             if ((path == null)) {
                 throw new System.ArgumentNullException("path");
             }
-            IntPtr namePtr = NSString.CreateNative(path);
+            IntPtr pathPtr = NSString.CreateNative(path);
             long ret;
             if ((this.IsDirectBinding)) {
                 // A direct binding sends to its own handle. A subclass instead sends to
                 // SuperHandle, so the native implementation runs rather than a managed override.
-                ret = Messaging.Int64_objc_msgSend_IntPtr(this.Handle, selCalculateDirectorySize_Handle, namePtr);
+                ret = Messaging.Int64_objc_msgSend_IntPtr(this.Handle, selCalculateDirectorySize_Handle, pathPtr);
             }
             else {
-                ret = Messaging.Int64_objc_msgSendSuper_IntPtr(this.SuperHandle, selCalculateDirectorySize_Handle, namePtr);
+                ret = Messaging.Int64_objc_msgSendSuper_IntPtr(this.SuperHandle, selCalculateDirectorySize_Handle, pathPtr);
             }
             // Release the native string only after the send returns, because the helper may still
             // read it during the call. An exception from the send would skip this release, since
             // no try/finally surrounds it.
-            NSString.ReleaseNative(namePtr);
+            NSString.ReleaseNative(pathPtr);
             return ret;
         }
     }
@@ -368,14 +368,14 @@ namespace SystemToolsNative {
             if ((input == null)) {
                 throw new System.ArgumentNullException("input");
             }
-            IntPtr namePtr = NSString.CreateNative(input);
+            IntPtr pathPtr = NSString.CreateNative(input);
             if ((this.IsDirectBinding)) {
-                Messaging.void_objc_msgSend_IntPtr(this.Handle, selSetAppPath_Handle, namePtr);
+                Messaging.void_objc_msgSend_IntPtr(this.Handle, selSetAppPath_Handle, pathPtr);
             }
             else {
-                Messaging.void_objc_msgSendSuper_IntPtr(this.SuperHandle, selSetAppPath_Handle, namePtr);
+                Messaging.void_objc_msgSendSuper_IntPtr(this.SuperHandle, selSetAppPath_Handle, pathPtr);
             }
-            NSString.ReleaseNative(namePtr);
+            NSString.ReleaseNative(pathPtr);
         }
 
         [Export("SetAppPathToPlist:AppPath:")]

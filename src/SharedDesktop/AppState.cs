@@ -103,13 +103,13 @@ namespace SharedDesktop
             this.UpdateManager = new UpdateManager(this, updateHandler);
             this.NotificationManager = new NotificationManager(this);
 
-            SetupRTMCLient();
+            SetupRTMClient();
 
             ScanScheduler = new ScanScheduler();
 
         }
 
-        private void SetupRTMCLient()
+        private void SetupRTMClient()
         {
             this.RTMClient = new RTMClient(this);
             this.RTMClient.RefreshAccount += message =>
@@ -168,7 +168,7 @@ namespace SharedDesktop
                 deviceName = Environment.MachineName
             };
             // The result is not read here; the completion hook applies the token as a side effect.
-            var response = request.EndExecute(request.Execute(APIClient));
+            request.EndExecute(request.Execute(APIClient));
 
             OnLoggedIn();
             PostLoginSetup();
@@ -333,7 +333,7 @@ namespace SharedDesktop
         {
             // Runs for every API response. It syncs user and plan data into local state and works
             // out whether the plan has been upgraded.
-            this.APIClient.ResponseRecieved += (Object response, Type requestType) =>
+            this.APIClient.ResponseReceived += (Object response, Type requestType) =>
             {
                 IBaseResponse responseObject = (IBaseResponse)response;
                 IData responseData = responseObject.idata;

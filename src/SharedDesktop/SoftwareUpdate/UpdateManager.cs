@@ -69,7 +69,6 @@ namespace SharedDesktop.SoftwareUpdate
                 }
                 Log.Info("UPDATE", "Checking for software updates");
                 OnCheckingForUpdates();
-                var req = new GetVersionRequest();
                 // Set under the lock, so a check that starts before the worker runs finds it busy.
                 _busy = true;
 
@@ -142,9 +141,9 @@ namespace SharedDesktop.SoftwareUpdate
             }
         }
 
-        public void RequestApplicationRestart(bool issUserAction = false)
+        public void RequestApplicationRestart(bool isUserAction = false)
         {
-            OnRestartRequired(issUserAction);
+            OnRestartRequired(isUserAction);
         }
 
         protected virtual void OnRestartRequired(bool isUserAction)

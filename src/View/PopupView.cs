@@ -146,7 +146,7 @@ namespace View
             base.Layout ();
 
             Icon.Frame = new CGRect (25, TopSection, TopSection, TopSection);
-            Cross.Frame = new CGRect (Frame.Width - 27 - 25, 27, 27, 27);
+            Cross.Frame = new CGRect (Frame.Width - TopSection - 25, TopSection, TopSection, TopSection);
 
             Label.SizeToFit ();
             // Label width is Frame.Width - iconMaxX - 10 - 25; with width 311 and icon max X 52
